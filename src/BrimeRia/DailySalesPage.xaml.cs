@@ -1,0 +1,257 @@
+using BrimeRia.Utilities;
+using CheckPoint;
+using CommunityToolkit.Maui.Core.Extensions;
+using System.Collections.ObjectModel;
+
+namespace BrimeRia
+{
+	public partial class DailySalesPage : ContentPage
+	{
+        TurnoverClient turnoverClient;
+
+        private SettingService mSettings = new SettingService();
+        private string mServerIP;
+        private string mStoreID;
+        private string mUserName;
+        private string mSubUserName;
+        private string mPassword;
+        private string mCompany;
+        private string mRouterUser;
+        private string mRouterPassword;
+        private string mItemSourceType;
+        private string mLoginType;
+
+        DateTime startDate = DateTime.Now.AddDays(-28);
+        DateTime endDate = DateTime.Now;
+        /// <summary>
+        /// Setting FromDate.Date and ToDate.Date in OnAppearing can raise DateSelected; while this
+        /// flag is true the handlers skip loading, so only the explicit call there fetches data.
+        /// </summary>
+        bool mIsFirstRun = true;
+
+        private ObservableCollection<ListTurnover> turnovers = new ObservableCollection<ListTurnover>();
+        public ObservableCollection<ListTurnover> Turnovers { get { return turnovers; } }
+
+
+        public DailySalesPage()
+        {
+            InitializeComponent();
+
+            setParameters();
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            Turnovers.Clear();
+
+            FromDateLabel.Text = BrimeRia.Resources.Strings.AppResources.FromDate;
+            ToDateLabel.Text = BrimeRia.Resources.Strings.AppResources.ToDate;
+            TotalSalesLabel.Text = BrimeRia.Resources.Strings.AppResources.DailySalesTotal;
+            CustomersTotalLabel.Text = BrimeRia.Resources.Strings.AppResources.TotalCustomers;
+            NoSalesLabel.Text = BrimeRia.Resources.Strings.AppResources.NoSalesFound;
+            NoSalesLabel.IsVisible = false;
+
+            FromDate.Date = startDate;
+            ToDate.Date = endDate;
+
+            // Runs again on each appearance so changed settings pick a new back-office client and
+            // the date limits follow the current day.
+            setParameters();
+
+            getSalesForPeriod(startDate, endDate);
+            mIsFirstRun = false;
+        }
+
+
+
+        private void ToDate_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            endDate = ToDate.Date;
+
+            FromDate.MaximumDate = endDate;
+
+            if (!mIsFirstRun)
+            {
+                getSalesForPeriod(startDate, endDate);
+            }
+        }
+
+        async private void DailySales_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            ListTurnover selectedDay = (ListTurnover)e.Item;
+
+            HourSalesPage hourSales = new HourSalesPage();
+            // The "dd.MM.yyyy" pattern must match the one used to build ListTurnover.Date in
+            // getSalesForPeriod, or ParseExact throws.
+            hourSales.date = DateTime.ParseExact(selectedDay.Date, "dd.MM.yyyy", null);
+            await Navigation.PushAsync(hourSales);
+        }
+
+        private void FromDate_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            startDate = FromDate.Date;
+            ToDate.MinimumDate = startDate;
+
+            if (!mIsFirstRun)
+            {
+                getSalesForPeriod(startDate, endDate);
+            }
+        }
+
+
+
+        private void SalesList_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+        }
+
+        private void setParameters()
+        {
+
+            // Limits the range to today and back to 365 days; the handlers below also keep
+            // FromDate at or before ToDate.
+            ToDate.MaximumDate = DateTime.Now.Date;
+            FromDate.MinimumDate = DateTime.Now.AddDays(-365);
+
+            // Selects the back-office system. Any value other than the two handled leaves
+            // turnoverClient as it was, which is null if it was never set.
+            mItemSourceType = mSettings.getSetting("ItemSourceType", "SmartStore");
+            
+
+
+
+            mServerIP = mSettings.getSetting("ItemServerAddress", "");
+            mStoreID = mSettings.getSetting("ItemStoreNumber", "");
+            mUserName = mSettings.getSetting("ItemUserName", "");
+            mSubUserName = mSettings.getSetting("SubUserName", "");
+            mPassword = mSettings.getSetting("ItemPassword", "");
+            mLoginType = mSettings.getSetting("DalviliaLoginType", "");
+
+            if (mItemSourceType == "SmartStore")
+            {
+                mCompany = mSettings.getSetting("ItemCompany", "");
+                mRouterUser = mSettings.getSetting("UserNameForRouter", "");
+                mRouterPassword = mSettings.getSetting("PasswordForRouter", "");
+                bool mLocal = false;
+                if (mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
+                {
+                    mLocal = true;
+                }
+
+                turnoverClient = new SmartStoreTurnoverClient(mServerIP, mUserName, mPassword, mCompany, mStoreID, mRouterUser, mRouterPassword, mLocal);
+
+            }
+            else if(mItemSourceType == "Dalvilia")
+            {
+                turnoverClient = new DalviliaTurnoverClient(mUserName, mSubUserName, mPassword, BrimeRia.Resources.Strings.AppResources.DalviliaAllShops, mLoginType);
+            }
+        }
+
+
+        private string setPriceText(string itemPrice)
+        {
+            string mCurrency = mSettings.getSetting("Currency", "");
+            // Drops a trailing ".00" so whole amounts show without decimals, e.g. "1250.00"
+            // becomes "1250" while "1250.50" stays.
+            string price = itemPrice.Replace(".00", "");
+
+            if (mCurrency == "EUR")
+                price = "€" + price;
+            else if (mCurrency == "GBP")
+                price = "£" + price;
+            else if (mCurrency == "USD")
+                price = "$" + price;
+            else
+            {
+                // Currencies without a known symbol get their code appended, e.g. "1250 DKK"; an
+                // empty setting leaves just a trailing space.
+                price = price + " " + mCurrency;
+            }
+            return price;
+        }
+
+        /// <summary>
+        /// Async void: exceptions from GetTurnover are caught below and shown in NoSalesLabel in
+        /// place of the list.
+        /// </summary>
+        async void getSalesForPeriod(DateTime startDate, DateTime endDate)
+        {
+            // Clears the list first so an overlapping call or a new range never appends to old
+            // rows.
+            Turnovers.Clear();
+
+            Title = BrimeRia.Resources.Strings.AppResources.DailySalesTitle + " " + startDate.ToString("dd.MM") + "-" + endDate.ToString("dd.MM");
+            int numberOfCustomers = 0;
+            float totalAmount = 0;
+
+            TimeZoneInfo tz = TimeZoneInfo.Local;
+            try
+            {
+                // Falls back to the device zone when no shop zone is set; an unknown id throws and
+                // is ignored, leaving tz as TimeZoneInfo.Local.
+                string shopTimeZone = mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName);
+                var shopTZ = TimeZoneInfo.FindSystemTimeZoneById(shopTimeZone);
+                tz = shopTZ;
+            }
+            catch (Exception)
+            {
+
+            }
+            try
+            {
+                List<Turnover> turnoverList = await turnoverClient.GetTurnover(mStoreID, startDate, endDate);
+                if (turnoverList.Count > 0)
+                {
+                    NoSalesLabel.IsVisible = false;
+                    DailySales.IsVisible = true;
+                    foreach (Turnover turnover in turnoverList)
+                    {
+                        // Totals are summed as the rows are read; with no rows they stay 0 and are
+                        // still written to the labels.
+                        numberOfCustomers += turnover.numberOfTransactions;
+                        totalAmount += turnover.amount;
+
+                        ListTurnover newTurnover = new ListTurnover();
+                        newTurnover.Amount = turnover.amount.ToString("0.00");
+                        newTurnover.Customers = turnover.numberOfTransactions.ToString();
+                        // Shifts each returned date by the shop time zone's UTC offset before it
+                        // is formatted, so the listed day is the shop's local day. The offset is
+                        // read at that date, so daylight saving is applied per day.
+                        var _offset = tz.GetUtcOffset(turnover.date);
+                        turnover.date += _offset;
+                        newTurnover.Date = turnover.date.ToString("dd.MM.yyyy");
+                        turnovers.Add(newTurnover);
+                    }
+                    // The list is bound only after it has been filled; later refreshes reuse the
+                    // same collection.
+                    LoadDayList();
+                }
+                else
+                {
+                    NoSalesLabel.IsVisible = true;
+                    DailySales.IsVisible = false;
+                }
+                CustomersTotal.Text = numberOfCustomers.ToString("0");
+                TotalSales.Text = setPriceText(totalAmount.ToString("0.00"));
+
+
+            }
+            catch (Exception ex)
+            {
+                NoSalesLabel.IsVisible = true;
+                NoSalesLabel.Text = ex.Message;
+                DailySales.IsVisible = false;
+            }
+
+        }
+
+        // Load datas to view
+        private void LoadDayList()
+        {
+            if (DailySales != null)
+            {
+                DailySales.ItemsSource = Turnovers;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace LorvoTixMaui.Utilities
+{
+    public class BarcodeScannedMessage : ValueChangedMessage<string>
+    {
+        public BarcodeScannedMessage(string value) : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace LorvoTixMaui.Utilities
+{
+    public class DisableZebraMessage : ValueChangedMessage<string>
+    {
+        public DisableZebraMessage(string value) : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace LorvoTixMaui.Utilities
+{
+    public class EnableZebraMessage : ValueChangedMessage<string>
+    {
+        public EnableZebraMessage(string value) : base(value)
+        {
+        }
+    }
+}

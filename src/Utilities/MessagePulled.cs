@@ -1,0 +1,8 @@
+namespace Utilities
+{
+    public class MessagePulled
+    {
+        public string messagetype { get; set; }
+        public string messagejson { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Utilities
+{
+    public class MessagesPulled
+    {
+        public List<MessagePulled> messages { get; set; }
+    }
+}
