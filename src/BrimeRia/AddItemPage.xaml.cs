@@ -1,4 +1,3 @@
-using Galdatra.Maui.Camera;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +18,6 @@ using System.Diagnostics.Metrics;
 
 using Utilities;
 using System.Text.Json.Serialization;
-using LabelView.Maui;
 using LorvoTixMaui.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Net.Http.Headers;

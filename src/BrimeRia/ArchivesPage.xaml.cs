@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Microsoft.Maui.Controls;
 namespace BrimeRia;
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePath("ArchivesPage.xaml")]
 [global::Microsoft.Maui.Controls.Xaml.XamlCompilation(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
 {

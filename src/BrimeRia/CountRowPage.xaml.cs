@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using System.Globalization;
 using System.Net.Http;
@@ -113,7 +114,7 @@ public partial class CountRowPage : ContentPage
 
 	private void DeliveryDate_DateSelected(object sender, DateChangedEventArgs e)
 	{
-		DateTime selectedDate = DeliveryDate.Date;
+		DateTime selectedDate = DeliveryDate.Date.Value;
 		mItem.deliveryDate = selectedDate.ToString("yyyyMMdd");
 	}
 
@@ -233,7 +234,7 @@ public partial class CountRowPage : ContentPage
                     }
                     if (mItem.deliveryDate == "")
 					{
-						mItem.deliveryDate = DeliveryDate.Date.ToString("yyyyMMdd");
+						mItem.deliveryDate = DeliveryDate.Date.Value.ToString("yyyyMMdd");
 					}
                     break;
                 case Utilities.CountMode.Return:

@@ -1,4 +1,4 @@
-using BrimeRia.Utilities;
+using Utilities;
 using CheckPoint;
 using CommunityToolkit.Maui.Core.Extensions;
 using System.Collections.ObjectModel;
@@ -67,7 +67,7 @@ namespace BrimeRia
 
         private void ToDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-            endDate = ToDate.Date;
+            endDate = ToDate.Date.Value;
 
             FromDate.MaximumDate = endDate;
 
@@ -90,7 +90,7 @@ namespace BrimeRia
 
         private void FromDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-            startDate = FromDate.Date;
+            startDate = FromDate.Date.Value;
             ToDate.MinimumDate = startDate;
 
             if (!mIsFirstRun)

@@ -242,7 +242,7 @@ public partial class DalviliaLoginPage : ContentPage
         if (mSettings.Stores.Count > 0)
         {
             var page = new ShopLoginPage();
-            page.mStores = mSettings.Stores;
+            page.mStores = mSettings.Stores.ToList();
             await Navigation.PushAsync(page);
         }
   

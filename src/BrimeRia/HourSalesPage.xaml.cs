@@ -6,7 +6,7 @@ using Microsoft.Maui.Controls.Xaml;
 using Microcharts;
 using SkiaSharp;
 using BrimeRia.Resources.Strings;
-using BrimeRia.Utilities;
+using Utilities;
 using CheckPoint;
 
 namespace BrimeRia

@@ -4,13 +4,12 @@ using Microsoft.Maui.Devices;
 using System.Collections.Generic;
 using System.Linq;
 using BrimeRia.Resources.Strings;
-using BrimeRia.Utilities;
+using Utilities;
 using LorvoTixMaui.Utilities;
 
 namespace BrimeRia;
 
 [global::Microsoft.Maui.Controls.Xaml.XamlCompilation(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePath("ItemViewPage.xaml")]
 public partial class ItemViewPage : ContentPage
 {
 	public string Barcode;

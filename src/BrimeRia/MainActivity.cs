@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.App;
@@ -238,10 +239,12 @@ namespace BrimeRia
     /// </summary>
     public class BLEPermission : Microsoft.Maui.ApplicationModel.Permissions.BasePlatformPermission
     {
+#if ANDROID
         public override (string androidPermission, bool isRuntime)[] RequiredPermissions => new List<(string androidPermission, bool isRuntime)>
     {
         (Android.Manifest.Permission.BluetoothScan, true),
         (Android.Manifest.Permission.BluetoothConnect, true)
     }.ToArray();
+#endif
     }
 }

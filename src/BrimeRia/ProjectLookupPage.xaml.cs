@@ -41,7 +41,7 @@ namespace BrimeRia
                 {
                     inStoreMode = true;
                 }
-                mClient = new CustomerOrderClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, UserNameRouter, PasswordRouter, InStoreMode: inStoreMode);
+                mClient = new CustomerOrderClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, UserNameRouter, PasswordRouter, local: inStoreMode);
             }
         }
 

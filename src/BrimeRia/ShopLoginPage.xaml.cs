@@ -12,7 +12,7 @@ namespace BrimeRia
     {
         private LicenseSettings mSettings;
         private SettingService mSettingsAdapter;
-        private License mLicense;
+        private CheckPoint.License mLicense;
 
         private ObservableCollection<ListStore> shops = new ObservableCollection<ListStore>();
 
@@ -30,7 +30,7 @@ namespace BrimeRia
         public ShopLoginPage()
         {
             InitializeComponent();
-            mLicense = new License();
+            mLicense = new CheckPoint.License();
             mSettings = new LicenseSettings();
             mSettingsAdapter = new SettingService();
 

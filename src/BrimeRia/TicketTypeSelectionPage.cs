@@ -67,7 +67,7 @@ public partial class TicketTypeSelectionPage : ContentPage
                 }
                 else
                 {
-                    foreach (ProductVariant v in t.product.product_variants)
+                    foreach (Utilities.ProductVariant v in t.product.product_variants)
                     {
                         // Each variant becomes its own selectable row whose id is the variant id,
                         // with the ticket type's other fields copied over.

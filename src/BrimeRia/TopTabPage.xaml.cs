@@ -183,7 +183,7 @@ public partial class TopTabPage : TabbedPage
             // Bluetooth scanning needs location permission instead.
             if (DeviceInfo.Version.Major >= 12)
             {
-                permissionStatusBluetooth = await CheckPermissions<BrimeRia.Utilities.BluetoothPermissions>();
+                permissionStatusBluetooth = await CheckPermissions<BLEPermission>();
             }
             else
             {

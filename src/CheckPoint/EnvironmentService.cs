@@ -1,4 +1,3 @@
-using CheckPoint.Interfaces;
 using System;
 
 namespace CheckPoint

@@ -1,8 +1,3 @@
-using Android.Accounts;
-using Android.App;
-using Android.Content;
-using Android.OS;
-using Android.Webkit;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -34,7 +34,7 @@ namespace Utilities
             mServerHostname = mSettings.getSetting("ItemServerAddress", "https://pos.example");
             if (mSettings.getSetting("useTestServerAPI", "false") == "true")
             {
-                mServerHostname = "https://pos-test.example";
+                mServerHostname = mSettings.getSetting("TestServerAddress", "https://pos-test.example");
                 mClientSecret = mClientSecretTest;
             }
             if (mServerHostname.EndsWith("/"))
@@ -66,7 +66,7 @@ namespace Utilities
             mServerHostname = mSettings.getSetting("ItemServerAddress", "https://pos.example");
             if (mSettings.getSetting("useTestServerAPI", "false") == "true")
             {
-                mServerHostname = "https://pos-test.example";
+                mServerHostname = mSettings.getSetting("TestServerAddress", "https://pos-test.example");
                 mClientSecret = mClientSecretTest;
             }
             if (mServerHostname.EndsWith("/"))

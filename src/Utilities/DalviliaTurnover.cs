@@ -29,7 +29,7 @@ namespace Utilities
             mServerHostname = mSettings.getSetting("ItemServerAddress", "https://pos.example");
             if (mSettings.getSetting("useTestServerAPI", "false") == "true")
             {
-                mServerHostname = "https://pos-test.example";
+                mServerHostname = mSettings.getSetting("TestServerAddress", "https://pos-test.example");
             }
             if (mServerHostname.EndsWith("/"))
             {

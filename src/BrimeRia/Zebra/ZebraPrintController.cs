@@ -2349,7 +2349,7 @@ namespace BrimeRia.Zebra
                         Int32.TryParse(portToConnect, out portNumber);
                         return new TcpConnection(addr, portNumber);
                     }
-                case PrinterType.Bluetooth:
+                case PrinterType.BT:
                     {
                         try
                         {
