@@ -1,4 +1,4 @@
-using CheckPoint;
+﻿using CheckPoint;
 using BrimeRia.Resources.Strings;
 using System;
 using System.Collections.Generic;
@@ -73,8 +73,8 @@ namespace BrimeRia.Zebra
 
         /// <summary>
         /// The 12×55 mm size always gets the jewellery layout, whatever the layout setting. For
-        /// every other size, only the exact value "CTRL" picks formatLabel. An unset or any other
-        /// value falls through to the POS layout.
+        /// every other size, "CTRL" (also when unset, as PrinterPage shows it) picks formatLabel;
+        /// any other value falls through to the POS layout.
         /// </summary>
         public void sendLabelsToPrinter(List<PriceLabel> labels, LabelType labelType, PrinterType printerType)
         {
@@ -86,7 +86,7 @@ namespace BrimeRia.Zebra
             }
             else
             {
-                if (mSettings.getSetting("LabelLayout", "NOTSET") == "CTRL")
+                if (mSettings.getSetting("LabelLayout", "CTRL") == "CTRL")
                 {
                     command = formatLabel(labels, labelType);
                 }
@@ -621,11 +621,11 @@ namespace BrimeRia.Zebra
                 labeltype == LabelType.ZD_50By40mm ||
                 labeltype == LabelType.ZD_35By88mm)
             {
-                command = "ˆXA^LL" + height + "^MNA^XC"; //Enable media detection
+                command = "^XA^LL" + height + "^MNA^XC"; //Enable media detection
             }
             else
             {
-                command = "ˆXA^MNM^XC";
+                command = "^XA^MNM^XC";
             }
             string currency = mSettings.getSetting("Currency", "");
            
@@ -916,10 +916,6 @@ namespace BrimeRia.Zebra
                         // "49.50" becomes "49,50".
                         string beforePrice = aItem.beforePrice.Replace(".", ",").Replace(",00", "");
                         priceCICommand = "";
-                        // The currency code is set here only as a starting value. Every currency
-                        // branch below overwrites it, and any code other than EUR, GBP or USD ends
-                        // up as the ^CI text.
-                        priceCICommand = currency;
                         if(currency == "EUR")
                         {
                             String euroSign = "$";
@@ -1007,7 +1003,6 @@ namespace BrimeRia.Zebra
                     {
                         string beforePrice = aItem.beforePrice.Replace(".", ",").Replace(",00", "");
                         priceCICommand = "";
-                        priceCICommand = currency;
                         if(currency == "EUR")
                         {
                             String euroSign = "$";
@@ -1056,7 +1051,7 @@ namespace BrimeRia.Zebra
         /// </summary>
         private string formatJewellerylabel(List<PriceLabel> items, LabelType labeltype)
         {
-            string command = "ˆXA^MNM^XC";
+            string command = "^XA^MNM^XC";
             string currency = mSettings.getSetting("Currency", "");
 
             string titleFontHeight = "16";
@@ -1637,11 +1632,11 @@ namespace BrimeRia.Zebra
                 labeltype == LabelType.ZD_50By40mm ||
                 labeltype == LabelType.ZD_35By88mm )
             {
-                command = "ˆXA^LL" + height + "^MNA^XC"; //Enable media detection
+                command = "^XA^LL" + height + "^MNA^XC"; //Enable media detection
             }
             else
             {
-                command = "ˆXA^MNM^XC";
+                command = "^XA^MNM^XC";
             }
 
             foreach (MarkdownLabel aItem in items)
@@ -2343,10 +2338,11 @@ namespace BrimeRia.Zebra
                 case PrinterType.Network:
                     {
                         var portToConnect = port ?? printerPort;
-                        var portNumber = 6101;
-                        // The text port is parsed into portNumber, which is then used for the TCP
-                        // connection.
-                        Int32.TryParse(portToConnect, out portNumber);
+                        // A port that is not a number leaves the default 6101.
+                        if (!Int32.TryParse(portToConnect, out int portNumber))
+                        {
+                            portNumber = 6101;
+                        }
                         return new TcpConnection(addr, portNumber);
                     }
                 case PrinterType.BT:
