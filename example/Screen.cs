@@ -257,7 +257,7 @@ namespace BrimeRia.Example
 
         /// <summary>
         /// A finger on the button, toolbar item, list row (or a row's context action: "ACTION
-        /// ROW"), switch, check box or tappable view whose text or name is TEXT.
+        /// ROW"), switch, check box, tappable view or tab whose text or name is TEXT.
         /// </summary>
         public static void Tap(string text)
         {
@@ -301,7 +301,6 @@ namespace BrimeRia.Example
                 {
                     if (row.Text == text || row.Text.Split(" | ").Contains(text))
                     {
-                        list.SelectedItem = row.Item;
                         list.NotifyRowTapped(row.Index, null);
                         return;
                     }
@@ -326,6 +325,11 @@ namespace BrimeRia.Example
                     send.Invoke(tap, send.GetParameters().Length == 1 ? new object?[] { view } : new object?[] { view, null });
                     return;
                 }
+            }
+            if (Host.Window!.Page is TabbedPage tabs && tabs.Children.FirstOrDefault(c => c.Title == text) is Page tab)
+            {
+                tabs.CurrentPage = tab;
+                return;
             }
             throw new ArgumentException("nothing to tap: " + text);
         }
