@@ -30,6 +30,8 @@ public partial class LicensePage : ContentPage
     {
         base.OnAppearing();
 
+        // loadSettings renames the modules in place, so a list read earlier no longer matches.
+        licenseSettings = new LicenseSettings(null);
         loadSettings();
 
     }

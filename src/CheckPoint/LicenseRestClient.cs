@@ -93,6 +93,7 @@ namespace CheckPoint
             mAppVersion = appVersion;
             mDeviceID = deviceID;
             mDeviceFriendlyName = deviceFriendlyName;
+            mServerHostname = new SettingService().getSetting("LicenseServerAddress", mServerHostname);
         }
 
         /// <summary>
