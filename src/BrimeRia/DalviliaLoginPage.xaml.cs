@@ -123,6 +123,8 @@ public partial class DalviliaLoginPage : ContentPage
         mSettings.Settings.SubUserName = UserName.Text;
 
         await mSettings.ExecuteGetLicenseSettingsFromDalvilia();
+        // A refusal is not stored, so its message is taken from this instance before the reload.
+        string message = mSettings.Settings.LicenseMessage;
 
         //Set Back office type
         mSettings.Settings.BackOfficeType="Dalvilia";
@@ -138,6 +140,7 @@ public partial class DalviliaLoginPage : ContentPage
         // Replaces mSettings with a freshly loaded instance, so the fields shown come from the
         // stored result of the request.
         loadSettings();
+        ValidationMessage.Text = message;
         }
 
     void loadSettings()

@@ -4,6 +4,8 @@ using System.Collections.ObjectModel;
 using BrimeRia.Resources.Strings;
 using Utilities;
 using CheckPoint;
+using CommunityToolkit.Mvvm.Messaging;
+using LorvoTixMaui.Utilities;
 
 namespace BrimeRia;
 
@@ -53,7 +55,7 @@ public partial class UserLoginPage : ContentPage
 
         mSettings = new SettingService();
 
-        mLoginType = mSettings.getSetting("DalviliaLoginType", "MasterUser");
+        mLoginType = mSettings.getSetting("DalviliaLoginType", "Masteruser");
         mServerIP = mSettings.getSetting("ItemServerAddress", "");
         mStoreID = mSettings.getSetting("ItemStoreNumber", "");
         mUserName = mSettings.getSetting("ItemUserName", "");
@@ -159,6 +161,7 @@ public partial class UserLoginPage : ContentPage
 
                 LicenseSettings mSetting = new LicenseSettings(null);
                 await mSetting.SetLicenseForDalvilia();
+                WeakReferenceMessenger.Default.Send(new LicenseUpdatedMessage("License Changed"));
 
                 user.IsSelected = true;
 

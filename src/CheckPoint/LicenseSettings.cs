@@ -221,11 +221,11 @@ namespace CheckPoint
             }
             else
             {
-                Settings.LicenseStatus = "ERROR";
-                Settings.LicenseMessage = license.ValidationResult.ResultCode.ToString() + " - " + license.ValidationResult.Message;
-
+                // Set after FetchSettings, as in ExecuteGetLicenseSettings, so the reload keeps them.
                 removeParameters();
                 FetchSettings();
+                Settings.LicenseStatus = "ERROR";
+                Settings.LicenseMessage = license.ValidationResult.ResultCode.ToString() + " - " + license.ValidationResult.Message;
             }
         }
 
@@ -544,8 +544,7 @@ namespace CheckPoint
 
         /// <summary>
         /// Persists licence fields, shops and modules, then copies server parameters into Item*
-        /// settings. Parameter names match case-sensitively, so "Storenumber" and "Username" do not
-        /// match "StoreNumber" and "UserName".
+        /// settings.
         /// </summary>
         private void saveLicenseParameters(License license)
         {
@@ -578,12 +577,12 @@ namespace CheckPoint
                                 mSettingsAdapter.saveSetting("ItemServerAddress", p.ParameterValue);
                             }
 
-                            if (p.ParameterName == "Storenumber")
+                            if (p.ParameterName == "StoreNumber")
                             {
                                 mSettingsAdapter.saveSetting("ItemStoreNumber", p.ParameterValue);
                             }
 
-                            if (p.ParameterName == "Username")
+                            if (p.ParameterName == "UserName")
                             {
                                 mSettingsAdapter.saveSetting("ItemUserName", p.ParameterValue);
                             }
