@@ -67,7 +67,8 @@ namespace BrimeRia
 
         private void ToDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-            endDate = ToDate.Date.Value;
+            // The picked day is included: the range ends just before the next midnight.
+            endDate = ToDate.Date.Value.AddDays(1).AddTicks(-1);
 
             FromDate.MaximumDate = endDate;
 
@@ -125,7 +126,7 @@ namespace BrimeRia
             mUserName = mSettings.getSetting("ItemUserName", "");
             mSubUserName = mSettings.getSetting("SubUserName", "");
             mPassword = mSettings.getSetting("ItemPassword", "");
-            mLoginType = mSettings.getSetting("DalviliaLoginType", "");
+            mLoginType = mSettings.getSetting("DalviliaLoginType", "Masteruser");
 
             if (mItemSourceType == "SmartStore")
             {
@@ -182,7 +183,7 @@ namespace BrimeRia
 
             Title = BrimeRia.Resources.Strings.AppResources.DailySalesTitle + " " + startDate.ToString("dd.MM") + "-" + endDate.ToString("dd.MM");
             int numberOfCustomers = 0;
-            float totalAmount = 0;
+            double totalAmount = 0;
 
             TimeZoneInfo tz = TimeZoneInfo.Local;
             try

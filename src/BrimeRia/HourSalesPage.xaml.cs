@@ -122,7 +122,7 @@ namespace BrimeRia
                     // overwritten, so a second LoadTable on the same list would shift it twice.
                     TimeSpan offset = shopTimeZone.GetUtcOffset(row.date);
                     row.date = row.date + offset;
-                    l.Date = row.date.ToString("dd.MM");
+                    l.Date = row.date.ToString("HH.mm");
 
                     // Rows are appended, so each call to LoadTable adds to the list already bound.
                     turnoverList.Add(l);
@@ -175,7 +175,7 @@ namespace BrimeRia
             mStoreID = mSettings.getSetting("ItemStoreNumber", "");
             mUserName = mSettings.getSetting("ItemUserName", "");
             mPassword = mSettings.getSetting("ItemPassword", "");
-            mLoginType = mSettings.getSetting("DalviliaLoginType", "");
+            mLoginType = mSettings.getSetting("DalviliaLoginType", "Masteruser");
 
             if (mItemSourceType == "SmartStore")
             {
@@ -205,6 +205,16 @@ namespace BrimeRia
             var entries = new List<ChartEntry>();
             bool firstPosEntry = false; //Sets to true after encountering first none-zero entry
 
+            // The hours are labelled in the shop's time, as in the table.
+            TimeZoneInfo shopTimeZone = TimeZoneInfo.Local;
+            try
+            {
+                shopTimeZone = TimeZoneInfo.FindSystemTimeZoneById(mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName));
+            }
+            catch (Exception)
+            {
+            }
+
             foreach (Turnover row in turnovers)
             {
 
@@ -215,9 +225,7 @@ namespace BrimeRia
                     {
                         ChartEntry en = new ChartEntry(((float)row.amount))
                         {
-                            // Chart labels use row.date as returned, without the shop time zone
-                            // shift that the table applies.
-                            Label = row.date.ToString("HH.mm"),
+                            Label = (row.date + shopTimeZone.GetUtcOffset(row.date)).ToString("HH.mm"),
                             ValueLabel = row.amount.ToString("0") + "(" + row.numberOfTransactions.ToString() + ")",
                             Color = SKColor.Parse("#F231CA"),
                             TextColor = SKColor.Parse("#000000")
@@ -231,7 +239,7 @@ namespace BrimeRia
 
                     ChartEntry en = new ChartEntry(((float)row.amount))
                     {
-                        Label = row.date.ToString("HH.mm"),
+                        Label = (row.date + shopTimeZone.GetUtcOffset(row.date)).ToString("HH.mm"),
                         ValueLabel = row.amount.ToString("0") + "(" + row.numberOfTransactions.ToString() + ")",
                         Color = SKColor.Parse("#F231CA"),
                         TextColor = SKColor.Parse("#000000")

@@ -59,10 +59,10 @@ namespace Utilities
             List<Turnover> turnovers = new List<Turnover>();
 
             string url = "";
-            // Seconds since 1970-01-01 with the shop's UTC offset added. For example, 2024-01-02
-            // 00:00 with +01:00 gives 1704153600 + 3600 = 1704157200.
-            var startTime = (start.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) + timeZoneOffset).TotalSeconds.ToString("0");
-            var endTime = (end.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) + timeZoneOffset).TotalSeconds.ToString("0");
+            // Seconds since 1970-01-01 UTC of the shop's local times. For example, 2024-01-02
+            // 00:00 at +01:00 gives 1704153600 - 3600 = 1704150000.
+            var startTime = (start.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - timeZoneOffset).TotalSeconds.ToString("0");
+            var endTime = (end.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - timeZoneOffset).TotalSeconds.ToString("0");
             // The shop argument is compared with the localized "all stores" label passed in, and
             // on a match shop_id is left out so every store is queried.
             if (forShop == mAllStoresString)
