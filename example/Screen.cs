@@ -327,6 +327,11 @@ namespace BrimeRia.Example
                     return;
                 }
             }
+            if (Host.Window!.Page is TabbedPage tabs && tabs.Children.FirstOrDefault(c => c.Title == text) is Page tab)
+            {
+                tabs.CurrentPage = tab;
+                return;
+            }
             throw new ArgumentException("nothing to tap: " + text);
         }
 
