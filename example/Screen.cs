@@ -257,7 +257,7 @@ namespace BrimeRia.Example
 
         /// <summary>
         /// A finger on the button, toolbar item, list row (or a row's context action: "ACTION
-        /// ROW"), switch, check box or tappable view whose text or name is TEXT.
+        /// ROW"), switch, check box, tappable view or tab whose text or name is TEXT.
         /// </summary>
         public static void Tap(string text)
         {
@@ -301,7 +301,6 @@ namespace BrimeRia.Example
                 {
                     if (row.Text == text || row.Text.Split(" | ").Contains(text))
                     {
-                        list.SelectedItem = row.Item;
                         list.NotifyRowTapped(row.Index, null);
                         return;
                     }
