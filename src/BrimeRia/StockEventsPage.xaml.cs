@@ -48,8 +48,7 @@ public partial class StockEventPage : ContentPage
         Title = AppResources.StockEvents_Title;
         ListLabel.Text = AppResources.StockEvents_RegisteredStockEvents;
         
-        // Fetched reason codes are kept for this page instance only and are not written back to
-        // settings.
+        // The client keeps the fetched reason codes in settings too, so the next page finds them.
         if (mReasons.Count == 0)
         {
             string serverAddress = mSettings.getSetting("ItemServerAddress", "");

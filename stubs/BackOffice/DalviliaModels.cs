@@ -49,6 +49,8 @@ public sealed class DvAccount
     public List<DvSupplier> Suppliers { get; set; } = new();
     public List<DvCategory> Categories { get; set; } = new();
     public List<DvProduct> Products { get; set; } = new();
+    /// <summary>Products taken out of the catalogue (GET /deleted_products).</summary>
+    public List<DvDeletedProduct> DeletedProducts { get; set; } = new();
     public List<DvStock> Stock { get; set; } = new();
     public List<DvReasonCode> ReasonCodes { get; set; } = new();
     public List<DvStockEvent> StockEvents { get; set; } = new();
@@ -215,6 +217,17 @@ public sealed class DvProduct
     /// <summary>Key/value attributes, e.g. exclude_from_ordering_suggestion, unit_id_base, unit_id_actual, unit_amount.</summary>
     public List<Dictionary<string, string>> Attributes { get; set; } = new();
     public List<string> ProductImages { get; set; } = new();
+    /// <summary>Unix seconds of the last change to the product (name, prices, ...); null = not since it was created.</summary>
+    public string? UpdateTime { get; set; }
+}
+
+/// <summary>A product deleted from the catalogue, and when.</summary>
+public sealed class DvDeletedProduct
+{
+    public string Id { get; set; } = "";
+    public string? Name { get; set; }
+    /// <summary>Unix seconds.</summary>
+    public string DeleteTime { get; set; } = "";
 }
 
 public sealed class DvProductData
