@@ -51,7 +51,10 @@
 //   GET /users/{id}              -> one user, 404 if unknown
 //
 // Other areas: DalviliaApi.Stock.cs (/stock_locations, /stock_events), DalviliaApi.Sales.cs
-// (/turnover), DalviliaApi.Tickets.cs (/ticket_events, /ticket_types, /tickets, /count/tickets).
+// (/turnover), DalviliaApi.Tickets.cs (/ticket_events, /ticket_types, /tickets, /count/tickets),
+// DalviliaApi.Products.cs (/products, /deleted_products, /stock, /reason_codes),
+// DalviliaApi.Counts.cs (POST /stock_events, /stock_counts, /recommended_counts),
+// DalviliaApi.PurchaseOrders.cs (/purchase_orders).
 using System.Text.Json.Nodes;
 
 namespace BackOffice;

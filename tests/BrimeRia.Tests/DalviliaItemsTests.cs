@@ -1,0 +1,254 @@
+using Android.App;
+using BackOffice;
+using BrimeRia.Example;
+using CheckPoint;
+using Newtonsoft.Json;
+using Utilities;
+
+namespace BrimeRia.Tests;
+
+/// <summary>
+/// Dalvilia items, stock, counts and purchase orders, signed in as master user nordlys at shop 11
+/// (stock location 101) as the Dalvilia sign-in stores it.
+/// </summary>
+public class DalviliaItemsTests : AppTest
+{
+    const string Kaffe = "7040000100273";
+
+    protected override Dictionary<string, string> StoredSettings => new()
+    {
+        ["BackofficeType"] = "Dalvilia", ["DalviliaServer"] = "Dalvilia", ["ItemSourceType"] = "Dalvilia",
+        ["ItemServerAddress"] = "https://pos-etail.dalvilia.com", ["DalviliaLoginType"] = "Masteruser",
+        ["LicenseKey"] = "nordlys", ["LicensePassword"] = "Nordlys-2024", ["SubUserName"] = "", ["LicenseStatus"] = "OK",
+        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["Currency"] = "NOK", ["DefaultPriceRegion"] = "1",
+        ["EntityTypes"] = JsonConvert.SerializeObject(Dalvilia.EntityTypes.ToDictionary(t => t.Context + "." + t.Label, t => t.Id)),
+        ["Shops"] = JsonConvert.SerializeObject(Nordlys.Shops.Select(s => new Store { id = s.Id, stock_location_id = s.StockLocationId, name = s.Name, timezone = s.Timezone })),
+        ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo",
+        ["DalviliaUserId"] = "302", ["DalviliaUserName"] = "Ola Hansen", ["ShowCostPrice"] = "true", ["ShowProductImages"] = "1",
+    };
+
+    DvAccount Nordlys => Dalvilia.FindAccount("nordlys")!;
+
+    string Stock(string location, string product, string? variant = null)
+    {
+        lock (Dalvilia.Sync)
+            return Nordlys.Stock.First(s => s.StockLocationId == location && s.ProductId == product && s.ProductVariantId == variant).CurrentStock;
+    }
+
+    static async Task ViewItem(string barcode) => await Open(await Ui(() => new ItemViewPage { Barcode = barcode }));
+
+    /// <summary>A count document as CountsPage and the count page store it: rows of scanned items.</summary>
+    static Task StoreCount(CountMode mode, string reference, params (string barcode, int count, string reason)[] rows) => Host.RunOnUi(async () =>
+    {
+        var client = new DalviliaRestClient("Masteruser", "nordlys", "", "Nordlys-2024", "101", "11", "Dalvilia all shops");
+        var count = new ItemCount { countMode = mode, guid = Guid.NewGuid().ToString(), reference = reference, sendingStoreId = "101" };
+        var reasons = await client.GetReasonCodes();
+        foreach (var (barcode, n, reason) in rows)
+        {
+            var item = (await client.SearchForScannedItem(barcode)).items[0];
+            var code = reasons.FirstOrDefault(r => r.reasonCode == reason);
+            count.items.Add(new ItemCountRow { guid = Guid.NewGuid().ToString(), item = item, itemCount = n, hasBeenCounted = true,
+                reasoncode = code?.reasonCode ?? "", reason = code?.reasonName ?? "", reasoncodetype = code?.reasonType ?? "" });
+        }
+        new ItemCountStore(mode).addCount(count);
+    });
+
+    [Fact]
+    public async Task ScannedBarcodeShowsNamePriceStockAndLastCount()
+    {
+        await ViewItem(Kaffe);
+
+        string screen = await ScreenText();
+        long counted;
+        lock (Dalvilia.Sync)
+            counted = long.Parse(Nordlys.StockEvents.First(e => e.Id == "7003").Timestamp);
+        var oslo = TimeZoneInfo.FindSystemTimeZoneById("Europe/Oslo");
+        Assert.Contains("Kaffe 500 g", screen);
+        Assert.Contains("129 NOK/pc", screen);
+        Assert.Contains("21 (B2)", screen);
+        Assert.Contains(TimeZoneInfo.ConvertTime(DateTimeOffset.FromUnixTimeSeconds(counted), oslo).ToString("dd.MM.yy HH:mm"), screen);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task VariantBarcodeShowsTheVariantWithItsOwnPriceAndStock()
+    {
+        await Ui(() => { new SettingService().saveSetting("DefaultPriceRegion", "2"); return 0; });
+        await ViewItem("7040000501209");
+
+        string screen = await ScreenText();
+        Assert.Contains("Ullgenser", screen);
+        Assert.Contains("\nM\n", screen);
+        Assert.Contains("599 NOK/pc", screen);   // the outlet price region
+        Assert.Contains("6 (A1)", screen);       // variant M only, not the product's 13
+    }
+
+    [Fact]
+    public async Task UnknownBarcodeAndRefusedLoginGiveTheirOwnAnswers()
+    {
+        await ViewItem("7040000999995");
+        Assert.Contains(Host.Dialogs, d => d.StartsWith("[alert] Unknown barcode") && d.Contains("Barcode not found: 7040000999995"));
+
+        await Ui(() =>
+        {
+            var settings = new SettingService();
+            settings.saveSetting("ItemPassword", "wrong");
+            settings.removeSetting("AccessTokenExpirationTime");
+            return 0;
+        });
+        Host.ClearDialogs();
+        await ViewItem(Kaffe);
+        Assert.Contains(Host.Dialogs, d => d.StartsWith("[alert] An error occured") && d.Contains("access token"));
+        Assert.DoesNotContain(Host.Dialogs, d => d.Contains("Unknown barcode"));
+    }
+
+    [Fact]
+    public async Task SearchByNameListsEveryMatchingVariant()
+    {
+        await Open(await Ui(() => new MarkdownPage()));
+        await Tap("Search");
+        await WaitFor<SearchToMarkdownPage>();
+        await Type("SearchField", "ull");
+        await Tap("SearchButton");
+
+        string screen = await ScreenText();
+        Assert.Contains("Ullgenser", screen);
+        Assert.Contains("S - 1001", screen);
+        Assert.Contains("L - 1001", screen);
+        Assert.Contains("Ullsokker 3-pk", screen);
+        Assert.DoesNotContain("Kaffe", screen);
+    }
+
+    [Fact]
+    public async Task OtherStockListsTheItemsStockPerShop()
+    {
+        await ViewItem(Kaffe);
+        await Tap("OtherStockButton");
+        await WaitFor<StockLevelsPage>();
+
+        string screen = await ScreenText();
+        Assert.Contains("Nordlys Oslo Sentrum | 21", screen);
+        Assert.Contains("Nordlys Bergen Outlet | 8", screen);
+        Assert.Contains("Nordlys Sentrallager | 120", screen);
+    }
+
+    [Fact]
+    public async Task StockEventsListReasonAndSignAndKeepTheReasonCodes()
+    {
+        await ViewItem(Kaffe);
+        await Tap("StockEventsButton");
+        await WaitFor<StockEventPage>();
+
+        string screen = await ScreenText();
+        Assert.Contains("10090 | Retur fra kunde | 1 | -> | 21", screen);            // a non-system reason names the row
+        Assert.Contains("Skadet vare | -1 | -> | 20", screen);
+        Assert.Contains("8100 | Stock events count reason code | = | 21", screen);   // a system reason keeps the default
+        Assert.Contains("10020 | Stock events sale reason code | -2 | -> | 22", screen);
+        Assert.Contains("8204 | + | 24", screen);
+        Assert.DoesNotContain("| -2 | -> | 8", screen);                                // Bergen's count is not Oslo's
+        var kept = JsonConvert.DeserializeObject<List<ReasonCode>>(await Ui(() => new SettingService().getSetting("allreasoncodes", "")))!;
+        Assert.Equal(7, kept.Count);
+        Assert.True(kept.Single(r => r.reasonCode == "64").isSystemCode);
+    }
+
+    [Fact]
+    public async Task InventoryCountSentFromCountsPageSetsTheServersStock()
+    {
+        await StoreCount(CountMode.InventoryCount, "Telling 1", (Kaffe, 17, ""), (Kaffe, 3, ""), ("7040000501100", 5, ""));
+        await Open(await Ui(() => new CountsPage { mCountMode = CountMode.InventoryCount }));
+        await Tap("Action send Telling 1");
+
+        Assert.Contains(Host.Dialogs, d => d.StartsWith("[alert] Sending succeeded title"));
+        Assert.Equal("20.000", Stock("101", "1002"));          // two rows of one item add up
+        Assert.Equal("5.000", Stock("101", "1001", "5011"));
+        DvStockEvent count;
+        lock (Dalvilia.Sync)
+            count = Nordlys.StockEvents.Single(e => e.ReferenceId == "Telling 1");
+        Assert.Equal(("102", "101", "302"), (count.TypeId, count.StockLocationId, count.UserId));
+        Assert.Equal("-1.000", count.StockEventLines.Single(l => l.ProductId == "1002").DeltaQuantity);
+        Assert.DoesNotContain("Telling 1", await ScreenText());
+    }
+
+    [Fact]
+    public async Task StockAdjustmentsChangeTheStockBySignOfTheirReasonCode()
+    {
+        await StoreCount(CountMode.StockAdjustments, "Justering 1", (Kaffe, 2, "61"), ("7040000100341", 1, "63"), ("7040000100655", 4, "67"));
+        await Open(await Ui(() => new CountsPage { mCountMode = CountMode.StockAdjustments }));
+        await Tap("Action send Justering 1");
+
+        Assert.Equal("19.000", Stock("101", "1002"));   // Svinn (negative) removes
+        Assert.Equal("13.000", Stock("101", "1003"));   // Funnet vare (positive) adds
+        Assert.Equal("4.000", Stock("101", "1006"));    // Korrigering (neutral) sets
+        lock (Dalvilia.Sync)
+            Assert.Equal(new[] { "61:101", "63:100", "67:102" },
+                Nordlys.StockEvents.Where(e => e.ReferenceId == "Justering 1").Select(e => e.ReasonCodeId + ":" + e.TypeId).Order());
+    }
+
+    [Fact]
+    public async Task FullCountListsTheOpenCountsAndSendingCompletesOne()
+    {
+        await Open(await Ui(() => new CountsPage { mCountMode = CountMode.FullCount }));
+
+        string screen = await ScreenText();
+        Assert.Contains("Inventory count reference8101", screen);
+        Assert.Contains("3 number of products in count", screen);
+        Assert.DoesNotContain("8102", screen);                  // Bergen's count
+
+        await Tap("Action send Inventory count reference8101");
+
+        lock (Dalvilia.Sync)
+        {
+            Assert.Equal("completed", Nordlys.OpenCounts.Single(c => c.Id == "8101").Status);
+            Assert.Single(Nordlys.StockEvents, e => e.ReferenceId == "8101" && e.TypeId == "102");
+        }
+        Assert.Equal("0.000", Stock("101", "1003"));            // uncounted lines count 0
+        Host.ClearDialogs();
+        await Do("back");
+        await Open(await Ui(() => new CountsPage { mCountMode = CountMode.FullCount }));
+        Assert.Contains(Host.Dialogs, d => d.Contains("Full count no counts found"));
+    }
+
+    [Fact]
+    public async Task OrderingDocumentBecomesDraftPurchaseOrdersPerSupplier()
+    {
+        await StoreCount(CountMode.Ordering, "Bestilling 1", (Kaffe, 12, ""), ("7040000501100", 4, ""), ("7040000100655", 6, ""));
+        await Open(await Ui(() => new CountsPage { mCountMode = CountMode.Ordering }));
+        await Tap("Action send Bestilling 1");
+
+        lock (Dalvilia.Sync)
+        {
+            var orders = Nordlys.PurchaseOrders.Where(o => o.Name == "Bestilling 1").ToList();
+            Assert.Equal(new[] { "41", "42" }, orders.Select(o => o.SupplierId).Order());
+            Assert.All(orders, o => Assert.Equal(("0", "101", "11"), (o.Status, o.StockLocationId, o.ShopId)));
+            Assert.Equal(new[] { "1001:5011:4.000", "1006::6.000" },
+                orders.Single(o => o.SupplierId == "41").LineItems.Select(l => l.ProductId + ":" + l.ProductVariantId + ":" + l.RequestedQuantity).Order());
+        }
+    }
+
+    [Fact]
+    public async Task ReceivedPurchaseOrderAddsStockAndLeavesTheOpenOrders()
+    {
+        // What the order page keeps on the device while goods are received.
+        await Host.RunOnUi(async () =>
+        {
+            var order = (await new PurchaseOrdersClient().GetOpenOrders()).Single(o => o.id == "8201");
+            order.line_items.Single(l => l.product_id == "1002").received_quantity = "24";
+            new PurchaseOrderStore().addOrder(order);
+        });
+        await Open(await Ui(() => new PurchaseOrdersPage()));
+
+        string screen = await ScreenText();
+        Assert.Contains("Kaffe uke 24", screen);
+        Assert.Contains("Ullvarer høst", screen);
+        Assert.DoesNotContain("Termokopper Bergen", screen);   // a draft, and Bergen's
+        Assert.DoesNotContain("Kaffe og kopper", screen);      // already received
+
+        await Tap("Action accept Kaffe uke 24");
+
+        Assert.Equal("45.000", Stock("101", "1002"));
+        lock (Dalvilia.Sync)
+            Assert.Equal("3", Nordlys.PurchaseOrders.Single(o => o.Id == "8201").Status);
+        Assert.DoesNotContain("Kaffe uke 24", await ScreenText());
+        Assert.Null(await Ui(() => new PurchaseOrderStore().getOrder("8201")));
+    }
+}
