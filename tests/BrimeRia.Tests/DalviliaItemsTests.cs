@@ -35,6 +35,7 @@ public class DalviliaItemsTests : AppTest
             return Nordlys.Stock.First(s => s.StockLocationId == location && s.ProductId == product && s.ProductVariantId == variant).CurrentStock;
     }
 
+    /// <summary>The item page as the item search opens it for a scanned barcode.</summary>
     static async Task ViewItem(string barcode) => await Open(await Ui(() => new ItemViewPage { Barcode = barcode }));
 
     /// <summary>A count document as CountsPage and the count page store it: rows of scanned items.</summary>
