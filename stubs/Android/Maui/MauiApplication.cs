@@ -1,6 +1,6 @@
 // Stands in for Microsoft.Maui.MauiApplication of MAUI's Android platform: the Android
-// Application whose OnCreate builds the MauiApp (CreateMauiApp) and keeps its services and the
-// app's IApplication. Here OnCreate also starts the UI thread and installs the Essentials
+// Application whose OnCreate builds the MauiApp (CreateMauiApp), keeps its services and the
+// app's IApplication and gives that its handler (AppHandler). Here OnCreate also starts the UI thread and installs the Essentials
 // stand-ins (on a phone Essentials works from the Application on, before any activity).
 using Android.App;
 using Android.Runtime;
@@ -37,6 +37,7 @@ public abstract class MauiApplication : Android.App.Application, IPlatformApplic
             Services = mauiApp.Services;
             IPlatformApplication.Current = this;
             Application = Services.GetRequiredService<IApplication>();
+            AppHandler.Attach(Application, Services);
             if (Application is Microsoft.Maui.Controls.Application app)
                 Microsoft.Maui.Controls.Application.Current = app;
         });
