@@ -287,7 +287,7 @@ namespace Utilities
             // null one matches. The filter JSON is placed in the URL as built, without escaping.
             string filters = "/ticket_events?filters=["
                 + "{\"property\": \"end_date\", \"comparator\": \">=\", \"value\":\"" + timestamp.ToString() + "\",\"logical\":\"OR\",\"set\":\"end_date\"}" + ","
-                + "{\"property\": \"end_date\", \"comparator\": \"IS\", \"null\",\"logical\":\"OR\",\"set\":\"end_date\"}" + "]"
+                + "{\"property\": \"end_date\", \"comparator\": \"IS\", \"value\": null,\"logical\":\"OR\",\"set\":\"end_date\"}" + "]"
                 ;
             string url = mServerHostname +filters;
 
