@@ -205,10 +205,7 @@ public partial class TicketSearchPage : ContentPage
                         }
                         else
                         {
-                            // Only a result count other than one fills the list; a single hit
-                            // still clears it, so the list stays empty and the title reports zero
-                            // hits.
-                            if (response.Count != 1)
+                            if (response.Count >= 1)
                             {
                                 EmptyLabel.IsVisible = false;
                                 ItemList.IsVisible = true;
