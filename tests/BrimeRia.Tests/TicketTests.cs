@@ -1,0 +1,179 @@
+using Android.App;
+using BrimeRia.Example;
+using CheckPoint;
+using Newtonsoft.Json;
+
+namespace BrimeRia.Tests;
+
+public class TicketTests : AppTest
+{
+    protected override Dictionary<string, string> StoredSettings => new()
+    {
+        ["BackofficeType"] = "Dalvilia",
+        ["DalviliaLoginType"] = "Masteruser",
+        ["LicenseKey"] = "nordlys",
+        ["LicensePassword"] = "Nordlys-2024",
+        ["LicenseName"] = "nordlys",
+        ["LicenseStatus"] = "OK",
+        ["ItemUserName"] = "nordlys",
+        ["ItemPassword"] = "Nordlys-2024",
+        ["ItemSourceType"] = "Dalvilia",
+        ["ItemStoreNumber"] = "11",
+        ["ItemStockLocation"] = "101",
+        ["StoreName"] = "Oslo",
+        ["Modules"] = JsonConvert.SerializeObject(new[] { "Ticket validation", "Raffles" }.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
+    };
+
+    /// <summary>
+    /// A finger on the menu row of the module with that (localized) name.
+    /// </summary>
+    static async Task OpenModule(string name)
+    {
+        await Ui(() =>
+        {
+            var list = ((MenuPage)Screen.Current).FindByName<ListView>("MenuList");
+            var row = Screen.Rows(list).First(r => ((SubscriptionModule)r.Item).ModuleName == name);
+            list.NotifyRowTapped(row.Index, null);
+            return 0;
+        });
+        await Screen.Settle();
+    }
+
+    /// <summary>
+    /// Opens ticket validation for event Sommerfestival, session Lørdag (612), with the given
+    /// ticket types allowed (none: all).
+    /// </summary>
+    async Task<string> ValidateLordag(params string[] types)
+    {
+        await OpenModule("Module name ticket validation");
+        await Tap("Sommerfestival");
+        await Tap("Lørdag");
+        if (types.Length > 0)
+        {
+            await Tap("Tickets allowed ticket types");
+            await Tap("SelectTypesSwitch");
+            foreach (string type in types) await Tap(type);
+            await Do("back");
+        }
+        await Tap("Tickets select event and session");
+        await WaitFor<TicketValidationPage>();
+        return await ScreenText();
+    }
+
+    string Checkedin(string id)
+    {
+        lock (Dalvilia.Sync) return Dalvilia.FindAccount("nordlys")!.Tickets.First(t => t.Id == id).IsActive;
+    }
+
+    [Fact]
+    public async Task EventsPageListsCurrentEventsAndTheirSessions()
+    {
+        await OpenModule("Module name ticket validation");
+        string screen = await ScreenText();
+        Assert.Contains("- Sommerfestival | Tre dager med musikk i parken | 3", screen);
+        Assert.Contains("- Museum - fast utstilling", screen);
+        Assert.DoesNotContain("Vinterkonsert", screen);   // ended 60 days ago
+
+        await Tap("Sommerfestival");
+        screen = await ScreenText();
+        Assert.Contains("- Fredag |", screen);
+        Assert.Contains("- Lørdag |", screen);
+        Assert.Contains("- Søndag |", screen);
+
+        // An event with sessions needs one picked before validation starts.
+        await Tap("Tickets select event and session");
+        Assert.Contains("Tickets select event and session message", Host.Dialogs.Last());
+        Assert.IsType<TicketEventAndSessionsPage>(await Ui(() => Screen.Current));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task ValidTicketOfTheSessionShowsValidAndCheckInRaisesTheScannedCount()
+    {
+        string screen = await ValidateLordag("Dagsbillett - Voksen");
+        Assert.Contains("4 tickets sold", screen);
+        Assert.Contains("1 ticket scanned", screen);
+
+        Host.WaitForAnswer = true;
+        await Scan("ticket;x;70001");
+        screen = await ScreenText();
+        Assert.Contains("Tickets ticket is good", screen);
+        Assert.Contains("[Tickets check in]\n", screen + "\n");
+        // The order holds a second ticket for this session: check in only this one.
+        Assert.Contains("Multiple tickets found: 2", Host.Dialogs.Last());
+        Host.Answer("Check in only this ticket");
+        await Screen.Settle();
+
+        Assert.Contains("2 tickets scanned", await ScreenText());
+        Assert.Equal("1", Checkedin("70001"));
+        Assert.Equal("0", Checkedin("70002"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task TicketsOfAnotherSessionTypeOrEventAndExpiredUsedOrUnknownOnesAreRefused()
+    {
+        await ValidateLordag("Dagsbillett - Voksen");
+        var reasons = new Dictionary<string, string>
+        {
+            ["70005"] = "Tickets ticket is for another session",
+            ["70004"] = "Tickets ticket is expired",
+            ["70003"] = "Tickets ticket already used",
+            ["70002"] = "Tickets ticket type is not correct",   // Barn, only Voksen allowed
+            ["70007"] = "Tickets ticket is for another event",
+            ["99999"] = "Tickets ticket not found",
+        };
+        foreach (var (id, reason) in reasons)
+        {
+            await Scan("ticket;x;" + id);
+            string screen = await ScreenText();
+            Assert.Contains(reason, screen);
+            Assert.Contains("[Tickets check in] (disabled)", screen);
+        }
+        Assert.Contains("1 ticket scanned", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task UsedTicketIsGoodAgainWhereTheEventAllowsRejoin()
+    {
+        await OpenModule("Module name ticket validation");
+        await Tap("Museum - fast utstilling");
+        Assert.Contains("Tickets no sessions to show", await ScreenText());
+        await Tap("Tickets select event and session");
+        await WaitFor<TicketValidationPage>();
+
+        await Scan("ticket;x;70008");
+        string screen = await ScreenText();
+        Assert.Contains("Tickets ticket is good", screen);
+        Assert.Contains("1 ticket sold", screen);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task EmailSearchListsTheBuyersTicketsAndAPickedOneIsValidated()
+    {
+        await ValidateLordag();
+        await Tap("searchwhite.png");
+        await WaitFor<TicketSearchPage>();
+
+        // A single hit is listed too; its session is not the one being validated.
+        await Type("SearchField", "lise.kunde@example.com");
+        Assert.Single(Screen.Rows(await Ui(() => Screen.Current.FindByName<ListView>("ItemList"))));
+        await Tap("lise.kunde@example.com");
+        Assert.Contains("Wrong session message", Host.Dialogs.Last());
+
+        await Type("SearchField", "kari.kunde@example.com");
+        var rows = Screen.Rows(await Ui(() => Screen.Current.FindByName<ListView>("ItemList")));
+        Assert.Equal(3, rows.Count);
+        Assert.Equal(2, rows.Count(r => r.Text.StartsWith("kari.kunde@example.com | Lørdag: ")));
+        Assert.Contains("Ticket search title (3 search hits)", await ScreenText());
+
+        await Tap("Tickets season ticket");
+        await WaitFor<TicketValidationPage>();
+        Assert.Contains("Tickets ticket is good", await ScreenText());
+        await Tap("Tickets check in");
+        Assert.Equal("1", Checkedin("70006"));
+        Assert.Empty(Host.Errors);
+    }
+}
