@@ -5,8 +5,15 @@ using Newtonsoft.Json;
 
 namespace BrimeRia.Tests;
 
+/// <summary>
+/// Ticket validation and raffles, from the menu of a store signed in to Dalvilia.
+/// </summary>
 public class TicketTests : AppTest
 {
+    /// <summary>
+    /// What a Dalvilia sign-in (master user nordlys, shop Oslo, user Kari) leaves stored; the
+    /// licence's module list holds the two modules these tests use.
+    /// </summary>
     protected override Dictionary<string, string> StoredSettings => new()
     {
         ["BackofficeType"] = "Dalvilia",
@@ -21,6 +28,9 @@ public class TicketTests : AppTest
         ["ItemStoreNumber"] = "11",
         ["ItemStockLocation"] = "101",
         ["StoreName"] = "Oslo",
+        ["ShopTimeZone"] = "Europe/Oslo",
+        ["DalviliaUserId"] = "301",
+        ["DalviliaUserName"] = "Kari Nordmann",
         ["Modules"] = JsonConvert.SerializeObject(new[] { "Ticket validation", "Raffles" }.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
     };
 
@@ -174,6 +184,63 @@ public class TicketTests : AppTest
         Assert.Contains("Tickets ticket is good", await ScreenText());
         await Tap("Tickets check in");
         Assert.Equal("1", Checkedin("70006"));
+        Assert.Empty(Host.Errors);
+    }
+
+    /// <summary>
+    /// Draws every prize, then finishes: the winners as the closing alert lists them.
+    /// </summary>
+    async Task<List<string>> DrawAll(int prizes)
+    {
+        await Tap("Raffles start raffle");
+        for (int prize = 2; prize <= prizes; prize++) await Tap("Raffles button draw prize number " + prize);
+        await Tap("Raffles finish raffle");
+        string alert = Host.Dialogs.Last();
+        Assert.StartsWith("[alert] Raffles winners today", alert);
+        return alert.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("Prize ")).Select(l => l[(l.IndexOf(": ") + 2)..]).ToList();
+    }
+
+    [Fact]
+    public async Task RaffleOverATypedNumberOfTicketsDrawsDistinctWinners()
+    {
+        await OpenModule("Module name raffles");
+        await Type("NumberOfPrizes", "2");
+        await Type("NumberOfTickets", "3");
+
+        var winners = await DrawAll(2);
+        Assert.Equal(2, winners.Distinct().Count());
+        Assert.All(winners, w => Assert.InRange(int.Parse(w), 1, 3));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task WithRaffleBooksTheTicketsComeFromTheBooksNumbers()
+    {
+        await OpenModule("Module name raffles");
+        await Tap("Select books");
+        await WaitFor<RaffleBookPage>();
+        Assert.Contains("Raffle books no raffle books added", await ScreenText());
+        await Type("ColorPicker", "Raffle books yellow");
+        await Type("Letter", "A");
+        await Type("StartingNumber", "1");
+        await Type("LastNumber", "2");
+        await Tap("Raffle books add raffle book");
+        await Type("ColorPicker", "Raffle books red");
+        await Type("Letter", "B");
+        await Type("StartingNumber", "10");
+        await Type("LastNumber", "10");
+        await Tap("Raffle books add raffle book");
+        string screen = await ScreenText();
+        Assert.Contains("- Raffle books yellow A | 1 - 2 | 2 Raffle books tickets added", screen);
+        Assert.Contains("- Raffle books red B | 10 - 10 | 1 Raffle books ticket added", screen);
+        await Do("back");
+
+        await WaitFor<RafflePage>();
+        Assert.Contains("NumberOfTickets: 3_", await ScreenText());
+        await Type("NumberOfPrizes", "2");
+        var winners = await DrawAll(2);
+        Assert.Equal(2, winners.Distinct().Count());
+        Assert.All(winners, w => Assert.Contains(w, new[] { "Raffle books yellow A 1", "Raffle books yellow A 2", "Raffle books red B 10" }));
         Assert.Empty(Host.Errors);
     }
 }
