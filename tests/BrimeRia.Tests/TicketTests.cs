@@ -1,6 +1,5 @@
 using Android.App;
 using BrimeRia.Example;
-using CheckPoint;
 using Newtonsoft.Json;
 
 namespace BrimeRia.Tests;
@@ -35,27 +34,12 @@ public class TicketTests : AppTest
     };
 
     /// <summary>
-    /// A finger on the menu row of the module with that (localized) name.
-    /// </summary>
-    static async Task OpenModule(string name)
-    {
-        await Ui(() =>
-        {
-            var list = ((MenuPage)Screen.Current).FindByName<ListView>("MenuList");
-            var row = Screen.Rows(list).First(r => ((SubscriptionModule)r.Item).ModuleName == name);
-            list.NotifyRowTapped(row.Index, null);
-            return 0;
-        });
-        await Screen.Settle();
-    }
-
-    /// <summary>
     /// Opens ticket validation for event Sommerfestival, session Lørdag (612), with the given
     /// ticket types allowed (none: all).
     /// </summary>
     async Task<string> ValidateLordag(params string[] types)
     {
-        await OpenModule("Module name ticket validation");
+        await Tap("Module name ticket validation");
         await Tap("Sommerfestival");
         await Tap("Lørdag");
         if (types.Length > 0)
@@ -78,7 +62,7 @@ public class TicketTests : AppTest
     [Fact]
     public async Task EventsPageListsCurrentEventsAndTheirSessions()
     {
-        await OpenModule("Module name ticket validation");
+        await Tap("Module name ticket validation");
         string screen = await ScreenText();
         Assert.Contains("- Sommerfestival | Tre dager med musikk i parken | 3", screen);
         Assert.Contains("- Museum - fast utstilling", screen);
@@ -147,7 +131,7 @@ public class TicketTests : AppTest
     [Fact]
     public async Task UsedTicketIsGoodAgainWhereTheEventAllowsRejoin()
     {
-        await OpenModule("Module name ticket validation");
+        await Tap("Module name ticket validation");
         await Tap("Museum - fast utstilling");
         Assert.Contains("Tickets no sessions to show", await ScreenText());
         await Tap("Tickets select event and session");
@@ -203,7 +187,7 @@ public class TicketTests : AppTest
     [Fact]
     public async Task RaffleOverATypedNumberOfTicketsDrawsDistinctWinners()
     {
-        await OpenModule("Module name raffles");
+        await Tap("Module name raffles");
         await Type("NumberOfPrizes", "2");
         await Type("NumberOfTickets", "3");
 
@@ -216,7 +200,7 @@ public class TicketTests : AppTest
     [Fact]
     public async Task WithRaffleBooksTheTicketsComeFromTheBooksNumbers()
     {
-        await OpenModule("Module name raffles");
+        await Tap("Module name raffles");
         await Tap("Select books");
         await WaitFor<RaffleBookPage>();
         Assert.Contains("Raffle books no raffle books added", await ScreenText());
