@@ -115,6 +115,9 @@ namespace BrimeRia.Example
                 case DatePicker date:
                     text.AppendLine(indent + NameOf(date) + ": <" + date.Date?.ToString("yyyy-MM-dd") + ">");
                     return;
+                case TimePicker time:
+                    text.AppendLine(indent + NameOf(time) + ": <" + time.Time?.ToString(@"hh\:mm") + ">");
+                    return;
                 case ImageButton imageButton:
                     text.AppendLine(indent + "[" + (NameOf(imageButton) ?? imageButton.Source?.ToString()) + "]");
                     return;
@@ -332,7 +335,7 @@ namespace BrimeRia.Example
 
         /// <summary>
         /// Types into the entry whose name or placeholder is NAME, then presses the keyboard's
-        /// Enter; picks a picker's item or sets a date picker (yyyy-MM-dd).
+        /// Enter; picks a picker's item or sets a date picker (yyyy-MM-dd) or time picker (HH:mm).
         /// </summary>
         public static void Type(string name, string value)
         {
@@ -354,6 +357,9 @@ namespace BrimeRia.Example
                         return;
                     case DatePicker date when NameOf(date) == name:
                         date.Date = DateTime.Parse(value);
+                        return;
+                    case TimePicker time when NameOf(time) == name:
+                        time.Time = TimeSpan.Parse(value);
                         return;
                 }
             }

@@ -107,6 +107,11 @@ public partial class AddItemMainPage : ContentPage
 
         EnableZebraScanner();
 
+        if (mNewBarcodeScannedFromItemPage)
+        {
+            mNewBarcodeScannedFromItemPage = false;
+            handleScan(mBarcode);
+        }
     }
     private async void handleScan(string barcode)
     {

@@ -564,6 +564,8 @@ public partial class ItemViewPage : ContentPage
             {
 				stockValue = await mItemClient.GetStockValue(mItem.item.ArticleId);
 			}
+			mItem.item.AvailableStock = stockValue.currentStock;
+			mItem.item.minStock = stockValue.minStock;
 			StockQuantity.Text = stockValue.currentStock;
 			MinMaxStock.Text = stockValue.minStock;
 			if (stockValue.Shelf != null)
