@@ -652,7 +652,7 @@ namespace CheckPoint
 
         /// <summary>
         /// Fills this item from a cloud catalogue product. All fields are reset first so nothing
-        /// from an earlier fill remains; prices start at 0.00 and stock at "?".
+        /// from an earlier fill remains; prices start at 0.00 (no dine-out price) and stock at "?".
         /// </summary>
         public void setFromBrimeRia(DalviliaProduct product)
         {
@@ -688,7 +688,6 @@ namespace CheckPoint
             Price = ZERO.ToString("0.00");
             CostPrice = ZERO.ToString("0.00");
             OriginalPrice = "";
-            DineoutPrice = ZERO.ToString("0.00");
 
             string shopPriceregion = mSettings.getSetting("ShopPriceRegion", mSettings.getSetting("DefaultPriceRegion", ""));
             foreach (ProductData productData in product.product_data)
