@@ -115,6 +115,9 @@ namespace BrimeRia.Example
                 case DatePicker date:
                     text.AppendLine(indent + NameOf(date) + ": <" + date.Date?.ToString("yyyy-MM-dd") + ">");
                     return;
+                case TimePicker time:
+                    text.AppendLine(indent + NameOf(time) + ": <" + time.Time?.ToString(@"hh\:mm") + ">");
+                    return;
                 case ImageButton imageButton:
                     text.AppendLine(indent + "[" + (NameOf(imageButton) ?? imageButton.Source?.ToString()) + "]");
                     return;
@@ -257,7 +260,7 @@ namespace BrimeRia.Example
 
         /// <summary>
         /// A finger on the button, toolbar item, list row (or a row's context action: "ACTION
-        /// ROW"), switch, check box or tappable view whose text or name is TEXT.
+        /// ROW"), switch, check box, tappable view or tab whose text or name is TEXT.
         /// </summary>
         public static void Tap(string text)
         {
@@ -301,7 +304,6 @@ namespace BrimeRia.Example
                 {
                     if (row.Text == text || row.Text.Split(" | ").Contains(text))
                     {
-                        list.SelectedItem = row.Item;
                         list.NotifyRowTapped(row.Index, null);
                         return;
                     }
@@ -327,12 +329,17 @@ namespace BrimeRia.Example
                     return;
                 }
             }
+            if (Host.Window!.Page is TabbedPage tabs && tabs.Children.FirstOrDefault(c => c.Title == text) is Page tab)
+            {
+                tabs.CurrentPage = tab;
+                return;
+            }
             throw new ArgumentException("nothing to tap: " + text);
         }
 
         /// <summary>
         /// Types into the entry whose name or placeholder is NAME, then presses the keyboard's
-        /// Enter; picks a picker's item or sets a date picker (yyyy-MM-dd).
+        /// Enter; picks a picker's item or sets a date picker (yyyy-MM-dd) or time picker (HH:mm).
         /// </summary>
         public static void Type(string name, string value)
         {
@@ -354,6 +361,9 @@ namespace BrimeRia.Example
                         return;
                     case DatePicker date when NameOf(date) == name:
                         date.Date = DateTime.Parse(value);
+                        return;
+                    case TimePicker time when NameOf(time) == name:
+                        time.Time = TimeSpan.Parse(value);
                         return;
                 }
             }
