@@ -17,25 +17,7 @@ namespace BrimeRia.Tests;
 /// </summary>
 public class ItemLookupTests : AppTest
 {
-    static readonly string[] DalviliaModules = { "Item scan", "Changes", "Raffles", "Ordering", "Transfers", "Inventory count", "Receive purchase orders", "Full count", "Recommended count", "Goods received", "Stock adjustments", "KPI figures", "Markdown" };
-
-    /// <summary>
-    /// What signing in stores (DalviliaLoginPage, ShopLoginPage, UserLoginPage with Kari's PIN,
-    /// then LicenseSettings.SetLicenseForDalvilia): master user nordlys, shop 11.
-    /// </summary>
-    protected override Dictionary<string, string> StoredSettings => new()
-    {
-        ["BackofficeType"] = "Dalvilia", ["DalviliaServer"] = "Dalvilia", ["ItemSourceType"] = "Dalvilia",
-        ["ItemServerAddress"] = "https://pos-etail.dalvilia.com", ["DalviliaLoginType"] = "Masteruser",
-        ["LicenseKey"] = "nordlys", ["LicensePassword"] = "Nordlys-2024", ["SubUserName"] = "",
-        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["LicenseName"] = "nordlys", ["LicenseStatus"] = "OK",
-        ["EntityTypes"] = JsonConvert.SerializeObject(Dalvilia.EntityTypes.ToDictionary(t => t.Context + "." + t.Label, t => t.Id)),
-        ["Shops"] = JsonConvert.SerializeObject(Dalvilia.Accounts[0].Shops.Select(s => new { s.Id, s.StockLocationId, s.Name, s.Timezone })),
-        ["Currency"] = "NOK", ["DefaultPriceRegion"] = "1",
-        ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "301", ["DalviliaUserName"] = "Kari Nordmann", ["ShowCostPrice"] = "true", ["ShowProductImages"] = "1",
-        ["Modules"] = JsonConvert.SerializeObject(DalviliaModules.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
-    };
+    protected override Dictionary<string, string> StoredSettings => DalviliaSignIn();
 
     async Task<ItemSearchPage> OpenItemScan()
     {

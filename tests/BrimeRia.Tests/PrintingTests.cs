@@ -79,3 +79,79 @@ public class PrintingTests : AppTest
         Assert.Empty(Host.Errors);
     }
 }
+
+/// <summary>
+/// Label jobs of a Dalvilia shop (nordlys, Oslo, location 101) to the chosen network printer.
+/// </summary>
+public class LabelTests : AppTest
+{
+    readonly FakePrinter mPrinter = new();
+
+    protected override Dictionary<string, string> StoredSettings
+    {
+        get
+        {
+            var settings = DalviliaSignIn();
+            settings["SelectedPrinter"] = "{\"type\":\"Network\",\"name\":\"127.0.0.1\",\"address\":\"127.0.0.1\",\"port\":\"" + mPrinter.Port + "\"}";
+            settings["SelectedPrinterType"] = "Network";
+            settings["PrinterAddress"] = "127.0.0.1";
+            settings["PrinterPort"] = mPrinter.Port.ToString();
+            settings["SelectedLabelFormat"] = ((int)LabelType.ZD_1By2).ToString();
+            return settings;
+        }
+    }
+
+    async Task PrintFromItemView(string kind, string count)
+    {
+        Host.Answers.Enqueue(kind);
+        Host.Answers.Enqueue(count);
+        await Tap("PrintButton");
+    }
+
+    [Fact]
+    public async Task PriceAndShelfLabelsFromTheItemReachThePrinterInEachLayout()
+    {
+        await Tap("Module name item scan");
+        await Scan("7040000100273");
+        await Host.WaitUntil(() => Example.Screen.Current is ItemViewPage page && page.mItem?.item?.ArticleName == "Kaffe 500 g", TimeSpan.FromSeconds(15));
+
+        await PrintFromItemView("Select price labels", "2");      // LORVOTIX layout, the default
+        await mPrinter.WaitFor("^PQ2");
+        await Ui(() => { new SettingService().saveSetting("LabelLayout", "POS"); return 0; });
+        await PrintFromItemView("Select price labels", "3");
+        await mPrinter.WaitFor("^PQ3");
+        await PrintFromItemView("Select shelf labels", "4");
+        await mPrinter.WaitFor("^PQ4");
+
+        string[] jobs = mPrinter.Received.Split("^PQ");
+        Assert.All(jobs[..3], job => Assert.Contains("Kaffe 500 g", job));
+        Assert.All(jobs[..3], job => Assert.Contains("^FD7040000100273", job));
+        Assert.All(jobs[..3], job => Assert.Contains("129", job));
+        Assert.NotEqual(jobs[0][jobs[0].IndexOf("^XA^CI28")..], jobs[1][jobs[1].IndexOf("^XA^CI28")..]);
+        Assert.DoesNotContain("ˆ", mPrinter.Received);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task MarkdownLabelCarriesTheNewPricePromotionAndQrCode()
+    {
+        await Ui(() => { new SettingService().removeSetting("SelectedPrinterType"); return 0; });
+        await Tap("Module name markdown");
+        await Scan("7040000100273");
+        await Type("DiscountValue", "50");
+        await Type("LabelCount", "2");
+        await Tap("PrintButton");
+        Assert.Contains(Host.Dialogs, d => d.Contains("Printer not selected title"));
+
+        await Ui(() => { new SettingService().saveSetting("SelectedPrinterType", "Network"); return 0; });
+        await Tap("PrintButton");
+        await mPrinter.WaitFor("^XZ");
+        string zpl = mPrinter.Received;
+        Assert.Contains("^FDMM,A969.7040000100273.1.5000^FS", zpl);
+        Assert.Contains("^FD- 50", zpl);
+        Assert.Matches("new price64[.,]50 NOK", zpl);
+        Assert.Contains("129 NOK", zpl);
+        Assert.Contains("^PQ2", zpl);
+        Assert.Empty(Host.Errors);
+    }
+}
