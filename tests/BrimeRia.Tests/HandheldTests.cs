@@ -42,4 +42,18 @@ public class HandheldTests : AppTest
         await Ui(() => { settings.removeSetting("showSalesAsTables"); return 0; });
         Assert.Equal("", await Ui(() => settings.getSetting("showSalesAsTables", "")));
     }
+
+    [Fact]
+    public async Task StartShowsTheThreeTabsOnSettingsWithoutALicenceAndOnTheMenuWithOne()
+    {
+        Assert.StartsWith("tabs: Sales | Menu | *Settings*", await ScreenText());
+
+        await Ui(() => { foreach (var setting in DalviliaSignIn()) new SettingService().saveSetting(setting.Key, setting.Value); return 0; });
+        await Restart();
+
+        string screen = await ScreenText();
+        Assert.StartsWith("tabs: Sales | *Menu* | Settings", screen);
+        Assert.Contains("- Module name item scan", screen);
+        Assert.Empty(Host.Errors);
+    }
 }
