@@ -27,7 +27,7 @@ public abstract class AppTest : IAsyncLifetime
     /// </summary>
     protected virtual Dictionary<string, string> StoredSettings => new();
 
-    protected static readonly string[] DalviliaModules = { "Item scan", "Changes", "Raffles", "Ordering", "Transfers", "Inventory count", "Receive purchase orders", "Full count", "Recommended count", "Goods received", "Stock adjustments", "KPI figures", "Markdown" };
+    protected static readonly string[] DalviliaModules = { "Item scan", "Changes", "Raffles", "Ordering", "Transfers", "Inventory count", "Receive purchase orders", "Full count", "Recommended count", "Goods received", "Stock adjustments", "KPI figures", "Markdown", "Ticket validation" };
 
     /// <summary>
     /// What signing in stores (DalviliaLoginPage, ShopLoginPage, UserLoginPage with Kari's PIN,
@@ -43,7 +43,7 @@ public abstract class AppTest : IAsyncLifetime
         ["Shops"] = JsonConvert.SerializeObject(Dalvilia.Accounts[0].Shops.Select(s => new { s.Id, s.StockLocationId, s.Name, s.Timezone })),
         ["Currency"] = "NOK", ["DefaultPriceRegion"] = "1",
         ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "301", ["DalviliaUserName"] = "Kari Nordmann", ["ShowCostPrice"] = "true", ["ShowProductImages"] = "1",
+        ["DalviliaUserId"] = "301", ["DalviliaUserName"] = "Kari Nordmann", ["UseKPI"] = "true", ["ShowCostPrice"] = "true", ["ShowProductImages"] = "1",
         ["Modules"] = JsonConvert.SerializeObject(DalviliaModules.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
     };
 

@@ -15,17 +15,7 @@ public class DalviliaItemsTests : AppTest
 {
     const string Kaffe = "7040000100273";
 
-    protected override Dictionary<string, string> StoredSettings => new()
-    {
-        ["BackofficeType"] = "Dalvilia", ["DalviliaServer"] = "Dalvilia", ["ItemSourceType"] = "Dalvilia",
-        ["ItemServerAddress"] = "https://pos-etail.dalvilia.com", ["DalviliaLoginType"] = "Masteruser",
-        ["LicenseKey"] = "nordlys", ["LicensePassword"] = "Nordlys-2024", ["SubUserName"] = "", ["LicenseStatus"] = "OK",
-        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["Currency"] = "NOK", ["DefaultPriceRegion"] = "1",
-        ["EntityTypes"] = JsonConvert.SerializeObject(Dalvilia.EntityTypes.ToDictionary(t => t.Context + "." + t.Label, t => t.Id)),
-        ["Shops"] = JsonConvert.SerializeObject(Nordlys.Shops.Select(s => new Store { id = s.Id, stock_location_id = s.StockLocationId, name = s.Name, timezone = s.Timezone })),
-        ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "302", ["DalviliaUserName"] = "Ola Hansen", ["ShowCostPrice"] = "true", ["ShowProductImages"] = "1",
-    };
+    protected override Dictionary<string, string> StoredSettings => DalviliaSignIn();
 
     DvAccount Nordlys => Dalvilia.FindAccount("nordlys")!;
 
@@ -165,7 +155,7 @@ public class DalviliaItemsTests : AppTest
         DvStockEvent count;
         lock (Dalvilia.Sync)
             count = Nordlys.StockEvents.Single(e => e.ReferenceId == "Telling 1");
-        Assert.Equal(("102", "101", "302"), (count.TypeId, count.StockLocationId, count.UserId));
+        Assert.Equal(("102", "101", "301"), (count.TypeId, count.StockLocationId, count.UserId));
         Assert.Equal("-1.000", count.StockEventLines.Single(l => l.ProductId == "1002").DeltaQuantity);
         Assert.DoesNotContain("Telling 1", await ScreenText());
     }

@@ -86,30 +86,7 @@ public abstract class ShopClockTest : AppTest, IDisposable
 /// <summary>A Dalvilia shop (nordlys, shop 11 Oslo), signed in with the master user.</summary>
 public class SalesTests : ShopClockTest
 {
-    protected override Dictionary<string, string> StoredSettings => new()
-    {
-        // What the Dalvilia sign-in (master user, shop 11, PIN user 301) stores.
-        ["BackofficeType"] = "Dalvilia",
-        ["DalviliaServer"] = "Dalvilia",
-        ["ItemSourceType"] = "Dalvilia",
-        ["ItemServerAddress"] = "https://pos-etail.dalvilia.com",
-        ["ItemUserName"] = "nordlys",
-        ["SubUserName"] = "",
-        ["ItemPassword"] = "Nordlys-2024",
-        ["DalviliaLoginType"] = "Masteruser",
-        ["LicenseKey"] = "nordlys",
-        ["LicensePassword"] = "Nordlys-2024",
-        ["LicenseStatus"] = "OK",
-        ["ItemStockLocation"] = "101",
-        ["ItemStoreNumber"] = "11",
-        ["StoreName"] = "Nordlys Oslo Sentrum",
-        ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "301",
-        ["DalviliaUserName"] = "Kari Nordmann",
-        ["Currency"] = "NOK",
-        ["UseKPI"] = "true",
-        ["Modules"] = "[{\"ModuleName\":\"KPI figures\",\"ModuleParameters\":[{\"ParameterName\":\"Enabled\",\"ParameterValue\":\"1\"}]}]",
-    };
+    protected override Dictionary<string, string> StoredSettings => DalviliaSignIn();
 
     List<DvSale> Sales => Dalvilia.Accounts.First(a => a.MasterUser.Identifier == "nordlys").Sales;
 

@@ -13,25 +13,7 @@ public class TicketTests : AppTest
     /// What a Dalvilia sign-in (master user nordlys, shop Oslo, user Kari) leaves stored; the
     /// licence's module list holds the two modules these tests use.
     /// </summary>
-    protected override Dictionary<string, string> StoredSettings => new()
-    {
-        ["BackofficeType"] = "Dalvilia",
-        ["DalviliaLoginType"] = "Masteruser",
-        ["LicenseKey"] = "nordlys",
-        ["LicensePassword"] = "Nordlys-2024",
-        ["LicenseName"] = "nordlys",
-        ["LicenseStatus"] = "OK",
-        ["ItemUserName"] = "nordlys",
-        ["ItemPassword"] = "Nordlys-2024",
-        ["ItemSourceType"] = "Dalvilia",
-        ["ItemStoreNumber"] = "11",
-        ["ItemStockLocation"] = "101",
-        ["StoreName"] = "Oslo",
-        ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "301",
-        ["DalviliaUserName"] = "Kari Nordmann",
-        ["Modules"] = JsonConvert.SerializeObject(new[] { "Ticket validation", "Raffles" }.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
-    };
+    protected override Dictionary<string, string> StoredSettings => DalviliaSignIn();
 
     /// <summary>
     /// Opens ticket validation for event Sommerfestival, session Lørdag (612), with the given
