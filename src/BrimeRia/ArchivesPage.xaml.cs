@@ -179,7 +179,7 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
                         break;
                     case Utilities.CountMode.Return:
                         SendMessageTitle = BrimeRia.Resources.Strings.AppResources.ReturnSendTitle;
-                        SendMessageText = BrimeRia.Resources.Strings.AppResources.ReturnSendTitle;
+                        SendMessageText = BrimeRia.Resources.Strings.AppResources.ReturnSendMessage;
                         break;
                     case Utilities.CountMode.StockAdjustments:
                         SendMessageTitle = BrimeRia.Resources.Strings.AppResources.StockAdjustmentSendTitle;
@@ -389,7 +389,7 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
                 DeleteMessageText = BrimeRia.Resources.Strings.AppResources.StockAdjustmentDeleteMessage;
                 break;
             case Utilities.CountMode.StoreTransfer:
-                SendMessageText = BrimeRia.Resources.Strings.AppResources.TransferSendMessage;
+                DeleteMessageText = BrimeRia.Resources.Strings.AppResources.TransferDeleteMessage;
                 DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.TransferDeleteTitle;
                 break;
             case Utilities.CountMode.GoodsReceivedFromOrder:
@@ -398,9 +398,8 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
                 DeleteMessageText = BrimeRia.Resources.Strings.AppResources.InventoryCountDeleteMessage;
                 break;
         }
-        // The title and text are fields that keep their last values, so any case that sets only
-        // one of them shows that value together with whatever the other field held from an earlier
-        // prompt.
+        // The title and text are fields that keep their last values, so a CountMode not handled
+        // by the switch reuses the prompt from the previous delete.
         var result = await DisplayAlert(DeleteMessageTitle, DeleteMessageText, BrimeRia.Resources.Strings.AppResources.Yes, BrimeRia.Resources.Strings.AppResources.No);
         if (result)
         {

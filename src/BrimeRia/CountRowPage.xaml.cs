@@ -642,7 +642,7 @@ public partial class CountRowPage : ContentPage
                         {
                             try
                             {
-                                float lfValue = float.Parse(mItem.item.item.CostPrice.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.itemCount;
+                                float lfValue = float.Parse(mItem.item.item.CostPrice.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.floatItemCount;
                                 Value.Text = lfValue.ToString("0.00");
                             }
                             catch (Exception ex)
@@ -658,7 +658,7 @@ public partial class CountRowPage : ContentPage
                         {
                             try
                             {
-                                float lfValue = float.Parse(mItem.item.item.Price.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.itemCount;
+                                float lfValue = float.Parse(mItem.item.item.Price.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.floatItemCount;
                                 Value.Text = lfValue.ToString("0.00");
                         }
                             catch (Exception ex)
@@ -863,7 +863,7 @@ public partial class CountRowPage : ContentPage
         // Stop processing new barcodes until finished
         CountField.IsEnabled = false;
         string lsNumberValue = CountField.Text;
-        if (lsNumberValue.Length < 6) // Shouldn't be more than 999 items at one time, though could be decimal at some point (weighted).
+        if (lsNumberValue.Replace("/" + mItem.expectedCount.ToString(), "").Length < 6) // Shouldn't be more than 999 items at one time, though could be decimal at some point (weighted).
         {
             if (mCountMode == Utilities.CountMode.Return)
             {
@@ -884,7 +884,7 @@ public partial class CountRowPage : ContentPage
                             {
                                 float lfNumberPrice = 0;
                                 float.TryParse(mItem.item.item.CostPrice.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out lfNumberPrice);
-                                float lfValue = lfNumberPrice * mItem.itemCount;
+                                float lfValue = lfNumberPrice * mItem.floatItemCount;
                                 Value.Text = setPriceText(lfValue.ToString("0.00"));
                             }
                             catch (Exception ex)
@@ -902,7 +902,7 @@ public partial class CountRowPage : ContentPage
                             {
                                 float lfPrice = 0;
                                 float.TryParse(mItem.item.item.Price.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out lfPrice);
-                                float lfValue = lfPrice * mItem.itemCount;
+                                float lfValue = lfPrice * mItem.floatItemCount;
                                 Value.Text = setPriceText(lfValue.ToString("0.00"));
                             }
                             catch (Exception ex)
@@ -1127,7 +1127,7 @@ public partial class CountRowPage : ContentPage
         float lfNum = mItem.floatItemCount;
         if (CountField.Text.Length > 0)
         {
-            if (CountField.Text.Length < 6)
+            if (CountField.Text.Replace("/" + mItem.expectedCount.ToString(), "").Length < 6)
             {
                 // Shouldn't be more than 999 items at one time, though could be decimal at some point (weighted).
                 string lsNum = CountField.Text;
@@ -1135,7 +1135,7 @@ public partial class CountRowPage : ContentPage
                 {
                     if (useFloatOnReturns)
                     {
-                        lfNum = float.Parse(lsNum);
+                        lfNum = float.Parse(lsNum.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
                         if (lfNum < 0)
                         {
                             lfNum = lfNum * -1;
@@ -1151,7 +1151,7 @@ public partial class CountRowPage : ContentPage
                             {
                                 try
                                 {
-                                    float lfValue = float.Parse(mItem.item.item.CostPrice.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.itemCount;
+                                    float lfValue = float.Parse(mItem.item.item.CostPrice.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.floatItemCount;
                                     Value.Text = lfValue.ToString("0.00");
                                 }
                                 catch (Exception ex)
@@ -1167,7 +1167,7 @@ public partial class CountRowPage : ContentPage
                             {
                                 try
                                 {
-                                    float lfValue = float.Parse(mItem.item.item.Price.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.itemCount;
+                                    float lfValue = float.Parse(mItem.item.item.Price.Replace(',', '.'), NumberStyles.Any, numberprovider) * mItem.floatItemCount;
                                     Value.Text = lfValue.ToString("0.00");
                                 }
                                 catch (Exception ex)
@@ -1176,7 +1176,7 @@ public partial class CountRowPage : ContentPage
                                 }
                             }
                         }
-                        updateUnitscount(num);
+                        updateUnitscount(lfNum);
                         await Navigation.PopAsync();
                     }
                     else

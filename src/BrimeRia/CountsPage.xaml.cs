@@ -225,7 +225,7 @@ namespace BrimeRia
                         DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.ReturnDeleteTitle;
 						DeleteMessageText = BrimeRia.Resources.Strings.AppResources.ReturnDeleteMessage;
                         SendMessageTitle = BrimeRia.Resources.Strings.AppResources.ReturnSendTitle;
-                        SendMessageText = BrimeRia.Resources.Strings.AppResources.ReturnSendTitle;
+                        SendMessageText = BrimeRia.Resources.Strings.AppResources.ReturnSendMessage;
                         referencePrefix = BrimeRia.Resources.Strings.AppResources.ReturnReference;
                         Title = BrimeRia.Resources.Strings.AppResources.ModuleName_Returns;
 						break;
