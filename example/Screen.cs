@@ -257,7 +257,7 @@ namespace BrimeRia.Example
 
         /// <summary>
         /// A finger on the button, toolbar item, list row (or a row's context action: "ACTION
-        /// ROW"), switch, check box or tappable view whose text or name is TEXT.
+        /// ROW"), switch, check box, tappable view or tab whose text or name is TEXT.
         /// </summary>
         public static void Tap(string text)
         {
@@ -326,6 +326,11 @@ namespace BrimeRia.Example
                     send.Invoke(tap, send.GetParameters().Length == 1 ? new object?[] { view } : new object?[] { view, null });
                     return;
                 }
+            }
+            if (Host.Window!.Page is TabbedPage tabs && tabs.Children.FirstOrDefault(c => c.Title == text) is Page tab)
+            {
+                tabs.CurrentPage = tab;
+                return;
             }
             throw new ArgumentException("nothing to tap: " + text);
         }
