@@ -88,8 +88,9 @@ public class DalviliaCountTests : CountTestBase
 
 public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
 {
-    static readonly Dictionary<string, string> Licensed = new()
+    Dictionary<string, string> Licensed => new()
     {
+        ["ItemServerAddress"] = ServerUrl,
         // What a validated SmartStore licence stores (store 1 Sentrum, user ola, the local path).
         ["BackofficeType"] = "SmartStore", ["ItemSourceType"] = "SmartStore", ["LicenseKey"] = "DEMO-1", ["LicenseStatus"] = "OK",
         ["LicenseName"] = "Lorvotix Demo AS", ["ItemStoreNumber"] = "1", ["StoreName"] = "Sentrum", ["ItemUserName"] = "ola",
