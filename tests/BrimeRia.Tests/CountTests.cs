@@ -39,49 +39,89 @@ public class DalviliaCountTests : CountTestBase
 {
     protected override Dictionary<string, string> StoredSettings => new()
     {
-        // What the Dalvilia sign-in stores: master user nordlys, shop 11 Oslo, user Kari.
+        // What the Dalvilia sign-in stores: master user nordlys, shop 11 (stock location 101), user Kari.
         ["BackofficeType"] = "Dalvilia", ["DalviliaServer"] = "Dalvilia", ["ItemSourceType"] = "Dalvilia",
         ["LicenseKey"] = "nordlys", ["LicensePassword"] = "Nordlys-2024", ["DalviliaLoginType"] = "Masteruser",
-        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["SubUserName"] = "",
-        ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Oslo", ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "301", ["DalviliaUserName"] = "Kari Nordmann", ["LicenseStatus"] = "OK", ["LicenseName"] = "nordlys",
+        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["SubUserName"] = "", ["Currency"] = "NOK",
+        ["DefaultPriceRegion"] = "1", ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11",
+        ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo", ["DalviliaUserId"] = "301",
+        ["DalviliaUserName"] = "Kari Nordmann", ["LicenseStatus"] = "OK", ["LicenseName"] = "nordlys",
         ["EntityTypes"] = "{\"ReasonCode.ReasonCode.NeutralReasonCode\":\"786\",\"StockEvent.StockEvent.CountStockEvent\":\"102\"}",
-        ["Modules"] = Modules("Inventory count", "Full count", "Recommended count", "Ordering", "Stock adjustments", "Goods received", "Transfers"),
+        ["Modules"] = Modules("Inventory count", "Full count", "Recommended count", "Stock adjustments"),
     };
+
+    string Stock(string product) => Dalvilia.FindAccount("nordlys")!.Stock.First(s => s.StockLocationId == "101" && s.ProductId == product).CurrentStock;
 
     [Fact]
     public async Task InventoryCountByScanChangesTheServersStockAndIsRemoved()
     {
         await NewDocument("Module name inventory count");
-        await ScanAndCount("7040000100273", "7");
-        Assert.Contains("Kaffe", await ScreenText());
+        await ScanAndCount("7040000100273", "6");
+        await Scan("7040000100273");                   // the same item again adds one
+        Assert.Contains("CountField: 7_", await ScreenText());
+        Assert.Contains("Item has been scanned before", await ScreenText());
+        await Scan("7040000100341");                   // another item, scanned on the row page
+        await Type("CountField", "12");
+        Assert.Contains("Kaffe 500 g | 7 | 7040000100273", await ScreenText());
+        Assert.Contains("Termokopp | 12", await ScreenText());
 
         await Do("back");
         await Tap("Action send Inventory count reference1");
 
+        Assert.Equal("7.000", Stock("1002"));
         Assert.Contains("No counts started", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public async Task FullCountShowsTheServersOpenCounts()
+    public async Task FullCountShowsTheServersOpenCountsAndCompletesOne()
     {
         await Tap("Module name full count");
         await WaitFor<CountsPage>();
+        Assert.Contains("reference8101 | 3 number of products", await ScreenText());
+        Assert.DoesNotContain("8102", await ScreenText());
 
-        string screen = await ScreenText();
-        Assert.Contains("8101", screen);
-        Assert.DoesNotContain("8102", screen);
+        await Tap("Inventory count reference8101");
+        await WaitFor<CountPage>();
+        await Tap("Kaffe 500 g");
+        await WaitFor<CountRowPage>();
+        await Type("CountField", "20");
+        await Do("back");
+        await Tap("Action send Inventory count reference8101");
+
+        Assert.Equal("20.000", Stock("1002"));
+        Assert.Equal("completed", Dalvilia.FindAccount("nordlys")!.OpenCounts.First(c => c.Id == "8101").Status);
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public async Task RecommendedCountListsTheServersRecommendations()
+    public async Task RecommendedCountListsTheServersRecommendationsAndSendsACountedOne()
     {
         await Tap("Module name supported count");
         await WaitFor<RecommendedCountPage>();
+        Assert.Contains("- Kaffe 500 g | 21 | 7040000100273", await ScreenText());
 
-        Assert.Contains("Kaffe", await ScreenText());
+        await Tap("Kaffe 500 g");
+        await WaitFor<CountRowPage>();
+        await Type("CountField", "19");
+
+        Assert.Equal("19.000", Stock("1002"));
+        Assert.Contains("Recommended counted items\n1", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task StockAdjustmentTakesTheReasonCodesSign()
+    {
+        await NewDocument("Module name stock adjustments");
+        await Scan("7040000100341");
+        await WaitFor<CountRowPage>();
+        await Type("ReasonCode", "Skadet vare");
+        await Type("CountField", "2");
+        await Do("back");
+        await Tap("Action send Adjustment reference1");
+
+        Assert.Equal("10.000", Stock("1003"));
         Assert.Empty(Host.Errors);
     }
 }
@@ -207,6 +247,12 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         await Tap("Action send Transfer reference1 -> Storsenteret");
 
         Assert.Equal("43.000", await Stock("7041234100039"));
+
+        await Tap("Settings");
+        await Open(new SettingsPage());
+        await Tap("ArchiveButton");
+        await Tap("Action delete StoreTransfer: Transfer reference1");
+        Assert.Contains("Transfer delete message", LastDialog);
         Assert.Empty(Host.Errors);
     }
 
@@ -258,7 +304,7 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         await Do("back");
 
         await Tap("Settings");
-        await Tap("SettingsButton");
+        await Open(new SettingsPage());   // as the settings button of the licence page opens it
         await Tap("ArchiveButton");
         await WaitFor<ArchivesPage>();
         await Tap("Action restore InventoryCount: Inventory count reference1");
@@ -271,6 +317,7 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         Assert.Equal("2.000", await Stock("7041234100053"));
 
         await Tap("Settings");
+        await Open(new SettingsPage());
         await Tap("ArchiveButton");
         await WaitFor<ArchivesPage>();
         await Tap("Action send again InventoryCount: Inventory count reference1");
