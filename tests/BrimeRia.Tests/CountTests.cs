@@ -1,4 +1,5 @@
 using Android.App;
+using BrimeRia.Example;
 using CheckPoint;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -329,10 +330,26 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
 }
 
 /// <summary>
-/// CountRowPage's "n/expected" field (goods received from an order, accepted transfers).
+/// The editor pages opened by other modules: a read-only outgoing transfer, and CountRowPage's
+/// "n/expected" field (goods received from an order, accepted transfers).
 /// </summary>
 public class CountRowTests : AppTest
 {
+    [Fact]
+    public async Task ReadOnlyDocumentTakesNoScansOrEditsAndIsNotSaved()
+    {
+        var doc = new ItemCount { countMode = CountMode.StoreTransfer, guid = "t1", reference = "Transfer reference3", targetStore = "Bergen" };
+        doc.items.Add(Row());
+        await Open(new CountPage { mCount = doc, mCountMode = CountMode.StoreTransfer, mCountStore = new ItemCountStore(CountMode.NotDefined), mAllowItemEditing = false });
+        await Scan("7041234100015");
+        await Tap("Kaffe");
+
+        Assert.IsType<CountPage>(await Ui(() => Screen.Current));
+        Assert.Contains("[Bergen] (disabled)", await ScreenText());
+        Assert.Empty(await Ui(() => new ItemCountStore(CountMode.NotDefined).getCounts()));
+        Assert.Empty(Host.Errors);
+    }
+
     static CountRowPage RowPage(CountMode mode, ItemCountRow row) => new CountRowPage { mItem = row, mCountMode = mode };
 
     static ItemCountRow Row() => new ItemCountRow
