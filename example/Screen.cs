@@ -301,7 +301,6 @@ namespace BrimeRia.Example
                 {
                     if (row.Text == text || row.Text.Split(" | ").Contains(text))
                     {
-                        list.SelectedItem = row.Item;
                         list.NotifyRowTapped(row.Index, null);
                         return;
                     }
