@@ -250,7 +250,7 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         Assert.Equal("43.000", await Stock("7041234100039"));
 
         await Tap("Settings");
-        await Open(new SettingsPage());
+        await Tap("SettingsButton");
         await Tap("ArchiveButton");
         await Tap("Action delete StoreTransfer: Transfer reference1");
         Assert.Contains("Transfer delete message", LastDialog);
@@ -305,7 +305,7 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         await Do("back");
 
         await Tap("Settings");
-        await Open(new SettingsPage());   // as the settings button of the licence page opens it
+        await Tap("SettingsButton");
         await Tap("ArchiveButton");
         await WaitFor<ArchivesPage>();
         await Tap("Action restore InventoryCount: Inventory count reference1");
@@ -318,7 +318,7 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         Assert.Equal("2.000", await Stock("7041234100053"));
 
         await Tap("Settings");
-        await Open(new SettingsPage());
+        await Tap("SettingsButton");
         await Tap("ArchiveButton");
         await WaitFor<ArchivesPage>();
         await Tap("Action send again InventoryCount: Inventory count reference1");
