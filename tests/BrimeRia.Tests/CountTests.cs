@@ -38,18 +38,7 @@ public abstract class CountTestBase : AppTest
 
 public class DalviliaCountTests : CountTestBase
 {
-    protected override Dictionary<string, string> StoredSettings => new()
-    {
-        // What the Dalvilia sign-in stores: master user nordlys, shop 11 (stock location 101), user Kari.
-        ["BackofficeType"] = "Dalvilia", ["DalviliaServer"] = "Dalvilia", ["ItemSourceType"] = "Dalvilia",
-        ["LicenseKey"] = "nordlys", ["LicensePassword"] = "Nordlys-2024", ["DalviliaLoginType"] = "Masteruser",
-        ["ItemUserName"] = "nordlys", ["ItemPassword"] = "Nordlys-2024", ["SubUserName"] = "", ["Currency"] = "NOK",
-        ["DefaultPriceRegion"] = "1", ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11",
-        ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo", ["DalviliaUserId"] = "301",
-        ["DalviliaUserName"] = "Kari Nordmann", ["LicenseStatus"] = "OK", ["LicenseName"] = "nordlys",
-        ["EntityTypes"] = "{\"ReasonCode.ReasonCode.NeutralReasonCode\":\"786\",\"StockEvent.StockEvent.CountStockEvent\":\"102\"}",
-        ["Modules"] = Modules("Inventory count", "Full count", "Recommended count", "Stock adjustments"),
-    };
+    protected override Dictionary<string, string> StoredSettings => DalviliaSignIn();
 
     string Stock(string product) => Dalvilia.FindAccount("nordlys")!.Stock.First(s => s.StockLocationId == "101" && s.ProductId == product).CurrentStock;
 
