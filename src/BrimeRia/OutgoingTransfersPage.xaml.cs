@@ -32,7 +32,7 @@ public partial class OutgoingTransfersPage : ContentPage
 		// here are not observed by OnAppearing or OnDelete.
 		DisplayCounts.Clear();
 		string username = mSettings.getSetting("ItemUserName", "");
-		string storeCode = mSettings.getSetting("ItemStoreNumber", "");
+		string storeCode = mSettings.getSetting("ItemStockLocation", "");
 
 		// Replaces mCounts wholesale; getCount resolves list rows against this list, so a row from
 		// an earlier load whose GUID is gone is ignored by OnShow and Count_Tapped.

@@ -254,10 +254,8 @@ public partial class SelectTransferShopPage : ContentPage
 						lstore.image = "store.png";
 					}
 
-					// Preselection compares the current target with store.id, while the list
-					// item's id is set from stock_location_id. With SmartStore both come from
-					// FilialNr, so they are equal.
-					if (mCount.targetStoreId != null && mCount.targetStoreId == store.id)
+					// The current target is preselected; targets are stock location ids.
+					if (mCount.targetStoreId != null && mCount.targetStoreId == store.stock_location_id)
 					{
 						lstore.IsSelected = true;
 					}

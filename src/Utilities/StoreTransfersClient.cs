@@ -34,14 +34,16 @@ namespace Utilities
           public StoreTransfersClient()
           {
                mClient = new HttpClient();
-               mSendTransferURL = "https://s01.transfers.example/callback/api/v1/transfers";
-               mGetIncomingTransfersURL = "https://s01.transfers.example/callback/api/v1/transfers?masteruserid=MASTERUSER&receivingstore=STORE";
-               mGetOutgoingTransfersURL = "https://s01.transfers.example/callback/api/v1/transfersout?masteruserid=MASTERUSER&sendingstore=STORE";
-               mDeleteTransferURL = "https://s01.transfers.example/callback/api/v1/transfers/TRANSFERID";
-               mSendTransferRequestURL = "https://s01.transfers.example/callback/api/v1/transferrequests";
-               mGetTransferRequestsURL = "https://s01.transfers.example/callback/api/v1/transferrequests?masteruserid=MASTERUSER&sendingstore=STORE";
-               mGetOutgoingTransferRequestsURL = "https://s01.transfers.example/callback/api/v1/transferrequestsout?masteruserid=MASTERUSER&requestingstore=STORE";
-               mDeleteTransferRequestURL = "https://s01.transfers.example/callback/api/v1/transferrequests/TRANSFERID";
+               // The service's base address is a setting; the fixed address is its default.
+               string server = new SettingService().getSetting("TransfersServerAddress", "https://s01.transfers.example").TrimEnd('/');
+               mSendTransferURL = server + "/callback/api/v1/transfers";
+               mGetIncomingTransfersURL = server + "/callback/api/v1/transfers?masteruserid=MASTERUSER&receivingstore=STORE";
+               mGetOutgoingTransfersURL = server + "/callback/api/v1/transfersout?masteruserid=MASTERUSER&sendingstore=STORE";
+               mDeleteTransferURL = server + "/callback/api/v1/transfers/TRANSFERID";
+               mSendTransferRequestURL = server + "/callback/api/v1/transferrequests";
+               mGetTransferRequestsURL = server + "/callback/api/v1/transferrequests?masteruserid=MASTERUSER&sendingstore=STORE";
+               mGetOutgoingTransferRequestsURL = server + "/callback/api/v1/transferrequestsout?masteruserid=MASTERUSER&requestingstore=STORE";
+               mDeleteTransferRequestURL = server + "/callback/api/v1/transferrequests/TRANSFERID";
           }
 
           /// <summary>
@@ -414,6 +416,8 @@ namespace Utilities
                               {
                                    string jsonmessage = data.jsonMessage;
                                    ItemCount transfer = JsonConvert.DeserializeObject<ItemCount>(Base64Decode(jsonmessage));
+                                   // As in getOutgoingTransferRequests, the service's Status is the current one.
+                                   if (transfer != null) transfer.transferRequestStatus = data.Status;
                                    if (transfer != null) transfers.Add(transfer);
                               }
                          }
