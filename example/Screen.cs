@@ -143,14 +143,26 @@ namespace BrimeRia.Example
         /// <summary>
         /// A list row as the user sees it: the texts of its cell, and its context actions.
         /// </summary>
-        public record Row(object Item, string Text, IList<MenuItem> Actions, int Index);
+        public record Row(object Item, string Text, IList<MenuItem> Actions, int Index, int Group = -1);
 
         public static List<Row> Rows(ListView list)
         {
             var rows = new List<Row>();
             if (list.ItemsSource == null) return rows;
-            int index = 0;
-            foreach (object item in list.ItemsSource)
+            int index = 0, group = -1;
+            var entries = new List<(object Item, int Index, int Group)>();
+            foreach (object entry in list.ItemsSource)
+            {
+                // A grouped list's entries are its groups, and their items are the rows.
+                if (list.IsGroupingEnabled && entry is IEnumerable items)
+                {
+                    group++;
+                    index = 0;
+                    foreach (object item in items) entries.Add((item, index++, group));
+                }
+                else entries.Add((entry, index++, group));
+            }
+            foreach (var (item, at, inGroup) in entries)
             {
                 DataTemplate? template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
                 object? content = template?.CreateContent();
@@ -171,7 +183,7 @@ namespace BrimeRia.Example
                     }
                 }
                 string text = string.Join(" | ", texts.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
-                rows.Add(new Row(item, text == "" ? item?.ToString() ?? "" : text, actions, index++));
+                rows.Add(new Row(item, text == "" ? item?.ToString() ?? "" : text, actions, at, inGroup));
             }
             return rows;
         }
@@ -302,7 +314,8 @@ namespace BrimeRia.Example
                     if (row.Text == text || row.Text.Split(" | ").Contains(text))
                     {
                         list.SelectedItem = row.Item;
-                        list.NotifyRowTapped(row.Index, null);
+                        if (row.Group < 0) list.NotifyRowTapped(row.Index, null);
+                        else list.NotifyRowTapped(row.Group, row.Index, null);
                         return;
                     }
                     foreach (var action in row.Actions)
@@ -319,11 +332,14 @@ namespace BrimeRia.Example
             foreach (var view in elements.OfType<View>())
             {
                 bool matches = NameOf(view) == text || (view is Label label && label.Text == text);
-                var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                // A finger on a label also reaches the view around it that takes taps.
+                View? target = view;
+                while (target != null && !target.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) target = target.Parent as View;
+                var tap = target?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (matches && tap != null)
                 {
                     var send = typeof(TapGestureRecognizer).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance).First(m => m.Name == "SendTapped");
-                    send.Invoke(tap, send.GetParameters().Length == 1 ? new object?[] { view } : new object?[] { view, null });
+                    send.Invoke(tap, send.GetParameters().Length == 1 ? new object?[] { target } : new object?[] { target, null });
                     return;
                 }
             }
