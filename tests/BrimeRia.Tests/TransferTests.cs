@@ -172,10 +172,15 @@ public class TransferTests : AppTest
     }
 
     [Fact]
-    public async Task ARequestNeedsAWarehouseAndTheNextOneAsksTheSame()
+    public async Task ARequestTakesScannedItemsAndNeedsAWarehouse()
     {
         await OpenTransfers("Module name transfer requests");
         await Tap("Search");
+        await Scan("7040000100273");
+        await Scan("7040000100341");   // on Kaffe's row page: Termokopp gets its own
+        await Type("CountField", "2");
+        Assert.Contains("- Kaffe 500 g | 1", await ScreenText());
+        Assert.Contains("- Termokopp | 2", await ScreenText());
         await Do("back");
         await Tap("Action send " + await Row("<- ??"));
         Assert.Contains("[alert] Transfer request cant be sent title", Host.Dialogs.Last());
@@ -184,7 +189,7 @@ public class TransferTests : AppTest
         await Tap("TransferBorder");
         await Tap("Nordlys Sentrallager");
         await Do("back");
-        await Tap("Search");
+        await Tap("Search");   // a new request asks the warehouse chosen last
         Assert.Contains("Nordlys Sentrallager", await ScreenText());
         Assert.Empty(Host.Errors);
     }
