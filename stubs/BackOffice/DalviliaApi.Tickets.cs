@@ -143,6 +143,8 @@ public static partial class DalviliaApi
     {
         var node = DalviliaState.ToNode(product);
         node["supplier"] = null;
+        // A ticket product without variants carries none, as the ticket type page reads it.
+        if (product.ProductVariants.Count == 0) node["product_variants"] = null;
         return node;
     }
 
