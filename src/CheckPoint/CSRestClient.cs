@@ -69,7 +69,7 @@ namespace CheckPoint
         /// Sends one prog (POST when a body is given) and returns the answer's text. A failed call
         /// comes back as an {"ERROR":...} answer with the status or the exception's message.
         /// </summary>
-        private async Task<string> callProg(string progAndParameters, HttpContent body = null)
+        internal async Task<string> callProg(string progAndParameters, HttpContent body = null)
         {
             if (mRouterUser != "" && mRouterPassword != "" && mClient.DefaultRequestHeaders.Authorization == null)
             {
@@ -111,7 +111,7 @@ namespace CheckPoint
         /// <summary>
         /// A barcode or item number as the service compares it: without spaces, URL-encoded.
         /// </summary>
-        private static string code(string barcode)
+        internal static string code(string barcode)
         {
             return HttpUtility.UrlEncode((barcode ?? "").Replace(" ", ""));
         }
