@@ -72,7 +72,7 @@ namespace BrimeRia.Example
             text.AppendLine("== " + page.Title + " ==");
             foreach (ToolbarItem item in page.ToolbarItems)
             {
-                text.AppendLine("toolbar: [" + (item.Text ?? item.IconImageSource?.ToString()) + "]");
+                text.AppendLine("toolbar: [" + (item.Text ?? item.IconImageSource?.ToString()) + "]" + (NameOf(item) is string name ? " " + name : ""));
             }
             if (Popup.Current is Popup popup)
             {
