@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Utilities;
 
 namespace CheckPoint
@@ -41,24 +38,7 @@ namespace CheckPoint
         {
             try
             {
-                string token = await getToken();
-                if (token == null)
-                {
-                    return null;
-                }
-                var request = new HttpRequestMessage()
-                {
-                    RequestUri = new Uri(mServerHostname + path),
-                    Method = HttpMethod.Get,
-                };
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-                var response = await mClient.SendAsync(request);
-                var responseBody = await response.Content.ReadAsStringAsync();
-                if (response.StatusCode == System.Net.HttpStatusCode.OK)
-                {
-                    return JsonConvert.DeserializeObject<List<T>>(responseBody);
-                }
-                return null;
+                return await getList<T>(path);
             }
             catch (Exception e)
             {

@@ -93,19 +93,6 @@ namespace CheckPoint
         }
 
         /// <summary>
-        /// A GET of a list; throws with the server's message when it is refused.
-        /// </summary>
-        async Task<List<T>> getList<T>(string path)
-        {
-            var (status, text) = await send(HttpMethod.Get, path);
-            if (status != HttpStatusCode.OK)
-            {
-                throw new Exception(errorText(status, text));
-            }
-            return JsonConvert.DeserializeObject<List<T>>(text) ?? new List<T>();
-        }
-
-        /// <summary>
         /// The filters parameter, URL-escaped, from property/value conditions.
         /// </summary>
         static string filters(params object[] conditions)

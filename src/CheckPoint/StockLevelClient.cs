@@ -57,22 +57,5 @@ namespace CheckPoint
             }
             return levels;
         }
-
-        async Task<List<T>> getList<T>(string path)
-        {
-            var request = new System.Net.Http.HttpRequestMessage
-            {
-                RequestUri = new Uri(mServerHostname + path),
-                Method = System.Net.Http.HttpMethod.Get
-            };
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await getToken());
-            var response = await mClient.SendAsync(request);
-            string text = await response.Content.ReadAsStringAsync();
-            if (response.StatusCode != System.Net.HttpStatusCode.OK)
-            {
-                throw new Exception(DalviliaRestClient.errorText(response.StatusCode, text));
-            }
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(text) ?? new List<T>();
-        }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Utilities;
 
 namespace CheckPoint
@@ -39,19 +36,7 @@ namespace CheckPoint
         {
             try
             {
-                var request = new HttpRequestMessage()
-                {
-                    RequestUri = new Uri(mServerHostname + path),
-                    Method = HttpMethod.Get,
-                };
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", await getToken());
-                var response = await mClient.SendAsync(request);
-                var responseBody = await response.Content.ReadAsStringAsync();
-                if (response.StatusCode == System.Net.HttpStatusCode.OK)
-                {
-                    return JsonConvert.DeserializeObject<List<User>>(responseBody);
-                }
-                return null;
+                return await getList<User>(path);
             }
             catch (Exception e)
             {

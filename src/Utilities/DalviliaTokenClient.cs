@@ -297,6 +297,27 @@ namespace Utilities
             return null;
         }
 
+
+        /// <summary>
+        /// A GET of a list with the Bearer token; throws with the server's message when it is
+        /// refused.
+        /// </summary>
+        protected async Task<List<T>> getList<T>(string path)
+        {
+            var request = new HttpRequestMessage
+            {
+                RequestUri = new Uri(mServerHostname + path),
+                Method = HttpMethod.Get
+            };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await getToken());
+            var response = await mClient.SendAsync(request);
+            string text = await response.Content.ReadAsStringAsync();
+            if (response.StatusCode != HttpStatusCode.OK)
+            {
+                throw new Exception(DalviliaRestClient.errorText(response.StatusCode, text));
+            }
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(text) ?? new List<T>();
+        }
     }
 
 }
