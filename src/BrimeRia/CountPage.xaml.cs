@@ -385,29 +385,37 @@ public partial class CountPage : ContentPage
     /// </summary>
     private async Task addFromResults(CheckPointSearchResults results, string code, string chooseTitle)
     {
+        CheckPointItem item = await chooseFromResults(this, results, code, chooseTitle);
+        if (item != null)
+        {
+            await addItem(item);
+        }
+    }
+
+    /// <summary>
+    /// The one item a search found, or the one the user picks of several; null after an error,
+    /// no hit or a cancelled choice, each told to the user on the page.
+    /// </summary>
+    internal static async Task<CheckPointItem> chooseFromResults(Page page, CheckPointSearchResults results, string code, string chooseTitle)
+    {
         if (results.items == null)
         {
-            await DisplayAlert(AppResources.AnErrorOccured, results.errorMessage?.ERROR + ": " + code, AppResources.OK);
-            return;
+            await page.DisplayAlert(AppResources.AnErrorOccured, results.errorMessage?.ERROR + ": " + code, AppResources.OK);
+            return null;
         }
         List<CheckPointItem> found = results.items.Where(i => i.errorMessage == null).ToList();
         if (found.Count == 0)
         {
-            await DisplayAlert(AppResources.UnknownBarcode, AppResources.BarcodeNotFound + ": " + code, AppResources.ScanAgain);
-            return;
+            await page.DisplayAlert(AppResources.UnknownBarcode, AppResources.BarcodeNotFound + ": " + code, AppResources.ScanAgain);
+            return null;
         }
-        CheckPointItem item = found[0];
-        if (found.Count > 1)
+        if (found.Count == 1)
         {
-            string[] names = found.Select(i => i.item.ArticleName + (i.item.ArticleName2 != null && i.item.ArticleName2 != "" ? " - " + i.item.ArticleName2 : "")).ToArray();
-            int index = Array.IndexOf(names, await DisplayActionSheet(chooseTitle, AppResources.Cancel, null, names));
-            if (index < 0)
-            {
-                return;
-            }
-            item = found[index];
+            return found[0];
         }
-        await addItem(item);
+        string[] names = found.Select(i => i.item.ArticleName + (i.item.ArticleName2 != null && i.item.ArticleName2 != "" ? " - " + i.item.ArticleName2 : "")).ToArray();
+        int index = Array.IndexOf(names, await page.DisplayActionSheet(chooseTitle, AppResources.Cancel, null, names));
+        return index < 0 ? null : found[index];
     }
 
     /// <summary>

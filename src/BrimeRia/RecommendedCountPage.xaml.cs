@@ -181,30 +181,12 @@ public partial class RecommendedCountPage : ContentPage
         try
         {
             CheckPointSearchResults results = await mItemClient.SearchForScannedItem(barcode);
-            if (results.items == null)
+            CheckPointItem item = await CountPage.chooseFromResults(this, results, barcode, AppResources.ScanProducedMoreThanOneProduct);
+            if (item != null)
             {
-                await DisplayAlert(AppResources.AnErrorOccured, results.errorMessage?.ERROR + ": " + barcode, AppResources.OK);
-                return;
+                // A scan counts one, as in the count documents.
+                await countItem(item, 1);
             }
-            List<CheckPointItem> found = results.items.Where(i => i.errorMessage == null).ToList();
-            if (found.Count == 0)
-            {
-                await DisplayAlert(AppResources.UnknownBarcode, AppResources.BarcodeNotFound + ": " + barcode, AppResources.ScanAgain);
-                return;
-            }
-            CheckPointItem item = found[0];
-            if (found.Count > 1)
-            {
-                string[] names = found.Select(i => i.item.ArticleName + (i.item.ArticleName2 != null && i.item.ArticleName2 != "" ? " - " + i.item.ArticleName2 : "")).ToArray();
-                int index = Array.IndexOf(names, await DisplayActionSheet(AppResources.ScanProducedMoreThanOneProduct, AppResources.Cancel, null, names));
-                if (index < 0)
-                {
-                    return;
-                }
-                item = found[index];
-            }
-            // A scan counts one, as in the count documents.
-            await countItem(item, 1);
         }
         catch (Exception ex)
         {
