@@ -93,6 +93,11 @@ public partial class DalviliaControllerPage : ContentPage
         await Navigation.PushAsync(new UserLoginPage());
     }
 
+    async void SettingsButton_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PushAsync(new SettingsPage());
+    }
+
     /// <summary>
     /// Each level signs out the levels below it too; the master user's sign-out removes the
     /// Dalvilia licence and returns to the back-office choice.
