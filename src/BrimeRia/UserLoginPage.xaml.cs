@@ -149,7 +149,7 @@ public partial class UserLoginPage : ContentPage
         }
 
         ListUser user = (ListUser)e.SelectedItem;
-        if (user.pin != null)
+        if (user != null && user.pin != null)
         {
             string result = await DisplayPromptAsync(AppResources.DalviliaSelectUser, AppResources.DalviliaInputPIN,
                                                 AppResources.OK, AppResources.Cancel, null, 4, Keyboard.Numeric, null);
@@ -174,6 +174,7 @@ public partial class UserLoginPage : ContentPage
             else
             {
                 await DisplayAlert(AppResources.DalviliaWrongPINTitle, AppResources.DalviliaWrongPIN, AppResources.OK);
+                UserList.SelectedItem = null;
             }
         }
     }

@@ -100,7 +100,7 @@ public class DalviliaSignInTests : AppTest
     }
 
     [Fact]
-    public async Task RightPinGivesTheLicenceAndTheMenuWrongPinDoesNot()
+    public async Task RightPinGivesTheLicenceAndTheMenuWrongPinDoesNotAndCanBeRetried()
     {
         await SignInToOslo();
         Host.Answers.Enqueue("4321");
@@ -109,11 +109,11 @@ public class DalviliaSignInTests : AppTest
         Assert.Contains("[alert] Dalvilia wrong PIN title", Host.Dialogs.Last());
         Assert.Equal("[]", await Setting("Modules"));   // the master user's sign-in holds no module
 
-        Host.Answers.Enqueue("4321");
-        await Tap("Ola Hansen");
+        Host.Answers.Enqueue("1234");
+        await Tap("Kari Nordmann");   // the same cashier again
         await Until("*Menu*");
 
-        Assert.Equal("Ola Hansen", await Setting("DalviliaUserName"));
+        Assert.Equal("Kari Nordmann", await Setting("DalviliaUserName"));
         var menu = await WaitFor<MenuPage>();
         var modules = await Ui(() => menu.Modules.Select(m => m.ModuleName).ToList());
         Assert.Contains("Module name item scan", modules);
