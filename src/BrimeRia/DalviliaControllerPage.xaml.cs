@@ -163,5 +163,7 @@ public partial class DalviliaControllerPage : ContentPage
     {
         mSettings.removeSetting("DalviliaUserName");
         mSettings.removeSetting("DalviliaUserId");
+        // The modules are granted at the cashier's sign-in, so they go with the cashier.
+        mLicenseSettings.resetLicense();
     }
 }

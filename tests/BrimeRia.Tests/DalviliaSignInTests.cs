@@ -137,6 +137,7 @@ public class DalviliaSignInTests : AppTest
         await Tap("Logout");
         Assert.Null(await Setting("StoreName"));
         Assert.Null(await Setting("DalviliaUserName"));
+        Assert.Null(await Setting("Modules"));   // the menu goes with the shop and cashier
         Assert.Contains("Dalvilia selected master user: nordlys", await ScreenText());
 
         Host.Answers.Enqueue("Logout masteruser");
