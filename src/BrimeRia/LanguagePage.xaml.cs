@@ -43,6 +43,7 @@ public partial class LanguagePage : ContentPage
         languages.Add(AppResources.LanguageSpanish);
 
 
+        Language.SelectedIndexChanged -= Language_SelectedIndexChanged;
         Language.ItemsSource = languages;
 
         // Several culture names can map to one entry, e.g. "en" and "en-GB" both select index 0.
@@ -83,6 +84,7 @@ public partial class LanguagePage : ContentPage
                 Language.SelectedIndex = 0;
                 break;
         }
+        Language.SelectedIndexChanged += Language_SelectedIndexChanged;
     }
 
     void Language_SelectedIndexChanged(System.Object sender, System.EventArgs e)
@@ -130,8 +132,8 @@ public partial class LanguagePage : ContentPage
 
     void updateLanguage(String code)
     {
-        // Setting SelectedIndex in OnAppearing also fires this handler; comparing with the stored
-        // code stops that from rebuilding the main page when nothing changed.
+        // OnAppearing sets SelectedIndex with the handler detached, so only a pick comes here;
+        // picking the stored language again rebuilds nothing.
         if (mSettings.getSetting("SelectedLanguage", "") != code)
         {
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(code);

@@ -1,4 +1,5 @@
 using Android.App;
+using BrimeRia.Example;
 using CheckPoint;
 using CommunityToolkit.Mvvm.Messaging;
 using LorvoTixMaui.Utilities;
@@ -41,6 +42,16 @@ public class HandheldTests : AppTest
         Assert.Equal("x", await Ui(() => settings.getSetting("NeverSaved", "x")));
         await Ui(() => { settings.removeSetting("showSalesAsTables"); return 0; });
         Assert.Equal("", await Ui(() => settings.getSetting("showSalesAsTables", "")));
+    }
+
+    [Fact]
+    public async Task OpeningLanguageAndGoingBackChangesNothing()
+    {
+        await Tap("SettingsButton");
+        await Tap("Language");
+        await Do("back");
+        Assert.Null(await Ui(() => new SettingService().getSetting("SelectedLanguage", null)));
+        Assert.IsType<SettingsPage>(await Ui(() => Screen.Current));
     }
 
     [Fact]
