@@ -432,6 +432,13 @@ public partial class CountPage : ContentPage
             row.guid = Guid.NewGuid().ToString();
             row.item = item;
             mCount.items.Add(row);
+            if (mItemClient is DalviliaRestClient)
+            {
+                // Dalvilia items carry no stock: it is asked for, by the variant when the item has one.
+                DalviliaCurrentStock stockInfo = item.item.VariantId != null && item.item.VariantId != "" ? await mItemClient.GetVariantStock(item.item.VariantId) : await mItemClient.GetStockValue(item.item.ArticleId);
+                item.item.minStock = stockInfo.minStock;
+                item.item.AvailableStock = stockInfo.currentStock;
+            }
         }
         if (useFloatOnReturns)
         {

@@ -74,7 +74,8 @@ public partial class RecommendedCountPage : ContentPage
             mIsFirstLoad = false;
             await lookupRecommendations();
         }
-        if (mCountedRow != null)
+        // A barcode scanned in CountRowPage is looked up before the counted row is sent.
+        if (mCountedRow != null && !mNewBarcodeScannedFromItemPage)
         {
             ItemCountRow row = mCountedRow;
             mCountedRow = null;
@@ -182,10 +183,17 @@ public partial class RecommendedCountPage : ContentPage
         {
             CheckPointSearchResults results = await mItemClient.SearchForScannedItem(barcode);
             CheckPointItem item = await CountPage.chooseFromResults(this, results, barcode, AppResources.ScanProducedMoreThanOneProduct);
+            ItemCountRow row = mCountedRow;
+            mCountedRow = null;
+            bool sameItem = row != null && item != null && row.item.Equals(item);
+            if (row != null && !sameItem && (row.hasBeenCounted || row.itemCount > 0))
+            {
+                await sendRow(row);
+            }
             if (item != null)
             {
-                // A scan counts one, as in the count documents.
-                await countItem(item, 1);
+                // A scan counts one, as in the count documents: a second scan of the item just counted adds one to it.
+                await countItem(item, sameItem ? row.itemCount + 1 : 1);
             }
         }
         catch (Exception ex)

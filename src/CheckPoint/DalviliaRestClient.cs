@@ -465,7 +465,7 @@ namespace CheckPoint
 
         /// <summary>
         /// One event per reason code: a positive code adds (a return as an order return), a
-        /// negative one removes, a neutral one sets the stock to the row's count.
+        /// negative one removes, a neutral one books its reason with no change to stock.
         /// </summary>
         List<object> adjustmentEvents(CountMode mode, string location, ItemCount count)
         {
@@ -482,7 +482,7 @@ namespace CheckPoint
                 }
                 else if (type == neutral)
                 {
-                    events.Add(stockEvent(entityType("StockEvent.StockEvent.CountStockEvent", "102"), location, count, group.Key, group, 1));
+                    events.Add(stockEvent(entityType("StockEvent.StockEvent.AddStockEvent", "100"), location, count, group.Key, group, 0));
                 }
                 else
                 {

@@ -97,6 +97,12 @@ public class DalviliaCountTests : CountTestBase
 
         Assert.Equal("19.000", Stock("1002"));
         Assert.Contains("Recommended counted items\n1", await ScreenText());
+
+        await Scan("7040000100341");
+        await Scan("7040000100341");                   // the same item again adds one
+        await Do("back");
+        Assert.Equal("2.000", Stock("1003"));
+        Assert.Contains("Recommended counted items\n2", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
@@ -106,12 +112,18 @@ public class DalviliaCountTests : CountTestBase
         await NewDocument("Module name stock adjustments");
         await Scan("7040000100341");
         await WaitFor<CountRowPage>();
+        Assert.Contains("In stock\n12", await ScreenText());
         await Type("ReasonCode", "Skadet vare");
         await Type("CountField", "2");
+        await Scan("7040000504170");                   // Lue Rød, 7 in stock
+        await WaitFor<CountRowPage>();
+        await Type("ReasonCode", "Korrigering");       // neutral: no change to stock
+        await Do("back");
         await Do("back");
         await Tap("Action send Adjustment reference1");
 
         Assert.Equal("10.000", Stock("1003"));
+        Assert.Equal("7.000", Stock("1004"));
         Assert.Empty(Host.Errors);
     }
 }
