@@ -249,10 +249,11 @@ namespace BrimeRia
                             case "Incoming Store transfers":
                                 if (!(licenseSettings.Settings.BackOfficeType == "Dalvilia" && storeName == BrimeRia.Resources.Strings.AppResources.DalviliaAllShops))
                                 {
-                                    module.ModuleName = BrimeRia.Resources.Strings.AppResources.ModuleName_StoreTransfers;
-                                    module.Description = BrimeRia.Resources.Strings.AppResources.ModuleDescription_StoreTransfers;
-                                    module.ImageURL = "incoming.png";
-                                    tempModules.Add(module);
+                                    SubscriptionModule storeTransfers = new SubscriptionModule();
+                                    storeTransfers.ModuleName = BrimeRia.Resources.Strings.AppResources.ModuleName_StoreTransfers;
+                                    storeTransfers.Description = BrimeRia.Resources.Strings.AppResources.ModuleDescription_StoreTransfers;
+                                    storeTransfers.ImageURL = "incoming.png";
+                                    tempModules.Add(storeTransfers);
                                     mCheckForIncomingTransfers = true;
                                 }
 

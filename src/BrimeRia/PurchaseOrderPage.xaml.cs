@@ -143,7 +143,7 @@ public partial class PurchaseOrderPage : ContentPage
             listRow.RequestedQuantity = row.expectedCount.ToString();
             if (mShowCostPrice && line.cost_price != null)
             {
-                listRow.CostPrice = AppResources.CostPriceInOrder + ": " + line.cost_price;
+                listRow.CostPrice = AppResources.CostPriceInOrder + ": " + (float.Parse(line.cost_price) / 100).ToString("0.00");
             }
             listRow.PickStatus = row.itemCount >= row.expectedCount ? 1 : 0;
             Items.Add(listRow);

@@ -105,7 +105,7 @@ public partial class PurchaseOrdersPage : ContentPage
         List<PurchaseOrderWithProducts> removeList = new List<PurchaseOrderWithProducts>();
 
         // The whole refresh depends on this call. If it throws, nothing is added, updated or
-        // removed, and the exception reaches OnAppearing.
+        // removed, and OnAppearing shows the error.
         List<PurchaseOrderWithProducts> newOrders = await mOrdersClient.GetOpenOrders();
 
         foreach (PurchaseOrderWithProducts new_order in newOrders)
@@ -211,7 +211,14 @@ public partial class PurchaseOrdersPage : ContentPage
             SetInputEnabled(false);
             aiLayout.IsVisible = true;
 
-            await updateCountListFromServer();
+            try
+            {
+                await updateCountListFromServer();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(AppResources.AnErrorOccured, ex.Message, AppResources.OK);
+            }
             updateCountList();
 
             LoadingIndicator.IsRunning = false;

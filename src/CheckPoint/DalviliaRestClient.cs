@@ -444,6 +444,11 @@ namespace CheckPoint
                         return await new StoreTransfersClient().requestTransfer(countToSend, mUserName);
                     case CountMode.IncomingStoreTransfer:
                     case CountMode.AcceptTransfers:
+                        if (countToSend.items.Count == 0)
+                        {
+                            // An empty document moves no stock, so nothing is posted.
+                            return result;
+                        }
                         return await postStockEvents(new List<object>
                         {
                             stockEvent(entityType("StockEvent.StockEvent.RemoveStockEvent", "101"), countToSend.sendingStoreId, countToSend, null, countToSend.items, -1),

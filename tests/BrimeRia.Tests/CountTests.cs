@@ -297,6 +297,21 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
     }
 
     [Fact]
+    public async Task IncomingTransfersGiveTwoMenuRowsAndUnreadablePurchaseOrdersAnAlert()
+    {
+        await Ui(() => { new SettingService().saveSetting("Modules", Modules("Incoming Store transfers", "Receive purchase orders")); return 0; });
+        await Tap("Settings");
+        await Tap("Menu");
+        Assert.Contains("- Module name incoming store transfers | Module description incoming store transfers\n- Module name receive purchase orders", await ScreenText());
+        Assert.Contains("- Module name store transfers | Module description store transfers", await ScreenText());
+
+        await Tap("Module name receive purchase orders");
+        Assert.Contains("An access token is required", LastDialog);
+        Assert.Contains("No active purchase orders found", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task ArchivedDocumentIsRestoredIntoItsModuleSentAgainAndDeleted()
     {
         await NewDocument("Module name inventory count");

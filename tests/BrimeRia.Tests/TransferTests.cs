@@ -27,7 +27,7 @@ public class TransferTests : AppTest
         ["Shops"] = JsonConvert.SerializeObject(Dalvilia.Accounts[0].Shops.Select(s => new { s.Id, stock_location_id = s.StockLocationId, s.Name, s.Address, s.Timezone })),
         ["Currency"] = "NOK", ["DefaultPriceRegion"] = "1",
         ["ItemStockLocation"] = "101", ["ItemStoreNumber"] = "11", ["StoreName"] = "Nordlys Oslo Sentrum", ["ShopTimeZone"] = "Europe/Oslo",
-        ["DalviliaUserId"] = "302", ["DalviliaUserName"] = "Ola Hansen",
+        ["DalviliaUserId"] = "302", ["DalviliaUserName"] = "Ola Hansen", ["ShowCostPrice"] = "true",
         ["Modules"] = JsonConvert.SerializeObject(DalviliaModules.Select(m => new { ModuleName = m, ModuleParameters = new[] { new { ParameterName = "Enabled", ParameterValue = "1" } } })),
     };
 
@@ -172,6 +172,26 @@ public class TransferTests : AppTest
     }
 
     [Fact]
+    public async Task AnEmptyRequestIsClosedWithoutAStockPost()
+    {
+        await OpenTransfers("Module name transfer requests");
+        await Tap("Search");
+        await Tap("TransferBorder");
+        await Tap("Nordlys Sentrallager");
+        await Do("back");
+        await Tap("Action send " + await Row("<- Nordlys Sentrallager"));
+
+        await AtShop("13");
+        await OpenTransfers("Module name accept transfers");
+        await Tap(await Row("-> Nordlys Oslo Sentrum"));
+        foreach (string status in new[] { "new request", "picking", "ready for pickup" })
+            await Tap("Transfer status " + status);
+        Assert.Contains("[alert] Sending succeeded title", Host.Dialogs.Last());
+        Assert.Contains("No transfer orders found", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task ARequestTakesScannedItemsAndNeedsAWarehouse()
     {
         await OpenTransfers("Module name transfer requests");
@@ -199,6 +219,7 @@ public class TransferTests : AppTest
     {
         await Tap("Module name receive purchase orders");
         await Tap("Kaffe uke 24");
+        Assert.Contains("Cost price in order: 60.00", await ScreenText());
         await Tap("Kaffe 500 g");
         await Tap("+");
         await Do("back");
