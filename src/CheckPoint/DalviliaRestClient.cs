@@ -444,6 +444,11 @@ namespace CheckPoint
                         return await new StoreTransfersClient().requestTransfer(countToSend, mUserName);
                     case CountMode.IncomingStoreTransfer:
                     case CountMode.AcceptTransfers:
+                        if (countToSend.items.Count == 0)
+                        {
+                            // An empty document moves no stock, so nothing is posted.
+                            return result;
+                        }
                         return await postStockEvents(new List<object>
                         {
                             stockEvent(entityType("StockEvent.StockEvent.RemoveStockEvent", "101"), countToSend.sendingStoreId, countToSend, null, countToSend.items, -1),
@@ -465,7 +470,7 @@ namespace CheckPoint
 
         /// <summary>
         /// One event per reason code: a positive code adds (a return as an order return), a
-        /// negative one removes, a neutral one sets the stock to the row's count.
+        /// negative one removes, a neutral one books its reason with no change to stock.
         /// </summary>
         List<object> adjustmentEvents(CountMode mode, string location, ItemCount count)
         {
@@ -482,7 +487,7 @@ namespace CheckPoint
                 }
                 else if (type == neutral)
                 {
-                    events.Add(stockEvent(entityType("StockEvent.StockEvent.CountStockEvent", "102"), location, count, group.Key, group, 1));
+                    events.Add(stockEvent(entityType("StockEvent.StockEvent.AddStockEvent", "100"), location, count, group.Key, group, 0));
                 }
                 else
                 {
