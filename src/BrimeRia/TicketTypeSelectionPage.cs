@@ -185,9 +185,15 @@ public partial class TicketTypeSelectionPage : ContentPage
 
     private void SelectTypes_Toggled(object sender, ToggledEventArgs e)
     {
-        // When the switch is on, all types are allowed, so the list is locked.
+        // When the switch is on, all types are allowed, so the picks are dropped and the list is
+        // locked.
         if (SelectTypesSwitch.IsToggled)
         {
+            mCaller?.SelectedTicketTypes.Clear();
+            foreach (ListTicketEvent l in Types)
+            {
+                l.IsSelected = false;
+            }
             TypeList.IsEnabled = false;
             this.Title = AppResources.Tickets_AllTypesAllowed;
         }

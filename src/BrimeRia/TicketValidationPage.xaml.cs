@@ -147,11 +147,12 @@ public partial class TicketValidationPage : ContentPage
         // example, "A/B/" becomes "A/B".
         if (SelectedSessions.Count() > 0)
         {
+            SessionLabel.Text = "";
             foreach (Session sess in SelectedSessions)
             {
                 if (sess.name != null)
                 {
-                    SessionLabel.Text = sess.name + "/";
+                    SessionLabel.Text = SessionLabel.Text + sess.name + "/";
                 }
                 else
                 {
@@ -186,9 +187,11 @@ public partial class TicketValidationPage : ContentPage
 
         this.Title = BrimeRia.Resources.Strings.AppResources.Tickets_ValidateTitle;
         
-        // A ticket chosen on the search page is validated as soon as this page reappears.
+        // A ticket chosen on the search page is validated as soon as this page reappears, its
+        // validity reset first as for a scan.
         if (ticketSelectedInSearch != "")
         {
+            isValidTicket = true;
             await validateTicketCode(ticketSelectedInSearch);
         }
 
@@ -689,16 +692,9 @@ public partial class TicketValidationPage : ContentPage
 					ticketId = evt.id;
 				}
 			}
-            // Any other format leaves ticketId empty and only sets the bad-code message.
-            if (ticketId != "")
-            {
-                await validateTicketCode(ticketId);
-            }
-            else
-            {
-                isValidTicket = false;
-                validationMessage = BrimeRia.Resources.Strings.AppResources.Tickets_BadTicketCode;
-            }
+            // Any other format leaves ticketId empty, which validateTicketCode refuses with the
+            // bad-code message.
+            await validateTicketCode(ticketId);
         });
     }
 

@@ -60,6 +60,19 @@ public class TicketTests : AppTest
         await Tap("Tickets select event and session");
         Assert.Contains("Tickets select event and session message", Host.Dialogs.Last());
         Assert.IsType<TicketEventAndSessionsPage>(await Ui(() => Screen.Current));
+
+        // Switching all types back on drops the picks; both chosen sessions head validation.
+        await Tap("Tickets allowed ticket types");
+        await Tap("SelectTypesSwitch");
+        await Tap("Dagsbillett - Barn");
+        await Tap("SelectTypesSwitch");
+        await Do("back");
+        Assert.Contains("Tickets all types allowed", await ScreenText());
+        await Tap("Lørdag");
+        await Tap("Søndag");
+        await Tap("Tickets select event and session");
+        await WaitFor<TicketValidationPage>();
+        Assert.Contains("Lørdag/Søndag", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
@@ -130,6 +143,7 @@ public class TicketTests : AppTest
     public async Task EmailSearchListsTheBuyersTicketsAndAPickedOneIsValidated()
     {
         await ValidateLordag();
+        await Scan("ticket;x;99999");
         await Tap("searchwhite.png");
         await WaitFor<TicketSearchPage>();
 
@@ -150,6 +164,8 @@ public class TicketTests : AppTest
         Assert.Contains("Tickets ticket is good", await ScreenText());
         await Tap("Tickets check in");
         Assert.Equal("1", Checkedin("70006"));
+        await Scan("12345");
+        Assert.Contains("Tickets bad ticket code", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
