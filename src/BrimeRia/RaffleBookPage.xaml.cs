@@ -59,7 +59,7 @@ public partial class RaffleBookPage : ContentPage
 
     private void AddButton_Clicked(object sender, EventArgs e)
     {
-        if (!int.TryParse(StartingNumber.Text, out int first) || !int.TryParse(LastNumber.Text, out int last))
+        if (!int.TryParse(StartingNumber.Text, out int first) || !int.TryParse(LastNumber.Text, out int last) || last < first)
         {
             return;
         }

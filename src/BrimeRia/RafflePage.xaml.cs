@@ -179,6 +179,9 @@ public partial class RafflePage : ContentPage
             NumberOfTickets.Text = "";
             NumberOfTickets.IsEnabled = true;
             NumberOfPrizes.IsEnabled = true;
+            useRaffleBooks = false;
+            UseRaffleBooksLabel.IsVisible = false;
+            ToolbarItems[0].IconImageSource = "rafflebooks.png";
             numberOfPrizes = 0;
             numberOfTickets = 0;
             drawFinished = false;
@@ -293,9 +296,9 @@ public partial class RafflePage : ContentPage
     {
         if ((NumberOfPrizes.Text.Length > 0))
         {
-            // Int32.Parse throws on text that is not a whole number, even with the numeric
-            // keyboard.
-            numberOfPrizes = Int32.Parse(NumberOfPrizes.Text);
+            // Text that is not a whole number, even with the numeric keyboard, reads as 0 like an
+            // empty field.
+            Int32.TryParse(NumberOfPrizes.Text, out numberOfPrizes);
             
         }
         else
@@ -303,6 +306,7 @@ public partial class RafflePage : ContentPage
             numberOfPrizes = 0;
         }
 
+        DrawButton.IsEnabled = false;
         if (numberOfPrizes > 0 && numberOfTickets > 0)
         {
             if (numberOfTickets >= numberOfPrizes)
@@ -316,13 +320,14 @@ public partial class RafflePage : ContentPage
     {
         if ((NumberOfTickets.Text.Length > 0))
         {
-            numberOfTickets = Int32.Parse(NumberOfTickets.Text);
+            Int32.TryParse(NumberOfTickets.Text, out numberOfTickets);
 
         }
         else
         {
             numberOfTickets = 0;
         }
+        DrawButton.IsEnabled = false;
         if (numberOfPrizes > 0 && numberOfTickets > 0)
         {
             if (numberOfTickets >= numberOfPrizes)

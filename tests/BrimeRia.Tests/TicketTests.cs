@@ -186,6 +186,13 @@ public class TicketTests : AppTest
     public async Task RaffleOverATypedNumberOfTicketsDrawsDistinctWinners()
     {
         await Tap("Module name raffles");
+        // Start is enabled only while tickets >= prizes > 0; a non-whole number counts as none.
+        await Type("NumberOfPrizes", "3");
+        await Type("NumberOfTickets", "10");
+        await Type("NumberOfTickets", "1.5");
+        Assert.Contains("[Raffles start raffle] (disabled)", await ScreenText());
+        await Type("NumberOfTickets", "2");
+        Assert.Contains("[Raffles start raffle] (disabled)", await ScreenText());
         await Type("NumberOfPrizes", "2");
         await Type("NumberOfTickets", "3");
 
@@ -212,7 +219,11 @@ public class TicketTests : AppTest
         await Type("StartingNumber", "10");
         await Type("LastNumber", "10");
         await Tap("Raffle books add raffle book");
+        await Type("StartingNumber", "30");
+        await Type("LastNumber", "25");
+        await Tap("Raffle books add raffle book");   // refused: last below first
         string screen = await ScreenText();
+        Assert.DoesNotContain("30 - 25", screen);
         Assert.Contains("- Raffle books yellow A | 1 - 2 | 2 Raffle books tickets added", screen);
         Assert.Contains("- Raffle books red B | 10 - 10 | 1 Raffle books ticket added", screen);
         await Do("back");
@@ -223,6 +234,11 @@ public class TicketTests : AppTest
         var winners = await DrawAll(2);
         Assert.Equal(2, winners.Distinct().Count());
         Assert.All(winners, w => Assert.Contains(w, new[] { "Raffle books yellow A 1", "Raffle books yellow A 2", "Raffle books red B 10" }));
+
+        // The next raffle is typed again.
+        await Type("NumberOfTickets", "5");
+        await Type("NumberOfPrizes", "2");
+        Assert.All(await DrawAll(2), w => Assert.InRange(int.Parse(w), 1, 5));
         Assert.Empty(Host.Errors);
     }
 }
