@@ -60,6 +60,19 @@ public class TicketTests : AppTest
         await Tap("Tickets select event and session");
         Assert.Contains("Tickets select event and session message", Host.Dialogs.Last());
         Assert.IsType<TicketEventAndSessionsPage>(await Ui(() => Screen.Current));
+
+        // Switching all types back on drops the picks; both chosen sessions head validation.
+        await Tap("Tickets allowed ticket types");
+        await Tap("SelectTypesSwitch");
+        await Tap("Dagsbillett - Barn");
+        await Tap("SelectTypesSwitch");
+        await Do("back");
+        Assert.Contains("Tickets all types allowed", await ScreenText());
+        await Tap("Lørdag");
+        await Tap("Søndag");
+        await Tap("Tickets select event and session");
+        await WaitFor<TicketValidationPage>();
+        Assert.Contains("Lørdag/Søndag", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
@@ -130,6 +143,7 @@ public class TicketTests : AppTest
     public async Task EmailSearchListsTheBuyersTicketsAndAPickedOneIsValidated()
     {
         await ValidateLordag();
+        await Scan("ticket;x;99999");
         await Tap("searchwhite.png");
         await WaitFor<TicketSearchPage>();
 
@@ -150,6 +164,8 @@ public class TicketTests : AppTest
         Assert.Contains("Tickets ticket is good", await ScreenText());
         await Tap("Tickets check in");
         Assert.Equal("1", Checkedin("70006"));
+        await Scan("12345");
+        Assert.Contains("Tickets bad ticket code", await ScreenText());
         Assert.Empty(Host.Errors);
     }
 
@@ -170,6 +186,13 @@ public class TicketTests : AppTest
     public async Task RaffleOverATypedNumberOfTicketsDrawsDistinctWinners()
     {
         await Tap("Module name raffles");
+        // Start is enabled only while tickets >= prizes > 0; a non-whole number counts as none.
+        await Type("NumberOfPrizes", "3");
+        await Type("NumberOfTickets", "10");
+        await Type("NumberOfTickets", "1.5");
+        Assert.Contains("[Raffles start raffle] (disabled)", await ScreenText());
+        await Type("NumberOfTickets", "2");
+        Assert.Contains("[Raffles start raffle] (disabled)", await ScreenText());
         await Type("NumberOfPrizes", "2");
         await Type("NumberOfTickets", "3");
 
@@ -196,7 +219,11 @@ public class TicketTests : AppTest
         await Type("StartingNumber", "10");
         await Type("LastNumber", "10");
         await Tap("Raffle books add raffle book");
+        await Type("StartingNumber", "30");
+        await Type("LastNumber", "25");
+        await Tap("Raffle books add raffle book");   // refused: last below first
         string screen = await ScreenText();
+        Assert.DoesNotContain("30 - 25", screen);
         Assert.Contains("- Raffle books yellow A | 1 - 2 | 2 Raffle books tickets added", screen);
         Assert.Contains("- Raffle books red B | 10 - 10 | 1 Raffle books ticket added", screen);
         await Do("back");
@@ -207,6 +234,11 @@ public class TicketTests : AppTest
         var winners = await DrawAll(2);
         Assert.Equal(2, winners.Distinct().Count());
         Assert.All(winners, w => Assert.Contains(w, new[] { "Raffle books yellow A 1", "Raffle books yellow A 2", "Raffle books red B 10" }));
+
+        // The next raffle is typed again.
+        await Type("NumberOfTickets", "5");
+        await Type("NumberOfPrizes", "2");
+        Assert.All(await DrawAll(2), w => Assert.InRange(int.Parse(w), 1, 5));
         Assert.Empty(Host.Errors);
     }
 }
