@@ -112,6 +112,7 @@ namespace BrimeRia
             // Limits the range to today and back to 365 days; the handlers below also keep
             // FromDate at or before ToDate.
             ToDate.MaximumDate = DateTime.Now.Date;
+            FromDate.MaximumDate = DateTime.Now.Date;
             FromDate.MinimumDate = DateTime.Now.AddDays(-365);
 
             // Selects the back-office system. Any value other than the two handled leaves
@@ -177,10 +178,6 @@ namespace BrimeRia
         /// </summary>
         async void getSalesForPeriod(DateTime startDate, DateTime endDate)
         {
-            // Clears the list first so an overlapping call or a new range never appends to old
-            // rows.
-            Turnovers.Clear();
-
             Title = BrimeRia.Resources.Strings.AppResources.DailySalesTitle + " " + startDate.ToString("dd.MM") + "-" + endDate.ToString("dd.MM");
             int numberOfCustomers = 0;
             double totalAmount = 0;
@@ -201,6 +198,9 @@ namespace BrimeRia
             try
             {
                 List<Turnover> turnoverList = await turnoverClient.GetTurnover(mStoreID, startDate, endDate);
+                // Cleared once the answer is in, so an overlapping call or a new range never
+                // appends to old rows.
+                Turnovers.Clear();
                 if (turnoverList.Count > 0)
                 {
                     NoSalesLabel.IsVisible = false;

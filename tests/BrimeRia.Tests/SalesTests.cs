@@ -165,6 +165,18 @@ public class SalesTests : ShopClockTest
     }
 
     [Fact]
+    public async Task AFromDateAfterTodayIsHeldAtTodayAndEachDayIsListedOnce()
+    {
+        await Tap("Sales");
+        await Tap("Check sales");
+        await WaitFor<DailySalesPage>();
+        await Type("FromDate", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"));
+        await Type("ToDate", DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"));
+        var days = Days(DateTime.Today, DateTime.Today);
+        Assert.Equal(DayRows(days), await Shown("DailySales", DayRows(days)));
+    }
+
+    [Fact]
     public async Task ASaleJustAfterMidnightCountsOnItsOwnDay()
     {
         var yesterday = DateTime.Today.AddDays(-1);
