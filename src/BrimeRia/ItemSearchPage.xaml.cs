@@ -89,11 +89,16 @@ public partial class ItemSearchPage : ContentPage
 	}
 
 	/// <summary>
-	/// A 13-digit code starting 20-25 is a price code: its item is "20" plus the six digits after
-	/// the prefix, and ItemViewPage computes the price from the whole code.
+	/// A markdown label's QR code "969.item.type.value" looks up its item. A 13-digit code
+	/// starting 20-25 is a price code: its item is "20" plus the six digits after the prefix, and
+	/// ItemViewPage computes the price from the whole code.
 	/// </summary>
 	private async void handleScan(string barcode)
 	{
+		if (barcode.StartsWith("969."))
+		{
+			barcode = barcode.Split('.')[1];
+		}
 		mBarcode = barcode;
 		ItemViewPage page = new ItemViewPage();
 		page.mParent = this;

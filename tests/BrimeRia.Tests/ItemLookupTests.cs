@@ -69,6 +69,8 @@ public class ItemLookupTests : AppTest
         await ShownWith("Kaffe 500 g");
         await Scan("7040000100341");
         await ShownWith("Termokopp");
+        await Scan("969.7040000100273.1.5000");     // a markdown label's QR code
+        await ShownWith("Kaffe 500 g");
         await Do("back");
         Assert.IsType<ItemSearchPage>(Screen.Current);
         Assert.Empty(Host.Errors);
