@@ -343,7 +343,7 @@ public partial class MarkdownPage : ContentPage
                 }
             }
             else if (mItem != null
-                     && float.TryParse(SelectedProductPrice.Text.Replace(',', '.'), System.Globalization.NumberStyles.Any, ci, out float itemPrice)
+                     && float.TryParse(mItem.item.Price.Replace(',', '.'), System.Globalization.NumberStyles.Any, ci, out float itemPrice)
                      && discount > itemPrice)
             {
                 discount = itemPrice;
@@ -365,7 +365,7 @@ public partial class MarkdownPage : ContentPage
             var ci = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
             ci.NumberFormat.CurrencyDecimalSeparator = ".";
             float.TryParse(DiscountValue.Text.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float discount);
-            if (float.TryParse(mItem.item.Price, System.Globalization.NumberStyles.Any, ci, out float itemPrice))
+            if (float.TryParse(mItem.item.Price.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float itemPrice))
             {
                 float newPrice = 0;
                 switch (TypePicker.SelectedIndex)

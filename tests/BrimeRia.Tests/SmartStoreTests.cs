@@ -95,6 +95,22 @@ public class SmartStoreTests : AppTest
     }
 
     [Fact]
+    public async Task AMarkdownIsReckonedFromTheCommaPriceAndAnAmountIsHeldAtIt()
+    {
+        await BehindTheLicence();
+        await Ui(() => { new SettingService().saveSetting("Currency", "NOK"); return 0; });
+        await Open(new MarkdownPage());
+        await Scan("7041234100015");                        // 59,90 in the running campaign
+        await Type("DiscountValue", "25");
+        Assert.Matches("44[.,]93", await ScreenText());
+        await Type("TypePicker", "Markdown markdown value amount");
+        await Type("DiscountValue", "200");
+        Assert.Contains("DiscountValue: 59,90", await ScreenText());
+        Assert.Contains("resulting price\n0 NOK", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task AnItemCopiedFromTheMasterGetsANewPriceAndLabels()
     {
         await BehindTheLicence();
