@@ -42,7 +42,7 @@ namespace BrimeRia;
             discoveryComplete = true;
             // Input is re-enabled only when discovery finishes; after an error only the alert is
             // shown.
-            MainThread.BeginInvokeOnMainThread(() => printerPage.SetInputEnabled(true));
+            MainThread.BeginInvokeOnMainThread(() => { printerPage.SetInputEnabled(true); printerPage.refreshPrinters(); });
         }
 
 

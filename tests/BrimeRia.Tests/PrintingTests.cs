@@ -59,6 +59,15 @@ public class PrintingTests : AppTest
     }
 
     [Fact]
+    public async Task DiscoveryThatFindsNoPrinterSaysSo()
+    {
+        Environment.SetEnvironmentVariable("ZEBRA_PRINTERS", null);
+        await Tap("androidsettings");
+        await Tap("Settings printer settings");
+        await Host.WaitUntil(() => Example.Screen.Current is PrinterPage page && page.FindByName<Label>("NoPrintersLabel").IsVisible, TimeSpan.FromSeconds(15));
+    }
+
+    [Fact]
     public async Task PickingADiscoveredPrinterStoresItAndCalibrateAndAlignReachIt()
     {
         await OpenPrinterSetup();
