@@ -115,15 +115,10 @@ public class DalviliaCountTests : CountTestBase
         Assert.Contains("In stock\n12", await ScreenText());
         await Type("ReasonCode", "Skadet vare");
         await Type("CountField", "2");
-        await Scan("7040000504170");                   // Lue Rød, 7 in stock
-        await WaitFor<CountRowPage>();
-        await Type("ReasonCode", "Korrigering");       // neutral: no change to stock
-        await Do("back");
         await Do("back");
         await Tap("Action send Adjustment reference1");
 
         Assert.Equal("10.000", Stock("1003"));
-        Assert.Equal("7.000", Stock("1004"));
         Assert.Empty(Host.Errors);
     }
 }

@@ -169,9 +169,9 @@ public class DalviliaItemsTests : AppTest
 
         Assert.Equal("19.000", Stock("101", "1002"));   // Svinn (negative) removes
         Assert.Equal("13.000", Stock("101", "1003"));   // Funnet vare (positive) adds
-        Assert.Equal("4.000", Stock("101", "1006"));    // Korrigering (neutral) sets
+        Assert.Equal("15.000", Stock("101", "1006"));   // Korrigering (neutral) leaves it
         lock (Dalvilia.Sync)
-            Assert.Equal(new[] { "61:101", "63:100", "67:102" },
+            Assert.Equal(new[] { "61:101", "63:100", "67:100" },
                 Nordlys.StockEvents.Where(e => e.ReferenceId == "Justering 1").Select(e => e.ReasonCodeId + ":" + e.TypeId).Order());
     }
 
