@@ -677,7 +677,7 @@ namespace CheckPoint
                         }
                     }
 
-                    // UseKPI is only ever set here; removeParameters clears it.
+                    // UseKPI is only ever set here; removeParameters and removeModules clear it.
                     if (mc.ModuleName == "KPI figures")
                     {
                         mSettingsAdapter.saveSetting("UseKPI", "true");
@@ -720,6 +720,7 @@ namespace CheckPoint
             this.Modules.Clear();
             mSettingsAdapter.removeSetting("LicenseName");
             mSettingsAdapter.removeSetting("Modules");
+            mSettingsAdapter.removeSetting("UseKPI");
         }
 
         /// <summary>

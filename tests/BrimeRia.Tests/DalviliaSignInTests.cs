@@ -138,6 +138,7 @@ public class DalviliaSignInTests : AppTest
         Assert.Null(await Setting("StoreName"));
         Assert.Null(await Setting("DalviliaUserName"));
         Assert.Null(await Setting("Modules"));   // the menu goes with the shop and cashier
+        Assert.Null(await Setting("UseKPI"));    // and so do the sales figures
         Assert.Contains("Dalvilia selected master user: nordlys", await ScreenText());
 
         Host.Answers.Enqueue("Logout masteruser");
