@@ -421,9 +421,15 @@ public partial class CountPage : ContentPage
     /// <summary>
     /// A scan counts one: a new row starts at 1, an item already in a row adds 1 to it, unless
     /// every scan gets its own row (AddRowForEachItem). The row then opens in CountRowPage.
+    /// An item expired for ordering is refused in Ordering, as in SearchToTransferPage.
     /// </summary>
     private async Task addItem(CheckPointItem item)
     {
+        if (mCountMode == CountMode.Ordering && item.item.orderingstatus == "2")
+        {
+            await DisplayAlert(AppResources.ExpiredProductTitle, AppResources.ExpiredProductMessageText, AppResources.OK);
+            return;
+        }
         ItemCountRow row = mAddRowForEachItem ? null : mCount.items.FirstOrDefault(r => r.item.Equals(item));
         bool scannedBefore = row != null;
         if (row == null)

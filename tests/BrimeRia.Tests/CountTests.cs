@@ -93,6 +93,7 @@ public class DalviliaCountTests : CountTestBase
 
         await Tap("Kaffe 500 g");
         await WaitFor<CountRowPage>();
+        Assert.Contains("In stock\n21", await ScreenText());
         await Type("CountField", "19");
 
         Assert.Equal("19.000", Stock("1002"));
@@ -103,6 +104,18 @@ public class DalviliaCountTests : CountTestBase
         await Do("back");
         Assert.Equal("2.000", Stock("1003"));
         Assert.Contains("Recommended counted items\n2", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task OrderingRefusesAnItemExpiredForOrdering()
+    {
+        await NewDocument("Module name ordering");
+        await Scan("7040000100655");
+        Assert.Contains("Expired product title", LastDialog);
+        Assert.Empty(await Ui(() => new ItemCountStore(CountMode.Ordering).getCounts().SelectMany(c => c.items).ToList()));
+        await Scan("7040000100273");
+        await WaitFor<CountRowPage>();
         Assert.Empty(Host.Errors);
     }
 
