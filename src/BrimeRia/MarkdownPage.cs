@@ -297,6 +297,7 @@ public partial class MarkdownPage : ContentPage
     {
         mItem = item;
         SelectedProduct.Text = mItem.item.ArticleName;
+        SelectedProductText2.Text = mItem.item.ArticleName2;
         if (mPriceCode == "")
         {
             SelectedProductPrice.Text = setPriceText(mItem.item.Price);

@@ -413,6 +413,7 @@ public partial class TicketValidationPage : ContentPage
             TicketType.Text = "";
             TicketPrice.Text = "";
             TicketDescription.Text = "";
+            TicketEmail.Text = "";
             TicketImage.Source = "tickets.png";
         }
     }

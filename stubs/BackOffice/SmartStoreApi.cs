@@ -556,12 +556,8 @@ public static class SmartStoreApi
         Reply ItemInfo(Call c)
         {
             string code = c.Para(1);
-            var all = Match(code).ToList();
-            var inStore = all.Where(a => c.Store.Items.ContainsKey(a.Id)).ToList();
-            if (inStore.Count == 0)
-                return all.Count > 0
-                    ? Error($"Varen {code} finnes ikke i butikk {c.Store.Number}, men i hovedregisteret")
-                    : Error($"Ukjent strekkode eller varenummer: {code}");
+            // A code that the store doesn't hold is no error: it finds no items.
+            var inStore = Match(code).Where(a => c.Store.Items.ContainsKey(a.Id)).ToList();
             return Ok(ItemList(inStore.Count, inStore, c.Store));
         }
 

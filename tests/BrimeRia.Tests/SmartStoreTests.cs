@@ -82,15 +82,21 @@ public class SmartStoreTests : AppTest
     }
 
     [Fact]
-    public async Task AnUnknownBarcodeGivesTheServersError()
+    public async Task AnUnknownBarcodeIsNotFoundAndAnUnreachableServerAnError()
     {
         await BehindTheLicence();
-        await Open(new ItemViewPage { Barcode = "7041234999999" });
-        await Open(new ItemViewPage { Barcode = "7041234200012" });   // only in the head-office register
+        await Open(new MarkdownPage());
+        await Scan("7041234100046");
+        Assert.Contains("Glassfiberskaft", await ScreenText());
+        await Scan("7041234100039");                        // Cola has no second line
+        Assert.DoesNotContain("Glassfiberskaft", await ScreenText());
+        await Scan("7049999999999");
+        Assert.Contains("[alert] Unknown barcode", Host.Dialogs.Last());
+        Assert.IsType<MarkdownPage>(await Ui(() => Example.Screen.Current));
 
-        Assert.Contains(Host.Dialogs, d => d.Contains("Ukjent strekkode eller varenummer: 7041234999999: 7041234999999"));
-        Assert.Contains(Host.Dialogs, d => d.Contains("Varen 7041234200012 finnes ikke i butikk 1, men i hovedregisteret"));
-        Assert.IsNotType<ItemViewPage>(await Ui(() => Example.Screen.Current));
+        await BehindTheLicence(("ServerAddress", "http://127.0.0.1:9"));
+        await Open(new ItemViewPage { Barcode = "7041234100015" });
+        Assert.Contains(Host.Dialogs, d => d.Contains("[alert] An error occured"));
         Assert.Empty(Host.Errors);
     }
 

@@ -162,10 +162,13 @@ public class TicketTests : AppTest
         await Tap("Tickets season ticket");
         await WaitFor<TicketValidationPage>();
         Assert.Contains("Tickets ticket is good", await ScreenText());
-        await Tap("Tickets check in");
-        Assert.Equal("1", Checkedin("70006"));
+        Assert.Contains("Email: kari.kunde@example.com", await ScreenText());
         await Scan("12345");
         Assert.Contains("Tickets bad ticket code", await ScreenText());
+        Assert.DoesNotContain("Email:", await ScreenText());
+        await Scan("ticket;x;70006");
+        await Tap("Tickets check in");
+        Assert.Equal("1", Checkedin("70006"));
         Assert.Empty(Host.Errors);
     }
 
