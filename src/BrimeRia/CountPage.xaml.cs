@@ -419,6 +419,19 @@ public partial class CountPage : ContentPage
     }
 
     /// <summary>
+    /// Dalvilia items carry no stock: it is asked for, by the variant when the item has one.
+    /// </summary>
+    internal static async Task askStock(BOSearchClient client, CheckPointItem item)
+    {
+        if (client is DalviliaRestClient)
+        {
+            DalviliaCurrentStock stockInfo = item.item.VariantId != null && item.item.VariantId != "" ? await client.GetVariantStock(item.item.VariantId) : await client.GetStockValue(item.item.ArticleId);
+            item.item.minStock = stockInfo.minStock;
+            item.item.AvailableStock = stockInfo.currentStock;
+        }
+    }
+
+    /// <summary>
     /// A scan counts one: a new row starts at 1, an item already in a row adds 1 to it, unless
     /// every scan gets its own row (AddRowForEachItem). The row then opens in CountRowPage.
     /// An item expired for ordering is refused in Ordering, as in SearchToTransferPage.
@@ -438,13 +451,7 @@ public partial class CountPage : ContentPage
             row.guid = Guid.NewGuid().ToString();
             row.item = item;
             mCount.items.Add(row);
-            if (mItemClient is DalviliaRestClient)
-            {
-                // Dalvilia items carry no stock: it is asked for, by the variant when the item has one.
-                DalviliaCurrentStock stockInfo = item.item.VariantId != null && item.item.VariantId != "" ? await mItemClient.GetVariantStock(item.item.VariantId) : await mItemClient.GetStockValue(item.item.ArticleId);
-                item.item.minStock = stockInfo.minStock;
-                item.item.AvailableStock = stockInfo.currentStock;
-            }
+            await askStock(mItemClient, item);
         }
         if (useFloatOnReturns)
         {

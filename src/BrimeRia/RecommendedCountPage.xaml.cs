@@ -204,13 +204,7 @@ public partial class RecommendedCountPage : ContentPage
 
     private async Task countItem(CheckPointItem item, int count)
     {
-        if (mItemClient is DalviliaRestClient)
-        {
-            // Dalvilia items carry no stock: it is asked for before the row opens, as in CountPage.addItem.
-            DalviliaCurrentStock stockInfo = item.item.VariantId != null && item.item.VariantId != "" ? await mItemClient.GetVariantStock(item.item.VariantId) : await mItemClient.GetStockValue(item.item.ArticleId);
-            item.item.minStock = stockInfo.minStock;
-            item.item.AvailableStock = stockInfo.currentStock;
-        }
+        await CountPage.askStock(mItemClient, item);
         ItemCountRow row = new ItemCountRow();
         row.guid = Guid.NewGuid().ToString();
         row.item = item;
