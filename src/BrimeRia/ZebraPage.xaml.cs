@@ -59,9 +59,8 @@ namespace BrimeRia;
             ListPrinter newPrinter = new ListPrinter();
             newPrinter.address = printer.Address;
 
-            // The indexer throws KeyNotFoundException when the key is absent; that exception is
-            // not caught here, outside the try.
-            if (printer.DiscoveryDataMap["PORT_NUMBER"] != null)
+            // Discovery data without a port leaves the port unset.
+            if (printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") != null)
             {
                 newPrinter.port = printer.DiscoveryDataMap["PORT_NUMBER"];
             }
@@ -83,7 +82,7 @@ namespace BrimeRia;
                             newPrinter.name = printer.DiscoveryDataMap["SYSTEM_NAME"];
 
                             // When no port is in the discovery data the lookup uses 6101.
-                            newPrinter.friendlyName =printerPage.mPrintController.getFriendlyName(PrinterType.Network, printer.Address, printer.DiscoveryDataMap["PORT_NUMBER"] ?? "6101");
+                            newPrinter.friendlyName =printerPage.mPrintController.getFriendlyName(PrinterType.Network, printer.Address, printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") ?? "6101");
 
                             // The product name is the fallback when no friendly name is known; the
                             // address is the fallback for an empty system name.
