@@ -142,6 +142,22 @@ public class LabelTests : AppTest
     }
 
     [Fact]
+    public async Task JewelleryLabelInEurosPrintsTheVariantInUtf8()
+    {
+        await Ui(() => { var s = new SettingService(); s.saveSetting("Currency", "EUR"); s.saveSetting("SelectedLabelFormat", ((int)LabelType.ZD_12By55mm).ToString()); return 0; });
+        await Tap("Module name item scan");
+        await Scan("7040000504170");
+        await Host.WaitUntil(() => Example.Screen.Current is ItemViewPage page && page.mItem?.item?.ArticleName2 == "Rød", TimeSpan.FromSeconds(15));
+
+        await PrintFromItemView("Select price labels", "1");
+        await mPrinter.WaitFor("^XZ");
+        string zpl = mPrinter.Received;
+        Assert.Contains("^CI0,21,36^FD$199,00^FS", zpl);
+        Assert.StartsWith("^CI28", zpl[zpl.LastIndexOf("^CI", zpl.IndexOf("^FDRød"))..]);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task MarkdownLabelCarriesTheNewPricePromotionAndQrCode()
     {
         await Ui(() => { new SettingService().removeSetting("SelectedPrinterType"); return 0; });

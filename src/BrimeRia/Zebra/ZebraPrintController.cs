@@ -908,9 +908,7 @@ namespace BrimeRia.Zebra
                         }
                     }
 
-                    // Only an empty string is tested here. The non-rotated branch also checks for
-                    // null.
-                    if (aItem.beforePrice != "")
+                    if (aItem.beforePrice != null && aItem.beforePrice != "")
                     {
                         // The before-price drops a zero fraction: "49.00" becomes "49", and
                         // "49.50" becomes "49,50".
@@ -1121,8 +1119,9 @@ namespace BrimeRia.Zebra
                 //Print Pris nederst
                 zebracommand += leftPosBottom3;
                 // The price uses a fixed 18-dot font. The price/priceWidth font built above is
-                // used for the variant line instead.
-                zebracommand += defaultLabelFont18 + cicommand + "^FD" + tekst1 + "^FS";
+                // used for the variant line instead. ^CI28 after it gives the name and variant
+                // UTF-8 again after the euro's ^CI0.
+                zebracommand += defaultLabelFont18 + cicommand + "^FD" + tekst1 + "^FS^CI28";
 
                 // Print varenavn eller varebeskrivelse
                 zebracommand += leftPosBottom;
@@ -1131,7 +1130,7 @@ namespace BrimeRia.Zebra
                 zebracommand += header + "^FB" + labelBodyWidthInt.ToString() + ",2,0,L,0" + "^FD" + aItem.itemName + "^FS";
 
 
-                if (aItem.variantName != "")
+                if (aItem.variantName != null && aItem.variantName != "")
                 {
                     string tekst = aItem.variantName;
                     if (tekst.Length > 25)
