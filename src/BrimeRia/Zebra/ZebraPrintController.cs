@@ -1647,7 +1647,7 @@ namespace BrimeRia.Zebra
                     title1 = title1.Substring(0, 30);
                 }
                 string title2 = aItem.variantName;
-                if (title2.Length > 30)
+                if (title2 != null && title2.Length > 30)
                 {
                     title2 = title2.Substring(0, 30);
                 }
