@@ -340,6 +340,12 @@ public partial class RafflePage : ContentPage
     private void ToolbarItem_Clicked(object sender, EventArgs e)
     {
         var item = (ToolbarItem)sender;
+        // Either way the tickets change, so a draw under way starts again from round one.
+        roundNumber = 0;
+        drawFinished = false;
+        alreadyDrawn.Clear();
+        winners.Clear();
+        DrawButton.Text = AppResources.Raffles_StartRaffle;
         // Turning books on clears any typed ticket count and disables the button until the book
         // page hands back books through setRaffleBooks.
         if (!useRaffleBooks)

@@ -243,15 +243,15 @@ public partial class TicketSearchPage : ContentPage
                                             try
                                             {
                                                 // Dates are Unix seconds as strings, e.g.
-                                                // "1700000000". The displayed time uses the offset's
-                                                // DateTime, which stays in UTC, not local time.
+                                                // "1700000000". The displayed time is the device's
+                                                // local time.
                                                 DateTimeOffset dto = DateTimeOffset.FromUnixTimeSeconds(Int64.Parse(i.session.start_date));
-                                                DateTime startDate = dto.DateTime;
+                                                DateTime startDate = dto.LocalDateTime;
 
                                                 if ((i.session.end_date is not null) && i.session.end_date != "")
                                                 {
                                                     DateTimeOffset dto2 = DateTimeOffset.FromUnixTimeSeconds(Int64.Parse(i.session.end_date));
-                                                    DateTime endDate = dto2.DateTime;
+                                                    DateTime endDate = dto2.LocalDateTime;
 
                                                     // With name "Main" this gives "Main: dd.MM.yy
                                                     // (HH:mm) - dd.MM.yy (HH:mm)". Without an end date

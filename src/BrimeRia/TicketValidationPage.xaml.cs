@@ -441,12 +441,13 @@ public partial class TicketValidationPage : ContentPage
                     {
                         bool sessionOk = false;
                         // A type that allows all sessions, or a ticket with no session, passes the
-                        // session check whatever sessions are selected.
+                        // session check whatever sessions are selected; any ticket passes when no
+                        // session is selected (the whole event).
                         if (ticket.type.allow_all_sessions == "1")
                         {
                             sessionOk = true;
                         }
-                        else if (ticket.ticket_event_session_id == null)
+                        else if (ticket.ticket_event_session_id == null || SelectedSessions.Count() == 0)
                         {
                             sessionOk = true;
                         }

@@ -132,6 +132,12 @@ public class TicketTests : AppTest
         await Tap("Tickets select event and session");
         await WaitFor<TicketValidationPage>();
 
+        // With no session chosen the whole event is validated, so a ticket's session passes.
+        lock (Dalvilia.Sync)
+        {
+            Dalvilia.FindAccount("nordlys")!.Tickets.First(t => t.Id == "70008").TicketEventSessionId = "631";
+            Dalvilia.FindAccount("nordlys")!.TicketTypes.First(t => t.Id == "654").AllowAllSessions = "0";
+        }
         await Scan("ticket;x;70008");
         string screen = await ScreenText();
         Assert.Contains("Tickets ticket is good", screen);
@@ -172,6 +178,28 @@ public class TicketTests : AppTest
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public async Task SearchShowsSessionTimesInLocalTime()
+    {
+        string? tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Europe/Oslo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            await ValidateLordag();
+            await Tap("searchwhite.png");
+            await WaitFor<TicketSearchPage>();
+            await Type("SearchField", "kari.kunde@example.com");
+            // Lørdag runs 12:00 - 23:30 in Oslo, as the events page shows it.
+            Assert.Matches(@"Lørdag: \d\d\.\d\d\.\d\d \(12:00\) - \d\d\.\d\d\.\d\d \(23:30\)", await ScreenText());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
     /// <summary>
     /// Draws every prize, then finishes: the winners as the closing alert lists them.
     /// </summary>
@@ -197,6 +225,13 @@ public class TicketTests : AppTest
         await Type("NumberOfTickets", "2");
         Assert.Contains("[Raffles start raffle] (disabled)", await ScreenText());
         await Type("NumberOfPrizes", "2");
+        await Type("NumberOfTickets", "3");
+
+        // Raffle books turned on and off during a draw: the draw starts again over typed tickets.
+        await Tap("Raffles start raffle");
+        await Tap("Select books");
+        await Do("back");
+        await Tap("Select books");
         await Type("NumberOfTickets", "3");
 
         var winners = await DrawAll(2);
