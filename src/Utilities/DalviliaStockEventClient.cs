@@ -26,9 +26,8 @@ namespace Utilities
 
                 if (mTypes != null)
                 {
-                    // Throws KeyNotFoundException in the constructor if the setting's dictionary
-                    // lacks this key.
-                    mCountEventType = mTypes["StockEvent.StockEvent.CountStockEvent"];
+                    // A dictionary that lacks this key keeps the default type id.
+                    mCountEventType = mTypes.GetValueOrDefault("StockEvent.StockEvent.CountStockEvent", mCountEventType);
                 }
             }
         }

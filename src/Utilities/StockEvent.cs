@@ -94,8 +94,8 @@ namespace Utilities
                         // Fallback for other decimals, truncating toward zero: "2.5" gives 2,
                         // "-1.7" gives -1. If this fails too, both quantities stay 0, and if only
                         // current fails, delta keeps its parsed value.
-                        lineOut.delta_quantity = (int)float.Parse(line.delta_quantity);
-                        lineOut.current_quantity = (int)float.Parse(line.current_quantity);
+                        lineOut.delta_quantity = (int)float.Parse(line.delta_quantity, System.Globalization.CultureInfo.InvariantCulture);
+                        lineOut.current_quantity = (int)float.Parse(line.current_quantity, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception)
                     {

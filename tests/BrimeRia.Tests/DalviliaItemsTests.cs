@@ -143,6 +143,36 @@ public class DalviliaItemsTests : AppTest
     }
 
     [Fact]
+    public async Task StockEventsReadDotDecimalsWhateverTheCulture()
+    {
+        lock (Dalvilia.Sync)
+        {
+            var line = Nordlys.StockEvents.First(e => e.Id == "7005").StockEventLines[0];
+            (line.DeltaQuantity, line.CurrentQuantity) = ("1.500", "21.500");
+        }
+        var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            await ViewItem(Kaffe);
+            await Tap("StockEventsButton");
+            await WaitFor<StockEventPage>();
+            Assert.Contains("10090 | Retur fra kunde | 1 | -> | 21", await ScreenText());
+        }
+        finally { System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture; }
+    }
+
+    [Fact]
+    public async Task ItemOpensWhenEntityTypesLackTheCountType()
+    {
+        await Ui(() => { var settings = new SettingService(); var types = JsonConvert.DeserializeObject<Dictionary<string, string>>(settings.getSetting("EntityTypes", ""))!;
+            types.Remove("StockEvent.StockEvent.CountStockEvent"); settings.saveSetting("EntityTypes", JsonConvert.SerializeObject(types)); return 0; });
+        await ViewItem(Kaffe);
+        Assert.Contains("Kaffe 500 g", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task InventoryCountSentFromCountsPageSetsTheServersStock()
     {
         await StoreCount(CountMode.InventoryCount, "Telling 1", (Kaffe, 17, ""), (Kaffe, 3, ""), ("7040000501100", 5, ""));
