@@ -3,6 +3,7 @@ namespace BrimeRia;
 using CheckPoint;
 using BrimeRia.Resources.Strings;
 using System.Collections.ObjectModel;
+using System.Text.RegularExpressions;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class AlternativeUnitsPage : ContentPage
@@ -39,7 +40,7 @@ public partial class AlternativeUnitsPage : ContentPage
         defaultUnit.unittype = mItem.item.unittype;
         // Strips trailing zero decimals for display, e.g. "12.0000" becomes "12"; "12.5000" stays
         // unchanged.
-        defaultUnit.numberinunit = mItem.item.numberinunit.Replace(".0000", "").Replace(".000", "");
+        defaultUnit.numberinunit = Regex.Replace(mItem.item.numberinunit, @"\.0{3,4}$", "");
         defaultUnit.description = mItem.item.unittype;
         if (mItem.item.unittype == mItem.item.selectedunittype)
         {
@@ -51,7 +52,7 @@ public partial class AlternativeUnitsPage : ContentPage
         {
             var unit = new ListOrderingUnit();
             unit.unittype = item.unittype;
-            unit.numberinunit = item.numberinunit.Replace(".0000", "").Replace(".000", "");
+            unit.numberinunit = Regex.Replace(item.numberinunit, @"\.0{3,4}$", "");
             unit.description = item.description;
             if (item.unittype == mItem.item.selectedunittype)
             {

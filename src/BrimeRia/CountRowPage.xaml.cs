@@ -533,7 +533,7 @@ public partial class CountRowPage : ContentPage
             }
             // If task is not wrapped, the entire application is waiting for this to finish before it displays the page :o (Releasemode)
             Task.Delay(200).ContinueWith(t => {
-                CountField.Focus();
+                Dispatcher.Dispatch(() => CountField.Focus());
             });
 
         }
@@ -845,7 +845,10 @@ public partial class CountRowPage : ContentPage
     private void updateUnitscount(float currentCount)
     {
         float num = 1;
-        float.TryParse(mItem.item.item.selectednumberinunit.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out num);
+        if (mItem.item.item.selectednumberinunit != null)
+        {
+            float.TryParse(mItem.item.item.selectednumberinunit.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out num);
+        }
         if (num > 1)
         {
             float count = currentCount * num;
@@ -1135,7 +1138,11 @@ public partial class CountRowPage : ContentPage
                 {
                     if (useFloatOnReturns)
                     {
-                        lfNum = float.Parse(lsNum.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+                        if (!float.TryParse(lsNum.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out lfNum))
+                        {
+                            CountField.Text = mItem.floatItemCount.ToString("0.00"); // Not a number: keep the count
+                            return;
+                        }
                         if (lfNum < 0)
                         {
                             lfNum = lfNum * -1;
@@ -1182,7 +1189,11 @@ public partial class CountRowPage : ContentPage
                     else
                     {
                         lsNum = lsNum.Replace(",", "").Replace(".", "");
-                        num = int.Parse(lsNum);
+                        if (!int.TryParse(lsNum, out num))
+                        {
+                            CountField.Text = mItem.itemCount.ToString(); // Not a number: keep the count
+                            return;
+                        }
                         if (num < 0)
                         {
                             num = num * -1;
@@ -1236,7 +1247,11 @@ public partial class CountRowPage : ContentPage
                         string lsRequestedAmount = "/" + mItem.expectedCount.ToString();
                         lsNum = lsNum.Replace(lsRequestedAmount, "");
                     }
-                    num = int.Parse(lsNum);
+                    if (!int.TryParse(lsNum, out num))
+                    {
+                        CountField.Text = mItem.itemCount.ToString(); // Not a number: keep the count
+                        return;
+                    }
                     if (num < 0)
                     {
                         num = num * -1;

@@ -383,7 +383,7 @@ public class CountRowTests : AppTest
     };
 
     [Fact]
-    public async Task ExpectedCountFieldTakesPlusAndEnter()
+    public async Task ExpectedCountFieldTakesPlusAndEnterAndKeepsTheCountOnText()
     {
         var row = Row();
         await Open(RowPage(CountMode.GoodsReceivedFromOrder, row));
@@ -393,6 +393,42 @@ public class CountRowTests : AppTest
 
         await Type("CountField", "12/100");
         Assert.Equal(12, row.itemCount);
+        await Open(RowPage(CountMode.GoodsReceivedFromOrder, row));
+        await Type("CountField", "abc");                 // no number keeps the count
+        Assert.Equal(12, row.itemCount);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task ReturnRowTakesPlusWithoutNumberInUnitAndKeepsTheCountOnText()
+    {
+        var reasons = new List<ReasonCode> { new ReasonCode { reasonCode = "01", reasonName = "Skadet vare" } };
+        var row = Row();
+        row.item.item.selectednumberinunit = null;
+        row.floatItemCount = 2;
+        await Ui(() => { new SettingService().saveSetting("useFloatOnReturns", "1"); return 0; });
+        await Open(new CountRowPage { mItem = row, mCountMode = CountMode.Return, mReasonCodes = reasons });
+        await Tap("+");
+        Assert.Equal(3, row.floatItemCount);
+        await Type("CountField", "abc");
+        Assert.Contains("CountField: 3.00_", await ScreenText());
+
+        await Do("back");
+        await Ui(() => { new SettingService().saveSetting("useFloatOnReturns", "0"); return 0; });
+        await Open(new CountRowPage { mItem = row, mCountMode = CountMode.Return, mReasonCodes = reasons });
+        await Type("CountField", "abc");
+        Assert.Contains("CountField: 10_", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task AlternativeUnitKeepsItsDecimalNumberInUnit()
+    {
+        var item = new CheckPointItem { item = new CheckPointJsonItem { unittype = "STK", selectedunittype = "STK", numberinunit = "1.0000" } };
+        item.item.alternativeunits.Add(new OrderingUnit { unittype = "KG", description = "Kilo", numberinunit = "2.0005" });
+        await Open(new AlternativeUnitsPage { mItem = item });
+        await Tap("Kilo");
+        Assert.Equal("2.0005", item.item.selectednumberinunit);
         Assert.Empty(Host.Errors);
     }
 }
