@@ -9,7 +9,7 @@ namespace BrimeRia
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BackofficeSelectionPage : ContentPage
     {
-		public bool transitToLoginPage;
+		public bool transitToLoginPage = true;
 		public StartPage mStartPage;
 		public MenuPage mMenuPage;
 		public TabbedPage mParent;
@@ -25,9 +25,9 @@ namespace BrimeRia
 		}
 
         /// <summary>
-        /// Runs every time the page becomes visible, including on return from a pushed page, so a
-        /// licensed device with a saved choice is pushed forward again each time it comes back
-        /// here.
+        /// Runs every time the page becomes visible, including on return from a pushed page. A
+        /// licensed device with a saved choice is pushed forward on the first appearance only; the
+        /// push and the buttons clear transitToLoginPage, so Back from the pushed page stays here.
         /// </summary>
         protected override async void OnAppearing()
         {
@@ -40,7 +40,7 @@ namespace BrimeRia
 
 			// Any licensed module counts as licensed; with none, the page stays put for a manual
 			// choice.
-			if (mLicenseSettings.Modules.Count > 0)
+			if (mLicenseSettings.Modules.Count > 0 && transitToLoginPage)
 			{
 				transitToLoginPage = true;
 			}
@@ -53,12 +53,14 @@ namespace BrimeRia
 			{
 				LicensePage p = new LicensePage();
 				p.mBackofficePage = this;
+				transitToLoginPage = false;
 				await Navigation.PushAsync(p);
 			}
 			else if (mLicenseSettings.Settings.BackOfficeType == "Dalvilia" && transitToLoginPage)
 			{
 
 				DalviliaControllerPage p = new DalviliaControllerPage();
+				transitToLoginPage = false;
 				await Navigation.PushAsync(p);
             }
         }

@@ -106,6 +106,8 @@ namespace BrimeRia
             ChartScroll.IsVisible = false;
             SalesGraph.IsVisible = false;
             SalesTable.IsVisible = true;
+            // Cleared first, so a page that appears again lists each hour once.
+            turnoverList.Clear();
             foreach (var row in turnovers)
             {
                 // Hours with neither sales nor customers are left out of the table, so the list
@@ -124,7 +126,7 @@ namespace BrimeRia
                     row.date = row.date + offset;
                     l.Date = row.date.ToString("HH.mm");
 
-                    // Rows are appended, so each call to LoadTable adds to the list already bound.
+                    // Rows are appended to the list already bound, emptied above.
                     turnoverList.Add(l);
                 }
             }

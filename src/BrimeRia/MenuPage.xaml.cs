@@ -256,6 +256,10 @@ namespace BrimeRia
                                     tempModules.Add(storeTransfers);
                                     mCheckForIncomingTransfers = true;
                                 }
+                                else
+                                {
+                                    break;  // Skip the transfer modules as they can not be used in Dalvilia So shop
+                                }
 
                                 module.ModuleName = BrimeRia.Resources.Strings.AppResources.ModuleName_IncomingStoreTransfers;
                                 module.Description = BrimeRia.Resources.Strings.AppResources.ModuleDescription_IncomingStoreTransfers;

@@ -230,7 +230,12 @@ public partial class TopTabPage : TabbedPage
     {
         base.OnCurrentPageChanged();
 
-        // Switching tabs returns the newly selected tab to its root page.
+        // Switching tabs returns the newly selected tab to its root page; the settings root then
+        // goes on to the saved back office again, as a Back to it does not.
+        if (((NavigationPage)CurrentPage).RootPage is BackofficeSelectionPage backofficePage)
+        {
+            backofficePage.transitToLoginPage = true;
+        }
         await ((NavigationPage)CurrentPage).PopToRootAsync();
     }
 

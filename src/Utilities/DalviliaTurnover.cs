@@ -132,13 +132,14 @@ namespace Utilities
 
             string url = "";
             var startDate = date.Date;
-            // Unlike GetTurnover, no time zone offset is added here, so gmtTimeZone is looked up
-            // but not used.
-            var startTime = (startDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0))).TotalSeconds.ToString("0");
+            // As in GetTurnover, the shop's offset is subtracted, so the window is the shop's day
+            // (local -> UTC); the offset at each end counts a daylight-saving change.
+            var timeZoneOffset = gmtTimeZone.GetUtcOffset(startDate);
+            var startTime = (startDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - timeZoneOffset).TotalSeconds.ToString("0");
             var endDate = date.Date.AddDays(1);
             // The end is one tick before the next midnight, which formats to 86400 seconds after
-            // the start, e.g. 1704153600 to 1704240000.
-            var endTime = (endDate.AddTicks(-1).Subtract(new DateTime(1970, 1, 1, 0, 0, 0))).TotalSeconds.ToString("0");
+            // the start, e.g. 1704150000 to 1704236400 at +01:00.
+            var endTime = (endDate.AddTicks(-1).Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - gmtTimeZone.GetUtcOffset(endDate)).TotalSeconds.ToString("0");
             if (forShop == mAllStoresString)
             {
                 // An interval grouping of 3600 seconds asks for hourly buckets.
@@ -168,9 +169,10 @@ namespace Utilities
                         foreach (var t in dalviliaResult)
                         {
                             Turnover turnover = new Turnover();
-                            // The day's midnight is used as the base, and setValuesFromDalviliaHour
-                            // is given each bucket.
-                            turnover.startDate = startDate;
+                            // The day's midnight in UTC is used as the base, and
+                            // setValuesFromDalviliaHour is given each bucket; the page adds the
+                            // shop's offset back.
+                            turnover.startDate = startDate - timeZoneOffset;
                             turnover.setValuesFromDalviliaHour(t);
                             turnovers.Add(turnover);
                         }
