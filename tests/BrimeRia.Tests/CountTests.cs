@@ -134,6 +134,17 @@ public class DalviliaCountTests : CountTestBase
         Assert.Equal("10.000", Stock("1003"));
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public async Task TheAllShopsMenuLeavesOutTheStoreTransferRows()
+    {
+        await Ui(() => { new SettingService().saveSetting("Modules", Modules("Incoming Store transfers", "Item scan")); new SettingService().saveSetting("StoreName", "Dalvilia all shops"); return 0; });
+        await Tap("Settings");
+        await Tap("Menu");
+        string screen = await ScreenText();
+        Assert.Contains("- Module name item scan", screen);
+        Assert.DoesNotContain("store transfers", screen);
+    }
 }
 
 public class SmartStoreCountTests : CountTestBase, IAsyncLifetime

@@ -119,6 +119,13 @@ public class DalviliaSignInTests : AppTest
         Assert.Contains("Module name item scan", modules);
         Assert.Contains("Module name ticket validation", modules);
         Assert.Contains("Module name full count", modules);
+
+        // A licensed start goes on to the saved back office; Back from it reaches the selection.
+        await Restart();
+        await Tap("Settings");
+        await WaitFor<DalviliaControllerPage>();
+        await Do("back");
+        Assert.IsType<BackofficeSelectionPage>(await Ui(() => Screen.Current));
         Assert.Empty(Host.Errors);
     }
 

@@ -105,6 +105,17 @@ public class SalesTests : ShopClockTest
         }
     }
 
+    /// <summary>Shop 11's hourly table rows for a local day: "HH.00 | amount | customers | mean".</summary>
+    string HourRows(DateTime day)
+    {
+        lock (Dalvilia.Sync)
+        {
+            return string.Join("\n", Sales.Where(s => s.ShopId == "11" && LocalTime(s).Date == day).GroupBy(s => LocalTime(s).Hour)
+                .OrderByDescending(g => g.Key).Select(g => (g.Key, Count: g.Count(), Total: g.Sum(s => s.Total) / 100m))
+                .Select(h => $"{h.Key:00}.00 | {Money(h.Total)} | {h.Count} | {Money(Math.Round(h.Total / h.Count, 2))}"));
+        }
+    }
+
     [Fact]
     public async Task StartPageShowsTheLastSevenDaysAndOpensTheDailySales()
     {
@@ -158,8 +169,11 @@ public class SalesTests : ShopClockTest
         await Save(new Dictionary<string, string> { ["showSalesAsTables"] = "1" });
         await Tap(day.ToString("dd.MM.yyyy"));
         await WaitFor<HourSalesPage>();
-        string table = string.Join("\n", hours.OrderByDescending(h => h.Key)
-            .Select(h => $"{h.Key:00}.00 | {Money(h.Value.Total)} | {h.Value.Count} | {Money(Math.Round(h.Value.Total / h.Value.Count, 2))}"));
+        string table = HourRows(day);
+        Assert.Equal(table, await Shown("SalesTable", table));
+        // Shown again, e.g. back from a page on top of it: each hour is listed once.
+        await Open(await Ui(() => new ContentPage()));
+        await Do("back");
         Assert.Equal(table, await Shown("SalesTable", table));
         Assert.Empty(Host.Errors);
     }
@@ -193,6 +207,13 @@ public class SalesTests : ShopClockTest
 
         await Open(await Ui(() => new DailySalesPage()));
         Assert.Equal(DayRows(days), await Shown("DailySales", DayRows(days)));
+
+        // By the hour too: 00.00 holds the sale, and the next day's first hour is not in it.
+        await Save(new Dictionary<string, string> { ["showSalesAsTables"] = "1" });
+        await Tap(yesterday.ToString("dd.MM.yyyy"));
+        await WaitFor<HourSalesPage>();
+        Assert.Equal(HourRows(yesterday), await Shown("SalesTable", HourRows(yesterday)));
+        Assert.StartsWith("00.00 | 129 NOK | 1", HourRows(yesterday).Split('\n')[^1]);
     }
 }
 
