@@ -171,7 +171,7 @@ namespace BrimeRia
                 new Android.App.AlertDialog.Builder(this)
                     .SetTitle("Permission Required")
                     .SetMessage("BrimeRia requires permission to access your location in order to perform Bluetooth discovery. Please accept this permission to allow Bluetooth discovery to function properly.")
-                    .SetPositiveButton("OK", OnPermissionRequiredDialogOkClicked)
+                    .SetPositiveButton("OK", (s, e) => RequestAccessFineLocationPermission())
                     .SetCancelable(false)
                     .Show();
                 return;
@@ -181,8 +181,7 @@ namespace BrimeRia
         }
 
         /// <summary>
-        /// This handler is shared by the coarse and fine rationale dialogs, and in both cases it
-        /// asks for coarse location.
+        /// The coarse rationale dialog's handler; the fine one asks for fine location.
         /// </summary>
         void OnPermissionRequiredDialogOkClicked(object sender, DialogClickEventArgs e)
         {

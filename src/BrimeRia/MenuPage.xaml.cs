@@ -349,8 +349,8 @@ namespace BrimeRia
                                 PlaySound("newrequest.wav");
                             }
                             // The count is stored even when it drops, so the next time it rises
-                            // from the lower value the alert sounds again. The value is kept only
-                            // while the total is above zero.
+                            // from the lower value the alert sounds again; with no transfers 0 is
+                            // stored below.
                             mSettingsAdapter.saveIntSetting("PreviousNumberOfTransfers", transferWithoutReady);
 
                             foreach (SubscriptionModule module in modules)
@@ -365,6 +365,10 @@ namespace BrimeRia
                                 }
                             }
 
+                        }
+                        else
+                        {
+                            mSettingsAdapter.saveIntSetting("PreviousNumberOfTransfers", 0);
                         }
                     }
                     catch (Exception e)

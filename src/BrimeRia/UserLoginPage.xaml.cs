@@ -85,6 +85,8 @@ public partial class UserLoginPage : ContentPage
     private async void loadUsers()
     {
         mUsers = await mUserClient.getUsers();
+        // Emptied once the answer is in, so a page shown again lists each user once.
+        users.Clear();
 
         if (mUsers.Count > 0)
         {
