@@ -75,7 +75,7 @@ public partial class DalviliaLoginPage : ContentPage
     /// Sub-user login needs master user, password and user name; master-user login needs only the
     /// first two. Null text fails none of these checks.
     /// </summary>
-    private async void ValidateButton_Clicked(object sender, EventArgs e)
+    private void ValidateButton_Clicked(object sender, EventArgs e)
     {
         bool validData = false;
         if (DalviliaLoginType.IsToggled)
@@ -97,13 +97,13 @@ public partial class DalviliaLoginPage : ContentPage
 
         if (validData)
         {
-            // SaveSettings is awaited, so the button stays disabled until the licence request
-            // finishes.
+            // SaveSettings is async void and is not awaited, so the button is re-enabled before
+            // the licence request finishes.
             ValidateButton.IsEnabled = false;
             //Loader
             ValidationImage.Source = "validating.png";
             ValidationMessage.Text = AppResources.Validating;
-            await SaveSettings();
+            SaveSettings();
             ValidateButton.IsEnabled = true;
         }
         else{
@@ -115,7 +115,7 @@ public partial class DalviliaLoginPage : ContentPage
     /// Licence fields must be copied into mSettings before the request, which reads them; the UI is
     /// refreshed by loadSettings once the request returns.
     /// </summary>
-    private async Task SaveSettings()
+    private async void SaveSettings()
     {
 
         mSettings.Settings.LicenseKey = MasterUser.Text;
