@@ -175,8 +175,10 @@ public partial class IncomingTransfersPage : ContentPage
                     // Update transfer status for accepted store transfer
                     c.transferStatus = 1;
 
-                    // Post accepted count to off-site backend 
-                    result = await mItemClient.sendCount(mCountMode, c);
+                    // Post accepted count to off-site backend, unless the stored copy is already
+                    // accepted: then an earlier accept posted the stock and only its status update failed
+                    if (mCountStore.getCount(c.guid)?.transferStatus != 1)
+                        result = await mItemClient.sendCount(mCountMode, c);
 
                     SetInputEnabled(true);
 
@@ -184,19 +186,25 @@ public partial class IncomingTransfersPage : ContentPage
                     // stock backend reports success.
                     if (result.result == true)
                     {
+                        // Stored as accepted first, so nothing that fails below posts the stock again
+                        mCountStore.updateCount(c, false);
                         await DisplayAlert(AppResources.SendingSucceededTitle, AppResources.SendingSucceededMessage, AppResources.OK);
 
                         // Send transfer status to transfers backend
                         result = await mTransfersClient.updateStoreTransfer(c.guid, c.transferStatus);
 
-                        // Remove transfer
-                        mCountStore.removeCount(c.guid);
+                        // Remove transfer once the backend has its status; else it stays, accepted, for another try
+                        if (result.result == true)
+                            mCountStore.removeCount(c.guid);
+                        else
+                            await DisplayAlert(AppResources.SendingFailedTitle, AppResources.SendingFailedMessage + ": " + result.message, AppResources.OK);
 
                         // Update display
                         updateCountList();
                     }
                     else
                     {
+                        c.transferStatus = 0;
                         await DisplayAlert(AppResources.SendingFailedTitle, AppResources.SendingFailedMessage + ": " + result.message, AppResources.OK);
                     }
                 }

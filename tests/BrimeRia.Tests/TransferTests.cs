@@ -109,6 +109,40 @@ public class TransferTests : AppTest
         Assert.Empty(Host.Errors);
     }
 
+    /// <summary>Points the transfers service setting at a closed port (down) or back at the stand-in.</summary>
+    async Task TransfersService(bool up) =>
+        await Ui(() => { new SettingService().saveSetting("TransfersServerAddress", up ? ServerUrl : "http://127.0.0.1:9"); return 0; });
+
+    [Fact]
+    public async Task AnAcceptWhoseStatusUpdateFailsIsKeptAndDoesNotPostTheStockTwice()
+    {
+        await OpenTransfers("Module name store transfers");
+        await Tap("AddCountButton");
+        await Tap("SelectedShop");
+        await Tap("Nordlys Bergen Outlet");
+        await Scan("7040000100273");
+        await Type("CountField", "3");
+        await Do("back");
+        await Tap("Action send Transfer reference1 -> Nordlys Bergen Outlet");
+
+        await AtShop("12");
+        await OpenTransfers("Module name incoming store transfers");
+        await Do("back");
+        await TransfersService(false);
+        await Tap("Module name incoming store transfers");
+        await Tap("Action accept Transfer reference1 <- Nordlys Oslo Sentrum");
+        Assert.Contains("[alert] Sending failed title", Host.Dialogs.Last());
+        Assert.Contains("- Transfer reference1 <- Nordlys Oslo Sentrum", await ScreenText());
+
+        await TransfersService(true);
+        await Do("back");
+        await Tap("Module name incoming store transfers");
+        await Tap("Action accept Transfer reference1 <- Nordlys Oslo Sentrum");
+        Assert.Contains("No incoming transfers found", await ScreenText());
+        Assert.Equal(("18.000", "11.000"), (Stock("101", "1002"), Stock("102", "1002")));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public async Task OsloRequestsFromTheWarehouseWhichPicksAndClosesIt()
     {
