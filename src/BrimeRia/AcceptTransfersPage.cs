@@ -234,9 +234,9 @@ public partial class AcceptTransfersPage : ContentPage
 
 		if (c != null)
 		{
-			// tempC is the same object as c, so this suffix is also added to c's reference and
-			// stays on the stored count if sending fails. Each later attempt adds one more suffix.
-			ItemCount tempC = c;
+			// tempC is a copy read from the store, so this suffix goes out with the sent count only
+			// and never onto c or the stored count.
+			ItemCount tempC = mCountStore.getCount(c.guid);
 			tempC.reference += " (" + c.sendingStore + " -> " + c.targetStore + ")";
 
 			string sendMessage = SendMessageText + c.sendingStore + "?";
@@ -254,15 +254,19 @@ public partial class AcceptTransfersPage : ContentPage
 					SetInputEnabled(false);
 
 					// 1 marks the transfer as accepted. It is set before sending so that both the
-					// back-office send and the status update below carry it.
-					c.transferStatus = 1;
-					r = await mItemClient.sendCount(mCountMode, c);
+					// back-office send and the status update below carry it. A stored count that has
+					// it already was sent by an earlier accept whose status update failed.
+					bool sent = tempC.transferStatus == 1;
+					c.transferStatus = tempC.transferStatus = 1;
+					if (!sent)
+						r = await mItemClient.sendCount(mCountMode, tempC);
 					
 					SetInputEnabled(true);
 					
 					if (r.result)
 					{
-						// Success
+						// Success, stored as accepted first so nothing that fails below sends it again
+						mCountStore.updateCount(c, false);
 						await DisplayAlert(	AppResources.SendingSucceededTitle, 
 											AppResources.SendingSucceededMessage, 
 											AppResources.OK);
@@ -270,13 +274,19 @@ public partial class AcceptTransfersPage : ContentPage
 						// Update store transfer status
 						r = await mTransfersClient.updateStoreTransfer(c.guid, c.transferStatus);
 						
-						// Remove count from store, don't use count anymore, fetch new later
-						mCountStore.removeCount(c.guid);
+						// Remove count from store once the status is updated, don't use count anymore, fetch new later
+						if (r.result)
+							mCountStore.removeCount(c.guid);
+						else
+							await DisplayAlert(	AppResources.SendingFailedTitle, 
+												AppResources.SendingFailedMessage + ": " + r.message, 
+												AppResources.OK);
 
 						updateCountList();
 					}
 					else
 					{
+						c.transferStatus = 0;
 						await DisplayAlert(	AppResources.SendingFailedTitle, 
 											AppResources.SendingFailedMessage + ": " + r.message, 
 											AppResources.OK);
