@@ -34,7 +34,8 @@ namespace Utilities
             }
             catch (Exception e)
             {
-                throw e;
+                // Unreachable or unreadable: no warehouses, as the callers' async void handlers have no catch
+                Console.WriteLine(e.Message);
             }
             return warehouses;
         }

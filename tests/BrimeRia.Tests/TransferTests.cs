@@ -206,6 +206,32 @@ public class TransferTests : AppTest
     }
 
     [Fact]
+    public async Task WithTheServersDownTheTransfersOpenAndASentRequestIsNotDeleted()
+    {
+        await Ui(() => { new SettingService().saveSetting("TestServerAddress", "http://127.0.0.1:9"); return 0; });
+        await Tap("Module name transfers");
+        Assert.Contains("- Module name transfer requests", await ScreenText());
+        Assert.Empty(Host.Errors);
+        await Ui(() => { new SettingService().saveSetting("TestServerAddress", ServerUrl); return 0; });
+
+        await Tap("Module name transfer requests");
+        await Tap("Search");
+        await Tap("TransferBorder");
+        await Tap("Nordlys Sentrallager");
+        await Do("back");
+        string request = await Row("<- Nordlys Sentrallager");
+        await Tap("Action send " + request);
+        // The connection drops while the list is open.
+        await TransfersService(false);
+        var page = await WaitFor<RequestTransfersPage>();
+        await Ui(() => { typeof(RequestTransfersPage).GetField("mTransfersClient", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(page, new Utilities.StoreTransfersClient()); return 0; });
+        await Tap("Action delete " + request);
+        Assert.Contains("[alert] An error occured", Host.Dialogs.Last());
+        Assert.Contains(request, await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task AnEmptyRequestIsClosedWithoutAStockPost()
     {
         await OpenTransfers("Module name transfer requests");
