@@ -368,12 +368,17 @@ namespace BrimeRia
                 {
                     try
                     {
-                        // The local copy is removed before the server delete. If the server call
-                        // throws, the request is already gone locally and the error is only
-                        // written to the console.
+                        // The server copy is deleted first. A sent request that the server could
+                        // not delete is kept here too, and the user is told; a new one was never
+                        // on the server.
+                        SendResult deleted = await mTransfersClient.deleteTransferRequest(count.GUID);
+                        if (!deleted.result && toDelete.transferRequestStatus > (int)TransferRequestStatus.New)
+                        {
+                            await DisplayAlert(BrimeRia.Resources.Strings.AppResources.AnErrorOccured, deleted.message, BrimeRia.Resources.Strings.AppResources.OK);
+                            return;
+                        }
                         mCountStore.removeCount(count.GUID);
                         this.mCounts.Remove(toDelete);
-                        await mTransfersClient.deleteTransferRequest(count.GUID);
                         updateCountList();
                     }
                     catch (Exception ex)
