@@ -276,8 +276,9 @@ public partial class SelectTransferShopPage : ContentPage
 		if (Shops.Count > 0)
 		{
 			  NoShopsAvailable.IsVisible = false;
-            ShopsList.IsVisible = true;
-            SelectShopsLabel.IsVisible = true;
+            // A main-store switch already on keeps the list and its header hidden.
+            ShopsList.IsVisible = !TransferFromMasterStore.IsToggled;
+            SelectShopsLabel.IsVisible = !TransferFromMasterStore.IsToggled;
         }
 		else
         {

@@ -251,6 +251,12 @@ public class SmartStoreCountTests : CountTestBase, IAsyncLifetime
         await WaitFor<CountPage>();
         await Tap("No target shop selected");
         await WaitFor<SelectTransferShopPage>();
+        await Tap("TransferFromMasterStore");
+        await Do("back");
+        await Tap("SelectedShop");   // the main store: its switch is on and the shop list stays hidden
+        await WaitFor<SelectTransferShopPage>();
+        Assert.DoesNotContain("Storsenteret", await ScreenText());
+        await Tap("TransferFromMasterStore");
         await Tap("Storsenteret");
         await WaitFor<CountPage>();
         await Do("back");
