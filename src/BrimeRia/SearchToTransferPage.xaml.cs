@@ -232,7 +232,7 @@ public partial class SearchToTransferPage : ContentPage
 								newItem.ProductID = product.item.ArticleId;
 								// ",00" is already removed here; setPriceText removes it again
 								// along with ".00".
-								newItem.Price = setPriceText(product.item.Price.Replace(",00", ""));
+								newItem.Price = setPriceText(product.item.Price?.Replace(",00", ""));
 								newItem.CategoryID = product.item.ArticleHierarchyId;
 								newItem.CategoryName = product.item.ArticleHierarchyName;
 								// The placeholder image is used when there is no URL or when the
