@@ -104,11 +104,11 @@ namespace BrimeRia
 		
 		/// <summary>
 		/// Turns what the user typed into a digits-only price in hundredths before sending it, e.g.
-		/// "12" becomes "1200" and "12,5" becomes "125".
+		/// "12" becomes "1200" and "12,5" becomes "1250".
 		/// </summary>
 		async void UpdatePriceButton_Clicked(System.Object sender, System.EventArgs e)
 		{
-				String result =  await DisplayPromptAsync (AppResources.UpdatePriceTitle,AppResources.UpdatePriceMessage + mItem.item.ArticleName,AppResources.OK,AppResources.Cancel,mItem.item.Price.Replace(".", ","),-1,Keyboard.Numeric,null);
+				String result =  await DisplayPromptAsync (AppResources.UpdatePriceTitle,AppResources.UpdatePriceMessage + mItem.item.ArticleName,AppResources.OK,AppResources.Cancel,mItem.item.Price?.Replace(".", ","),-1,Keyboard.Numeric,null);
 			// Only used when the prompt returns text; a cancelled or empty prompt sends nothing.
 			String newPrice = "0,00";
             if (result != null && result != "")
@@ -118,15 +118,16 @@ namespace BrimeRia
 					// A whole number gets two zero decimals appended, so "7" is sent as "700".
 					newPrice = result + "00";
 				} else {
-					// Separators are stripped rather than parsed, so the digits after the
-					// separator count as hundredths only when there are exactly two of them.
-					newPrice = result.Replace (".","").Replace (",","");
+					// Separators are stripped, and the digits after the last one are padded or cut
+					// to two hundredths, so "12,5" is sent as "1250".
+					int separator = result.LastIndexOfAny (new char[] { ',', '.' });
+					newPrice = result.Substring (0, separator).Replace (".","").Replace (",","") + (result.Substring (separator + 1) + "00").Substring (0, 2);
 				}
 				
-				// Pads on the right to three digits so updatePrice can split off two decimals,
-				// e.g. "5" becomes "500".
+				// Pads on the left to three digits so updatePrice can split off two decimals,
+				// e.g. ",5" becomes "050".
 				if (newPrice.Length < 3) {
-					newPrice = newPrice.PadRight (3, '0');	
+					newPrice = newPrice.PadLeft (3, '0');	
 				}
 				updatePrice (newPrice);
 			} 
@@ -186,7 +187,7 @@ namespace BrimeRia
                 {
                     // Scanning the barcode of the item already shown is ignored; a different one
                     // is handed to the parent page, which this page then returns to.
-                    if (mItem.item.Barcode != m.Value)
+                    if (mItem != null && mItem.item?.Barcode != m.Value)
                     {
                         if (mParent != null)
                         {
@@ -260,7 +261,8 @@ namespace BrimeRia
 					}
 					
 					var action = await DisplayActionSheet(AppResources.MoreThanOneProductWasFound, AppResources.Cancel, null, items);
-					// Cancelling the sheet leaves mItem as the empty item created with the page.
+					// Cancelling the sheet leaves mItem as the empty item created with the page, which
+					// is reported as an unknown barcode below.
 					if (action != null && action != AppResources.Cancel)
 					{
 						mItem = data[action];
@@ -273,11 +275,10 @@ namespace BrimeRia
 				// error text.
 				await DisplayAlert (AppResources.AnErrorOccured, mSearchResult.errorMessage.ERROR, AppResources.ScanAgain);
 				await Navigation.PopAsync();
+				return;
 			}
 			
-			// This check also runs after the error path above, so a failed search shows a second
-			// alert and pops again.
-			if (mItem != null && mItem.errorMessage == null) {
+			if (mItem != null && mItem.item != null && mItem.errorMessage == null) {
 				displayItemData ();
 			} else {
                 await DisplayAlert (AppResources.UnknownBarcode, AppResources.BarcodeNotFound, AppResources.ScanAgain);

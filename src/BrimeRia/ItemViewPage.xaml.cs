@@ -154,7 +154,9 @@ public partial class ItemViewPage : ContentPage
 		}
 		try
 		{
-			var result = await mItemClient.SearchForScannedItem(Barcode);
+			// Back from a sub-page, the item already found (or chosen) is shown again without a
+			// second lookup.
+			var result = mItem != null ? new CheckPointSearchResults { items = new List<CheckPointItem> { mItem } } : await mItemClient.SearchForScannedItem(Barcode);
 			if (result.items != null)
 			{
 				if (result.items.Count == 0)
@@ -221,7 +223,7 @@ public partial class ItemViewPage : ContentPage
 			// message is preferred in the alert.
 			if (mItem != null && mItem.errorMessage == null)
 			{
-				displayItemData();
+				await displayItemData();
 			}
 			else
 			{
@@ -360,7 +362,7 @@ public partial class ItemViewPage : ContentPage
 			string pricecode = PriceCode.Substring(0, 2);
 			// A failed parse leaves scannedPrice at 0, which gives "0.00".
 			float.TryParse(PriceCode.Substring(8, 5), out float scannedPrice);
-			float.TryParse(mItem.item.Price, out float itemPrice);
+			float.TryParse(mItem.item.Price?.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float itemPrice);
 			// Prefixes 22, 21 and 20 scale the scanned number by 1, 0.1 and 0.01. Prefixes 25, 24
 			// and 23 also multiply by the item's own price. For example, 500 * 20 * 0.1 = 1000.
 			// Any other prefix keeps the price at 0.
@@ -397,7 +399,7 @@ public partial class ItemViewPage : ContentPage
 		// setPriceText strips either form of "00".
 		return price.ToString("0.00");
 	}
-	private async void displayItemData()
+	private async Task displayItemData()
 	{
 		DiscountPrice.Text = "";
 		var jsonItem = mItem.item;
@@ -556,7 +558,7 @@ public partial class ItemViewPage : ContentPage
 			// Dalvilia stock is fetched separately, by variant when the item has one and by article
 			// otherwise. It replaces the stock text set above.
 			var stockValue = new DalviliaCurrentStock();
-			if (mItem.item.VariantId != null)
+			if (!string.IsNullOrEmpty(mItem.item.VariantId))
 			{
 				stockValue = await mItemClient.GetVariantStock(mItem.item.VariantId);
 			}
@@ -622,7 +624,7 @@ public partial class ItemViewPage : ContentPage
 		{
 			string stockLocation = mSettings.getSetting("ItemStockLocation", "");
 			string lastcountdate = null;
-			if (mItem.item.VariantId != null) {
+			if (!string.IsNullOrEmpty(mItem.item.VariantId)) {
 				lastcountdate = await mStockEventClient.GetLastVariantCountDate(stockLocation, mItem.item.ArticleId, mItem.item.VariantId);
 			}
 			else {

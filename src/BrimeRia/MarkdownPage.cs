@@ -139,7 +139,7 @@ public partial class MarkdownPage : ContentPage
         {
             string currency = " " + mSettings.getSetting("Currency", "EUR");
             SelectedProduct.Text = mItem.item.ArticleName;
-            SelectedProductPrice.Text = mItem.item.Price.Replace(".", ",") + currency;
+            SelectedProductPrice.Text = mItem.item.Price?.Replace(".", ",") + currency;
             SelectedProductText2.Text = mItem.item.ArticleName2;
             restrictDiscountValue();
             updateResultingPrice();
@@ -160,6 +160,8 @@ public partial class MarkdownPage : ContentPage
     /// </summary>
     async void SearchButton_Pressed(System.Object sender, System.EventArgs e)
     {
+        // An item chosen in the search has no price code.
+        mPriceCode = "";
         SearchToMarkdownPage tempPage = new SearchToMarkdownPage();
         tempPage.mCaller = this;
         await Navigation.PushAsync(tempPage);
@@ -170,6 +172,8 @@ public partial class MarkdownPage : ContentPage
     /// </summary>
     async void ProductSelectButton_Pressed(System.Object sender, System.EventArgs e)
     {
+        // An item chosen in the search has no price code.
+        mPriceCode = "";
         SearchToMarkdownPage tempPage = new SearchToMarkdownPage();
         tempPage.mCaller = this;
         await Navigation.PushAsync(tempPage);
@@ -218,9 +222,9 @@ public partial class MarkdownPage : ContentPage
         // item price instead. Any other prefix yields 0.00.
         string priceCode = mPriceCode.Substring(0, 2);
         float.TryParse(mPriceCode.Substring(8, 5), out float temp);
-        // No culture is given, so how a "." or "," in the item price is read depends on the device
-        // culture. A failed parse leaves the price at 0.
-        float.TryParse(mItem.item.Price, out float itemPrice);
+        // A comma in the item price is turned into a dot and read with the invariant culture, so
+        // the device culture does not change it. A failed parse leaves the price at 0.
+        float.TryParse(mItem.item.Price?.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float itemPrice);
         if (priceCode == "22")
         {
             newPrice = temp;
@@ -321,13 +325,14 @@ public partial class MarkdownPage : ContentPage
     /// <summary>
     /// Restricts the value entered in the discount value based on the current picker's index 
     /// </summary>
-    private void restrictDiscountValue()
+    private void restrictDiscountValue(bool whileTyping = false)
     {
         // Commas are turned into dots and parsed with a cloned current culture. Text that does not
         // parse becomes 0, so the entry is reset to "0,00".
         var ci = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
         ci.NumberFormat.CurrencyDecimalSeparator = ".";
         float.TryParse(DiscountValue.Text.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float discount);
+        float typed = discount;
         if (TypePicker.SelectedIndex > -1)
         {
             if (TypePicker.SelectedIndex == 0)
@@ -344,17 +349,21 @@ public partial class MarkdownPage : ContentPage
                 }
             }
             else if (mItem != null
-                     && float.TryParse(mItem.item.Price.Replace(',', '.'), System.Globalization.NumberStyles.Any, ci, out float itemPrice)
+                     && float.TryParse(mItem.item.Price?.Replace(',', '.'), System.Globalization.NumberStyles.Any, ci, out float itemPrice)
                      && discount > itemPrice)
             {
                 discount = itemPrice;
             }
 
         }
-        // The entry always holds two decimals with a comma as the decimal separator. The QR and
-        // the label text are both built from this format.
+        // The entry holds two decimals with a comma as the decimal separator. The QR and the label
+        // text are both built from this format. While typing, the text is only set back when the
+        // value was past its bounds, so the digits still to come are read as typed.
         string number = discount.ToString("0.00").Replace(".", ",");
-        DiscountValue.Text = number;
+        if (!whileTyping || discount != typed)
+        {
+            DiscountValue.Text = number;
+        }
     }
     /// <summary>
     /// Updates the new price based on the current markdown type, markdown value and selected item's price
@@ -366,7 +375,7 @@ public partial class MarkdownPage : ContentPage
             var ci = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
             ci.NumberFormat.CurrencyDecimalSeparator = ".";
             float.TryParse(DiscountValue.Text.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float discount);
-            if (float.TryParse(mItem.item.Price.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float itemPrice))
+            if (float.TryParse(mItem.item.Price?.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float itemPrice))
             {
                 float newPrice = 0;
                 switch (TypePicker.SelectedIndex)
@@ -396,7 +405,7 @@ public partial class MarkdownPage : ContentPage
     /// </summary>
     void OnDiscountChanged(System.Object sender, Microsoft.Maui.Controls.TextChangedEventArgs e)
     {
-        restrictDiscountValue();
+        restrictDiscountValue(true);
     }
     /// <summary>
     /// Invoked by the label count field completed event (when "enter/return" button is pressed add soft-keyboard) sets the text of the print button (plural or singular version)
@@ -556,10 +565,11 @@ public partial class MarkdownPage : ContentPage
                     mBarcode = QR[1];
                     mBarcode = mBarcode.Replace("ESCAPED", ".");
                 }
-                // Barcodes starting 20 to 25 are kept whole as the price code, and the lookup
-                // barcode becomes "20" plus characters 2 to 7. A code shorter than 8 characters
-                // throws here, inside the main-thread callback.
-                if (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25"))
+                // 13-character barcodes starting 20 to 25 are kept whole as the price code, and the
+                // lookup barcode becomes "20" plus characters 2 to 7. Any other code clears an
+                // earlier price code.
+                mPriceCode = "";
+                if (mBarcode.Length == 13 && (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25")))
                 {
                 mPriceCode = mBarcode;
                     mBarcode = "20" + mBarcode.Substring(2, 6);

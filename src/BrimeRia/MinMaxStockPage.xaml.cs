@@ -29,7 +29,7 @@ public partial class MinMaxStockPage : ContentPage
         mUserName = mSettings.getSetting("ItemUserName", "");
         mPassword = mSettings.getSetting("ItemPassword", "");
         // mClient is only created for the "SmartStore" source type; with any other setting
-        // UpdateButton_Pressed calls a null client.
+        // UpdateButton_Pressed reports the values as not updated.
         if (mItemSourceType == "SmartStore")
         {
             mCompany = mSettings.getSetting("ItemCompany", "");
@@ -80,7 +80,7 @@ public partial class MinMaxStockPage : ContentPage
         MinStock.IsEnabled = false;
         MaxStock.IsEnabled = false;
 
-        var serviceCallResult = await mClient.UpdateMinMaxValues(mItem.item.Barcode, MinStock.Text, MaxStock.Text);
+        var serviceCallResult = mClient != null ? await mClient.UpdateMinMaxValues(mItem.item.Barcode, MinStock.Text, MaxStock.Text) : null;
 
         // Only the exact string "OK" counts as success; any other reply is reported as a network
         // problem.

@@ -222,7 +222,7 @@ public partial class SearchToMarkdownPage : ContentPage
                             // The price has ",00" removed here and again in setPriceText, so for
                             // example "12,00" becomes "12" and then "€12" when the currency is
                             // EUR.
-                            lProduct.Price = setPriceText(item.item.Price.Replace(",00", ""));
+                            lProduct.Price = setPriceText(item.item.Price?.Replace(",00", ""));
                             lProduct.CategoryID = item.item.ArticleHierarchyId;
                             lProduct.CategoryName = item.item.ArticleHierarchyName;
 

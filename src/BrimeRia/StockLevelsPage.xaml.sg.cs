@@ -105,6 +105,8 @@ public partial class StockLevelsPage : ContentPage
 		}
 		
 		
+		// The rows of an earlier appearance are replaced, not added to.
+		stockLevels.Clear();
 		if(levels != null){
 			foreach(StockLevel s in levels){
 				try{

@@ -65,6 +65,7 @@ namespace CheckPoint
         public string ProductID { get; set; }
         public string CampaignNames { get; set; }
         public string BeforePrice { get; set; }
+        public string ReferencePrice { get; set; }
         public string PriceToDate { get; set; }
         public string PriceFromDate { get; set; }
         public List<VariantDimensions> VariantDimensions { get; set; }

@@ -189,7 +189,7 @@ namespace CheckPoint
             OrderingNumber = item.OrderingNumber;
             ArticleHierarchyId = item.ArticleHierarchyId;
             ArticleHierarchyName = item.ArticleHierarchyName;
-            unittype = item.responsUnit;
+            unittype = item.Enhet;
             // A null unit passes through here unchanged; only an empty string falls back to STK.
             if (unittype == "")
             {
@@ -457,9 +457,8 @@ namespace CheckPoint
             // NumberStyles.Any with the invariant culture reads the dot as decimal; a price that
             // is not a number, such as the variable-price text, gives 0.
             float.TryParse(Price.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out actualPriceFloat);
-            // This parse uses the current culture, unlike the price parse above, so "0.5" and
-            // "0,5" may read differently by device setting.
-            float.TryParse(referenceAmount, out referenceBaseAmount);
+            // The amount is read the same way, so "0.5" and "0,5" are both a half on any device.
+            float.TryParse(referenceAmount?.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out referenceBaseAmount);
             //Convert other units to standard enhetsprispris
             if (baseUnit == actualUnit)
             {
@@ -725,9 +724,8 @@ namespace CheckPoint
                         //Price
                         if (productData.type_id == "524")
                         {
-                            // Unlike the variant path, a null retail price here makes float.Parse
-                            // throw.
-                            float dinout = float.Parse(productData.retail_price) / 100;
+                            // As in the variant path, a null retail price counts as 0.
+                            float dinout = float.Parse(productData.retail_price ?? "0") / 100;
                             DineoutPrice = dinout.ToString("0.00");
                         }
                         else if (productData.type_id == null)
@@ -966,10 +964,13 @@ namespace CheckPoint
 
                     Variants.Add(v);
 
-                    //Calculate display price
-                    if ((pv.baseUnit != "") && (pv.actualUnit != "") && (pv.referenceAmount != ""))
+                    //Calculate display price from the variant's own units and price, kept with the
+                    //variant so the product's stays as it is
+                    if (!string.IsNullOrEmpty(pv.baseUnit) && !string.IsNullOrEmpty(pv.actualUnit) && !string.IsNullOrEmpty(pv.referenceAmount))
                     {
-                        setReferencePrice();
+                        CheckPointJsonItem variantUnits = new CheckPointJsonItem() { Price = v.Price, baseUnit = pv.baseUnit, actualUnit = pv.actualUnit, referenceAmount = pv.referenceAmount };
+                        variantUnits.setReferencePrice();
+                        v.ReferencePrice = variantUnits.referencePrice;
                     }
 
                 }

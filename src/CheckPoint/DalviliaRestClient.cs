@@ -142,6 +142,10 @@ namespace CheckPoint
                         {
                             item.DineoutPrice = v.DineoutPrice;
                         }
+                        if (v.ReferencePrice != null)
+                        {
+                            item.referencePrice = v.ReferencePrice;
+                        }
                     }
                 }
             }

@@ -63,7 +63,7 @@ namespace Utilities
             }
            
 
-            mUpdateMinMaxURL.Replace(" ", "");
+            mUpdateMinMaxURL = mUpdateMinMaxURL.Replace(" ", "");
 
             var handler = new HttpClientHandler();
             mClient = new HttpClient(handler);
