@@ -3,6 +3,7 @@ using BackOffice;
 using BrimeRia.Example;
 using CheckPoint;
 using Newtonsoft.Json;
+using System.Text.RegularExpressions;
 using Utilities;
 
 namespace BrimeRia.Tests;
@@ -121,6 +122,55 @@ public class DalviliaItemsTests : AppTest
         Assert.Contains("Nordlys Oslo Sentrum | 21", screen);
         Assert.Contains("Nordlys Bergen Outlet | 8", screen);
         Assert.Contains("Nordlys Sentrallager | 120", screen);
+
+        await Open(new ContentPage());            // away and back: the rows are not added again
+        await Do("back");
+        Assert.Single(Regex.Matches(await ScreenText(), "Nordlys Bergen Outlet"));
+
+        await Do("back");                         // min/max is a SmartStore job: not updated, no crash
+        var view = await WaitFor<ItemViewPage>();
+        await Open(await Ui(() => new MinMaxStockPage { mItem = view.mItem, mParent = view }));
+        await Tap("UpdateButton");
+        Assert.Contains("Values were not updated", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task ACountDateThatIsNoNumberIsShownAsAnError()
+    {
+        lock (Dalvilia.Sync)
+            Nordlys.StockEvents.Add(new DvStockEvent { Id = "7999", TypeId = "102", Timestamp = "2026-12-03 08:00", StockLocationId = "101",
+                StockEventLines = { new DvStockEventLine { Id = "7999", ProductId = "1002", Sku = Kaffe } } });
+        await ViewItem(Kaffe);
+        Assert.Contains(Host.Dialogs, d => d.StartsWith("[alert] An error occured"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task MarkdownPriceCodeCountsForItsOwnScanOnly()
+    {
+        lock (Dalvilia.Sync) Nordlys.Products.Add(new DvProduct { Id = "1099", Name = "Fenalar", Sku = "20123456",
+            ProductData = { new DvProductData { Id = "3099", TypeId = "523", RetailPrice = "39900", PriceRegionId = "1", UnitId = "kg" } } });
+        await Open(await Ui(() => new MarkdownPage()));
+        await Scan("2112345601250");              // Fenalar at 125,00
+        Assert.Matches("Fenalar\n125[.,]00", (await ScreenText()).ReplaceLineEndings("\n"));
+        await Scan(Kaffe);
+        Assert.Contains("Kaffe 500 g\n129 NOK", (await ScreenText()).ReplaceLineEndings("\n"));
+        await Scan("2001");                       // short codes starting 20 are no price codes
+        await Scan("2012345678");
+        Assert.Equal(2, Host.Dialogs.Count(d => d.Contains("Unknown barcode")));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public async Task AVariantsReferencePriceComesFromItsOwnUnits()
+    {
+        lock (Dalvilia.Sync) Nordlys.Products.Add(new DvProduct { Id = "1098", Name = "Olivenolje", ProductVariants = { new DvProductVariant { Id = "5098", ProductId = "1098",
+            ProductVariantName = "0,5 l", Sku = "7040000509800", ProductData = { new DvProductData { Id = "3098", TypeId = "523", RetailPrice = "8990", PriceRegionId = "1", UnitId = "pc" } },
+            Attributes = { new() { ["unit_id_base"] = "l", ["unit_id_actual"] = "l", ["unit_amount"] = "0.5" } } } } });
+        string reference = await Host.RunOnUi(async () =>
+            (await new DalviliaRestClient("Masteruser", "nordlys", "", "Nordlys-2024", "101", "11", "Dalvilia all shops").SearchForScannedItem("7040000509800")).items[0].item.referencePrice);
+        Assert.Equal("179.80 pr. l", reference);
     }
 
     [Fact]

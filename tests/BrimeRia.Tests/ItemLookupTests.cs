@@ -178,6 +178,11 @@ public class ItemLookupSmartStoreTests : AppTest
         await Screen.Settle();
         Assert.Contains(Host.Dialogs, d => d.Contains("(1006) T-skjorte hvit") && d.Contains("(1007) T-skjorte hvit"));
         Assert.Equal("1007", page.mItem.item.ItemNumber);
+        await Tap("OtherStockButton");                  // back from it, the choice stands
+        await WaitFor<StockLevelsPage>();
+        await Do("back");
+        Assert.Single(Host.Dialogs, d => d.Contains("(1006) T-skjorte hvit"));
+        Assert.Equal("1007", page.mItem.item.ItemNumber);
         Assert.Empty(Host.Errors);
     }
 

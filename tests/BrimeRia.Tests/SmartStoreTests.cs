@@ -97,6 +97,10 @@ public class SmartStoreTests : AppTest
         await BehindTheLicence(("ServerAddress", "http://127.0.0.1:9"));
         await Open(new ItemViewPage { Barcode = "7041234100015" });
         Assert.Contains(Host.Dialogs, d => d.Contains("[alert] An error occured"));
+        Host.ClearDialogs();
+        await Open(new AddItemPage(null!) { Barcode = "7041234200012" });   // one alert, one step back
+        Assert.Single(Host.Dialogs);
+        Assert.IsType<MarkdownPage>(await Ui(() => Example.Screen.Current));
         Assert.Empty(Host.Errors);
     }
 
@@ -129,6 +133,9 @@ public class SmartStoreTests : AppTest
         await Tap("UpdatePriceButton");
         Assert.Contains("65,50", await ScreenText());
         Assert.Equal("65,50", (string)(await SmartStore("VARE-INFO&para1=7041234200012"))["Varer"]![0]!["Price"]!);
+        Host.Answers.Enqueue("12,5");                       // one decimal: 12,50, not 1,25
+        await Tap("UpdatePriceButton");
+        Assert.Equal("12,50", (string)(await SmartStore("VARE-INFO&para1=7041234200012"))["Varer"]![0]!["Price"]!);
 
         await Type("LabelFormatPicker", "Hyllekant stor (Zebra ZD420)");
         await Type("NumberOfLabels", "3");
