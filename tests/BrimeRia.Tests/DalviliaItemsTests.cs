@@ -163,14 +163,21 @@ public class DalviliaItemsTests : AppTest
     }
 
     [Fact]
-    public async Task AVariantsReferencePriceComesFromItsOwnUnits()
+    public async Task AReferencePriceComesFromTheItemsOwnUnitsAndAmount()
     {
         lock (Dalvilia.Sync) Nordlys.Products.Add(new DvProduct { Id = "1098", Name = "Olivenolje", ProductVariants = { new DvProductVariant { Id = "5098", ProductId = "1098",
             ProductVariantName = "0,5 l", Sku = "7040000509800", ProductData = { new DvProductData { Id = "3098", TypeId = "523", RetailPrice = "8990", PriceRegionId = "1", UnitId = "pc" } },
             Attributes = { new() { ["unit_id_base"] = "l", ["unit_id_actual"] = "l", ["unit_amount"] = "0.5" } } } } });
-        string reference = await Host.RunOnUi(async () =>
-            (await new DalviliaRestClient("Masteruser", "nordlys", "", "Nordlys-2024", "101", "11", "Dalvilia all shops").SearchForScannedItem("7040000509800")).items[0].item.referencePrice);
-        Assert.Equal("179.80 pr. l", reference);
+        lock (Dalvilia.Sync) Nordlys.Products.Add(new DvProduct { Id = "1097", Name = "Rapsolje", Sku = "7040000509701",
+            ProductData = { new DvProductData { Id = "3097", TypeId = "523", RetailPrice = "5990", PriceRegionId = "1", UnitId = "pc" } },
+            Attributes = { new() { ["unit_id_base"] = "l", ["unit_id_actual"] = "l", ["unit_amount"] = "0.5" } } });
+        var client = new DalviliaRestClient("Masteruser", "nordlys", "", "Nordlys-2024", "101", "11", "Dalvilia all shops");
+        Assert.Equal("179.80 pr. l", await Host.RunOnUi(async () => (await client.SearchForScannedItem("7040000509800")).items[0].item.referencePrice));
+        Assert.Equal("119,80 pr. l", await Host.RunOnUi(async () =>      // the dotted amount on a comma device
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("nb-NO");
+            return (await client.SearchForScannedItem("7040000509701")).items[0].item.referencePrice;
+        }));
     }
 
     [Fact]
