@@ -181,6 +181,16 @@ public class DalviliaItemsTests : AppTest
     }
 
     [Fact]
+    public async Task ADineInPriceEntryWithoutAnAmountCountsAsZero()
+    {
+        lock (Dalvilia.Sync) Nordlys.Products.Add(new DvProduct { Id = "1096", Name = "Pizza", Sku = "7040000509602", ProductData = {
+            new DvProductData { Id = "3096", TypeId = "523", RetailPrice = "14900", PriceRegionId = "1" }, new DvProductData { Id = "3095", TypeId = "524", PriceRegionId = "1" } } });
+        await ViewItem("7040000509602");
+        Assert.Contains("149 NOK/pc", await ScreenText());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public async Task StockEventsListReasonAndSignAndKeepTheReasonCodes()
     {
         await ViewItem(Kaffe);
