@@ -328,7 +328,7 @@ public partial class MarkdownPage : ContentPage
     private void restrictDiscountValue(bool whileTyping = false)
     {
         // Commas are turned into dots and parsed with a cloned current culture. Text that does not
-        // parse becomes 0, so the entry is reset to "0,00".
+        // parse becomes 0, so the entry is reset to "0,00" (once typing is done).
         var ci = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
         ci.NumberFormat.CurrencyDecimalSeparator = ".";
         float.TryParse(DiscountValue.Text.Replace(",", "."), System.Globalization.NumberStyles.Any, ci, out float discount);
