@@ -92,10 +92,10 @@ namespace Utilities
                 mPriceURL = signalbase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPDATER-UTPRIS&para1=" + System.Guid.NewGuid().ToString()+ "&para2=" ;
 
             }
-            mItemURL.Replace(" ", "");
-            mLabelURL.Replace(" ", "");
-            mFormatsURL.Replace(" ", "");
-            mPriceURL.Replace(" ", "");
+            mItemURL = mItemURL.Replace(" ", "");
+            mLabelURL = mLabelURL.Replace(" ", "");
+            mFormatsURL = mFormatsURL.Replace(" ", "");
+            mPriceURL = mPriceURL.Replace(" ", "");
 
             System.Net.Http.HttpClientHandler handler = new System.Net.Http.HttpClientHandler();
 
