@@ -78,8 +78,8 @@ public class TransferTests : AppTest
             return Dalvilia.Accounts[0].Stock.First(s => s.StockLocationId == location && s.ProductId == product).CurrentStock;
     }
 
-    [Fact]
-    public async Task OsloSendsAStoreTransferThatBergenAccepts()
+    /// <summary>In Oslo: a new store transfer of 3 Kaffe 500 g to Bergen, sent.</summary>
+    static async Task SendThreeKaffeToBergen()
     {
         await OpenTransfers("Module name store transfers");
         await Tap("AddCountButton");
@@ -89,6 +89,12 @@ public class TransferTests : AppTest
         await Type("CountField", "3");
         await Do("back");
         await Tap("Action send Transfer reference1 -> Nordlys Bergen Outlet");
+    }
+
+    [Fact]
+    public async Task OsloSendsAStoreTransferThatBergenAccepts()
+    {
+        await SendThreeKaffeToBergen();
         await Tap("LookupTransfersButton");
         Assert.Contains("- Transfer reference1 -> Nordlys Bergen Outlet", await ScreenText());
         await Tap("Transfer reference1 -> Nordlys Bergen Outlet");
@@ -116,14 +122,7 @@ public class TransferTests : AppTest
     [Fact]
     public async Task AnAcceptWhoseStatusUpdateFailsIsKeptAndDoesNotPostTheStockTwice()
     {
-        await OpenTransfers("Module name store transfers");
-        await Tap("AddCountButton");
-        await Tap("SelectedShop");
-        await Tap("Nordlys Bergen Outlet");
-        await Scan("7040000100273");
-        await Type("CountField", "3");
-        await Do("back");
-        await Tap("Action send Transfer reference1 -> Nordlys Bergen Outlet");
+        await SendThreeKaffeToBergen();
 
         await AtShop("12");
         await OpenTransfers("Module name incoming store transfers");
