@@ -28,6 +28,10 @@ namespace BrimeRia
         /// flag is true the handlers skip loading, so only the explicit call there fetches data.
         /// </summary>
         bool mIsFirstRun = true;
+        /// <summary>
+        /// Counts the loads begun; a load's answer is shown only while no later load has begun.
+        /// </summary>
+        int mLoadCount;
 
         private ObservableCollection<ListTurnover> turnovers = new ObservableCollection<ListTurnover>();
         public ObservableCollection<ListTurnover> Turnovers { get { return turnovers; } }
@@ -178,6 +182,7 @@ namespace BrimeRia
         /// </summary>
         async void getSalesForPeriod(DateTime startDate, DateTime endDate)
         {
+            int load = ++mLoadCount;
             Title = BrimeRia.Resources.Strings.AppResources.DailySalesTitle + " " + startDate.ToString("dd.MM") + "-" + endDate.ToString("dd.MM");
             int numberOfCustomers = 0;
             double totalAmount = 0;
@@ -198,8 +203,12 @@ namespace BrimeRia
             try
             {
                 List<Turnover> turnoverList = await turnoverClient.GetTurnover(mStoreID, startDate, endDate);
-                // Cleared once the answer is in, so an overlapping call or a new range never
-                // appends to old rows.
+                // An older load that answers after a newer one has begun is dropped, and the rows
+                // are cleared once the answer is in, so overlapping calls never mix ranges.
+                if (load != mLoadCount)
+                {
+                    return;
+                }
                 Turnovers.Clear();
                 if (turnoverList.Count > 0)
                 {
@@ -239,6 +248,10 @@ namespace BrimeRia
             }
             catch (Exception ex)
             {
+                if (load != mLoadCount)
+                {
+                    return;
+                }
                 NoSalesLabel.IsVisible = true;
                 NoSalesLabel.Text = ex.Message;
                 DailySales.IsVisible = false;

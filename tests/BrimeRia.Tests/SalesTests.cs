@@ -5,6 +5,10 @@ using Android.App;
 using BackOffice;
 using BrimeRia.Example;
 using CheckPoint;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 
 namespace BrimeRia.Tests;
 
@@ -188,6 +192,56 @@ public class SalesTests : ShopClockTest
         await Type("ToDate", DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"));
         var days = Days(DateTime.Today, DateTime.Today);
         Assert.Equal(DayRows(days), await Shown("DailySales", DayRows(days)));
+    }
+
+    [Fact]
+    public async Task AnEarlierRangeThatAnswersLastLeavesTheLaterRangeListed()
+    {
+        // The app reaches the stand-in through a proxy that holds back the first turnover answer
+        // asked for once Hold is set, until Release: the earlier range answers after the later.
+        int hold = 0;
+        var release = new TaskCompletionSource();
+        var answered = new TaskCompletionSource();
+        var builder = WebApplication.CreateBuilder();
+        builder.WebHost.UseUrls("http://127.0.0.1:0");
+        builder.Logging.ClearProviders();
+        await using var proxy = builder.Build();
+        using var http = new HttpClient();
+        proxy.Run(async ctx =>
+        {
+            bool held = ctx.Request.Path == "/turnover" && Interlocked.Exchange(ref hold, 0) == 1;
+            if (held) await release.Task;
+            var forward = new HttpRequestMessage(new HttpMethod(ctx.Request.Method), ServerUrl + ctx.Request.Path + ctx.Request.QueryString);
+            if (ctx.Request.ContentType != null)
+                forward.Content = new StreamContent(ctx.Request.Body) { Headers = { { "Content-Type", ctx.Request.ContentType } } };
+            forward.Headers.TryAddWithoutValidation("Authorization", ctx.Request.Headers.Authorization.ToArray());
+            var answer = await http.SendAsync(forward);
+            ctx.Response.StatusCode = (int)answer.StatusCode;
+            ctx.Response.ContentType = answer.Content.Headers.ContentType?.ToString();
+            await answer.Content.CopyToAsync(ctx.Response.Body);
+            if (held) answered.SetResult();
+        });
+        await proxy.StartAsync();
+        await Save(new Dictionary<string, string> { ["TestServerAddress"] = proxy.BaseAddress() });
+
+        await Tap("Sales");
+        await Tap("Check sales");
+        await WaitFor<DailySalesPage>();
+        var month = Days(DateTime.Today.AddDays(-28), DateTime.Today);
+        Assert.Equal(DayRows(month), await Shown("DailySales", DayRows(month)));
+
+        Interlocked.Exchange(ref hold, 1);
+        await Type("FromDate", DateTime.Today.AddDays(-12).ToString("yyyy-MM-dd"));
+        await Type("FromDate", DateTime.Today.AddDays(-20).ToString("yyyy-MM-dd"));
+        var days = Days(DateTime.Today.AddDays(-20), DateTime.Today);
+        Assert.Equal(DayRows(days), await Shown("DailySales", DayRows(days)));
+
+        release.SetResult();
+        await answered.Task.WaitAsync(TimeSpan.FromSeconds(15));
+        await Screen.Settle();
+        Assert.Equal(DayRows(days), await Shown("DailySales", DayRows(days)));
+        Assert.Equal(Money(days.Sum(d => d.Total)), await Shown("TotalSales", Money(days.Sum(d => d.Total))));
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
