@@ -60,17 +60,15 @@ public partial class MinMaxStockPage : ContentPage
     }
 
     /// <summary>
-    /// Typing writes straight into mItem.item, so edits change the shared item even if the update
-    /// is never sent or fails.
+    /// Typing leaves the shared item as it is; only an update that the server accepts stores the
+    /// values in it (UpdateButton_Pressed).
     /// </summary>
     private void MaxStock_TextChanged(object sender, TextChangedEventArgs e)
     {
-        mItem.item.maxStock = MaxStock.Text;
     }
 
     private void MinStock_TextChanged(object sender, TextChangedEventArgs e)
     {
-        mItem.item.minStock = MinStock.Text;
     }
 
     private async void UpdateButton_Pressed(object sender, EventArgs e)
