@@ -38,32 +38,30 @@ namespace BrimeRia
         /// the synchronization context.
         /// </summary>
         protected override async void OnCreate(Bundle? savedInstanceState)
-            {
-                base.OnCreate(savedInstanceState);
+        {
+            base.OnCreate(savedInstanceState);
 
             // FullUser follows the user's rotation setting and allows all four orientations.
             RequestedOrientation = ScreenOrientation.FullUser;
             Microsoft.Maui.ApplicationModel.Platform.Init(this, savedInstanceState);
 
             mZebraScanner = new Scanner_Android();
-            
-                                                             
-                        
+
             // On API 31 and above the night mode is set through UiModeManager, which applies
             // app-wide. Older versions fall back to the AppCompat default mode.
             if ((int)Build.VERSION.SdkInt >= 31)
-                      {
-                                      UiModeManager uiModeManager = GetSystemService(Context.UiModeService) as UiModeManager;
+            {
+                UiModeManager uiModeManager = GetSystemService(Context.UiModeService) as UiModeManager;
                 if (uiModeManager != null)
-                        {
-                     uiModeManager.SetApplicationNightMode((int)UiModeNightMode.No);
-                        }
-                        }
-                    else
-                  {
-                 AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightNo;
-                  }
-           }
+                {
+                    uiModeManager.SetApplicationNightMode((int)UiModeNightMode.No);
+                }
+            }
+            else
+            {
+                AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightNo;
+            }
+        }
 
         protected override void OnPostCreate(Bundle? savedInstanceState)
         {
@@ -93,7 +91,7 @@ namespace BrimeRia
             {
                 if (e.KeyCode != Keycode.Enter)
                 {
-                    Char pressedKey = Convert.ToChar(e.UnicodeChar);                    
+                    Char pressedKey = Convert.ToChar(e.UnicodeChar);
                     mBarcodeScannedHere += pressedKey;
                     // UnicodeChar is 0 for keys with no character, such as Shift, and that adds a
                     // '\0'. Removing it keeps only printable characters in the buffer.
@@ -101,7 +99,6 @@ namespace BrimeRia
                 }
                 else
                 {
-                                   
                     // Only input carrying the 999 prefix is sent on as a barcode. Any other
                     // keystrokes ending in Enter are dropped, and the key still goes to base
                     // dispatch as ordinary input.
@@ -124,11 +121,9 @@ namespace BrimeRia
                 }
             }
 
-                        
             // Every key event, scan keys included, still goes to base handling. Focused views may
             // see the scanned characters as well.
             return base.DispatchKeyEvent(e);
-           
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] global::Android.Content.PM.Permission[] grantResults)
