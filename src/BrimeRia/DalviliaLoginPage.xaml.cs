@@ -55,7 +55,7 @@ public partial class DalviliaLoginPage : ContentPage
         {
             SelectedShop.Text ="Shop: "+shop;
         }
-                else
+        else
         {
             SelectedShop.Text = "No shop selected...";
         }
@@ -80,7 +80,7 @@ public partial class DalviliaLoginPage : ContentPage
         bool validData = false;
         if (DalviliaLoginType.IsToggled)
         {
-          //Subuser has been chosen as login strategy
+            //Subuser has been chosen as login strategy
             if (MasterUser.Text != "" && Password.Text != "" && UserName.Text != "")
             {
                 validData = true;
@@ -141,7 +141,7 @@ public partial class DalviliaLoginPage : ContentPage
         // stored result of the request.
         loadSettings();
         ValidationMessage.Text = message;
-        }
+    }
 
     void loadSettings()
     {
@@ -214,7 +214,7 @@ public partial class DalviliaLoginPage : ContentPage
 
         if (DalviliaLoginType.IsToggled)
         {
-             //Save which login strategy
+            //Save which login strategy
             mSettings.Settings.DalviliaLoginType = "Subuser";
             mSettingsAdapter.saveSetting("DalviliaLoginType", "Subuser");
 
