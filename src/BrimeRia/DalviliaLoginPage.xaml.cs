@@ -240,8 +240,8 @@ public partial class DalviliaLoginPage : ContentPage
 
     async private void ShopSelectButton_Pressed(object sender, EventArgs e)
     {
-        // With no stores loaded the button does nothing; the shop page receives the same list
-        // instance.
+        // With no stores loaded the button does nothing; the shop page receives a copy of the
+        // list.
         if (mSettings.Stores.Count > 0)
         {
             var page = new ShopLoginPage();
