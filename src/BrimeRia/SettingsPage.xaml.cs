@@ -28,7 +28,7 @@ public partial class SettingsPage : ContentPage
 		// changed. Setting IsChecked fires CheckedChanged, which saves the same value back.
 		if (mSettings.getSetting("useZebraScanner", "true") == "false") { useZebraScanner.IsChecked = false; }
 		if (mSettings.getSetting("useTestServerAPI", "false") == "true") { useTestServer.IsChecked = true; }
-		// The printer button is disabled unless the stored value is exactly "true"; any other
+		// The printer button is disabled when the stored value is "false" or missing; any other
 		// value leaves it enabled, and it is never re-enabled here.
 		if (mSettings.getSetting("PrintingAllowed", "false") == "false") { PrinterButton.IsEnabled = false; }
 	}
