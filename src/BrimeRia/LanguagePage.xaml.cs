@@ -19,7 +19,7 @@ public partial class LanguagePage : ContentPage
 
         Title = AppResources.SelectLanguage;
 
-        String lSelectedLanguage = System.Globalization.CultureInfo.InstalledUICulture.Name;
+        String installedLanguage = System.Globalization.CultureInfo.InstalledUICulture.Name;
         
         // Fetch stored language configuration if any
         String storedLanguage = mSettings.getSetting("SelectedLanguage", "");
@@ -27,7 +27,7 @@ public partial class LanguagePage : ContentPage
         // is used instead.
         if (storedLanguage == "")
         {
-            storedLanguage = lSelectedLanguage;
+            storedLanguage = installedLanguage;
         }
 
         // The order of this list fixes the picker indexes that both switch statements rely on;
