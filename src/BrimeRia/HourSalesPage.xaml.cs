@@ -137,7 +137,7 @@ namespace BrimeRia
             //Currency
             string currency = mSettings.getSetting("Currency", "");
 
-            string missingDecimal = "";
+            string priceText = "";
 
             if (currency == "EUR")
             {
@@ -145,24 +145,24 @@ namespace BrimeRia
                 // The price arrives formatted with "0.00", so removing ".00" turns whole amounts
                 // into e.g. "€120" while 120.50 stays "€120.50"; a currency other than EUR, GBP or
                 // USD is written after the number, e.g. "120 NOK".
-                missingDecimal = "€" + itemPrice.Replace(".00", ""); ;
+                priceText = "€" + itemPrice.Replace(".00", ""); ;
 
             }
             else if (currency == "GBP")
             {
-                missingDecimal = "£" + itemPrice.Replace(".00", ""); ;
+                priceText = "£" + itemPrice.Replace(".00", ""); ;
             }
             else if (currency == "USD")
             {
-                missingDecimal = "$" + itemPrice.Replace(".00", "");
+                priceText = "$" + itemPrice.Replace(".00", "");
 
             }
             else
             {
-                missingDecimal = itemPrice.Replace(".00", "") + " " + currency;
+                priceText = itemPrice.Replace(".00", "") + " " + currency;
             }
 
-            return missingDecimal;
+            return priceText;
         }
 
         void setParameters()
