@@ -145,12 +145,12 @@ namespace BrimeRia
                 // The price arrives formatted with "0.00", so removing ".00" turns whole amounts
                 // into e.g. "€120" while 120.50 stays "€120.50"; a currency other than EUR, GBP or
                 // USD is written after the number, e.g. "120 NOK".
-                priceText = "€" + itemPrice.Replace(".00", ""); ;
+                priceText = "€" + itemPrice.Replace(".00", "");
 
             }
             else if (currency == "GBP")
             {
-                priceText = "£" + itemPrice.Replace(".00", ""); ;
+                priceText = "£" + itemPrice.Replace(".00", "");
             }
             else if (currency == "USD")
             {
