@@ -193,8 +193,7 @@ namespace BrimeRia
                 // Falls back to the device zone when no shop zone is set; an unknown id throws and
                 // is ignored, leaving tz as TimeZoneInfo.Local.
                 string shopTimeZone = mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName);
-                var shopTZ = TimeZoneInfo.FindSystemTimeZoneById(shopTimeZone);
-                tz = shopTZ;
+                tz = TimeZoneInfo.FindSystemTimeZoneById(shopTimeZone);
             }
             catch (Exception)
             {
@@ -227,8 +226,7 @@ namespace BrimeRia
                         // Shifts each returned date by the shop time zone's UTC offset before it
                         // is formatted, so the listed day is the shop's local day. The offset is
                         // read at that date, so daylight saving is applied per day.
-                        var _offset = tz.GetUtcOffset(turnover.date);
-                        turnover.date += _offset;
+                        turnover.date += tz.GetUtcOffset(turnover.date);
                         newTurnover.Date = turnover.date.ToString("dd.MM.yyyy");
                         turnovers.Add(newTurnover);
                     }
