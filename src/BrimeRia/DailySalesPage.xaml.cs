@@ -138,13 +138,13 @@ namespace BrimeRia
                 mCompany = mSettings.getSetting("ItemCompany", "");
                 mRouterUser = mSettings.getSetting("UserNameForRouter", "");
                 mRouterPassword = mSettings.getSetting("PasswordForRouter", "");
-                bool mLocal = false;
+                bool locallyInstalled = false;
                 if (mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
                 {
-                    mLocal = true;
+                    locallyInstalled = true;
                 }
 
-                turnoverClient = new SmartStoreTurnoverClient(mServerIP, mUserName, mPassword, mCompany, mStoreID, mRouterUser, mRouterPassword, mLocal);
+                turnoverClient = new SmartStoreTurnoverClient(mServerIP, mUserName, mPassword, mCompany, mStoreID, mRouterUser, mRouterPassword, locallyInstalled);
 
             }
             else if(mItemSourceType == "Dalvilia")
@@ -156,22 +156,22 @@ namespace BrimeRia
 
         private string setPriceText(string itemPrice)
         {
-            string mCurrency = mSettings.getSetting("Currency", "");
+            string currency = mSettings.getSetting("Currency", "");
             // Drops a trailing ".00" so whole amounts show without decimals, e.g. "1250.00"
             // becomes "1250" while "1250.50" stays.
             string price = itemPrice.Replace(".00", "");
 
-            if (mCurrency == "EUR")
+            if (currency == "EUR")
                 price = "€" + price;
-            else if (mCurrency == "GBP")
+            else if (currency == "GBP")
                 price = "£" + price;
-            else if (mCurrency == "USD")
+            else if (currency == "USD")
                 price = "$" + price;
             else
             {
                 // Currencies without a known symbol get their code appended, e.g. "1250 DKK"; an
                 // empty setting leaves just a trailing space.
-                price = price + " " + mCurrency;
+                price = price + " " + currency;
             }
             return price;
         }

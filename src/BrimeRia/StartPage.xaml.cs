@@ -105,17 +105,17 @@ namespace BrimeRia
 
         private string setPriceText(string itemPrice)
         {
-            string mCurrency = mSettings.getSetting("Currency", "");
+            string currency = mSettings.getSetting("Currency", "");
             string price = itemPrice.Replace(".00", "");
 
-            if (mCurrency == "EUR")
+            if (currency == "EUR")
                 price = "€" + price;
-            else if (mCurrency == "GBP")
+            else if (currency == "GBP")
                 price = "£" + price;
-            else if (mCurrency == "USD")
+            else if (currency == "USD")
                 price = "$" + price;
             else
-                price = price + " " + mCurrency;
+                price = price + " " + currency;
             return price;
         }
     }
