@@ -133,9 +133,9 @@ namespace BrimeRia
                 return;
             }
 
-            foreach (ListStore store1 in Shops)
+            foreach (ListStore shop in Shops)
             {
-                store1.IsSelected = false;
+                shop.IsSelected = false;
             }
 
             bool setStore = true;
