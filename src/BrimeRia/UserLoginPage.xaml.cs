@@ -91,22 +91,22 @@ public partial class UserLoginPage : ContentPage
         if (mUsers.Count > 0)
         {
             EmptyLabel.IsVisible = false;
-            foreach (User mUser in mUsers)
+            foreach (User user in mUsers)
             {
-                if ((mUser.type_id == "793") || (mUser.type_id == "1020"))
+                if ((user.type_id == "793") || (user.type_id == "1020"))
                 {
-                    if (mUser.active == "1")
+                    if (user.active == "1")
                     {
                         bool usershop = false;
-                        if (mUser.shops.Count == 0)
+                        if (user.shops.Count == 0)
                         {
                             usershop = true;
                         }
                         else
                         {
-                            foreach (string mShop in mUser.shops)
+                            foreach (string shopId in user.shops)
                             {
-                                if ((mShop == mStoreID) || (mStoreID == AppResources.DalviliaAllShops))
+                                if ((shopId == mStoreID) || (mStoreID == AppResources.DalviliaAllShops))
                                 {
                                     usershop = true;
                                     break;
@@ -117,12 +117,12 @@ public partial class UserLoginPage : ContentPage
                         if (usershop)
                         {
                             var u = new ListUser();
-                            u.id = mUser.id;
-                            u.name = mUser.full_name;
-                            u.pin = mUser.pincode;
-                            if ((mUser.image != null) && (mUser.image != ""))
+                            u.id = user.id;
+                            u.name = user.full_name;
+                            u.pin = user.pincode;
+                            if ((user.image != null) && (user.image != ""))
                             {
-                                u.image = mUser.image;
+                                u.image = user.image;
                             }
                             else
                             {
@@ -145,9 +145,9 @@ public partial class UserLoginPage : ContentPage
 
     async void UserList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
     {
-        foreach(ListUser mUser in Users)
+        foreach(ListUser row in Users)
         {
-            mUser.IsSelected = false;
+            row.IsSelected = false;
         }
 
         ListUser user = (ListUser)e.SelectedItem;
