@@ -13,8 +13,8 @@ public class TransfersWaitingConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-        string test = (string)value;
-        if (test == null || test == "")
+        string count = (string)value;
+        if (count == null || count == "")
         {
             return false;
         }
