@@ -41,12 +41,12 @@ namespace Utilities
         {
             string loginType = mSettings.getSetting("DalviliaLoginType", "Masteruser");
 
-            TimeZoneInfo gmtTimeZone = TimeZoneInfo.Local;
+            TimeZoneInfo shopTimeZone = TimeZoneInfo.Local;
             try
             {
                 // ShopTimeZone must be a system time zone id. When the id is unknown, the device's
                 // local zone is kept.
-                gmtTimeZone = TimeZoneInfo.FindSystemTimeZoneById(mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName));
+                shopTimeZone = TimeZoneInfo.FindSystemTimeZoneById(mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName));
             }
             catch (Exception exp)
             {
@@ -54,7 +54,7 @@ namespace Utilities
             }
             // The offset is taken at the start date only, so a range that crosses a
             // daylight-saving change uses one offset for both ends.
-            var timeZoneOffset = gmtTimeZone.GetUtcOffset(start);
+            var timeZoneOffset = shopTimeZone.GetUtcOffset(start);
 
             List<Turnover> turnovers = new List<Turnover>();
 
@@ -118,10 +118,10 @@ namespace Utilities
         {
             string loginType = mSettings.getSetting("DalviliaLoginType", "Masteruser");
 
-            TimeZoneInfo gmtTimeZone = TimeZoneInfo.Local;
+            TimeZoneInfo shopTimeZone = TimeZoneInfo.Local;
             try
             {
-                gmtTimeZone = TimeZoneInfo.FindSystemTimeZoneById(mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName));
+                shopTimeZone = TimeZoneInfo.FindSystemTimeZoneById(mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName));
             }
             catch (Exception exp)
             {
@@ -134,12 +134,12 @@ namespace Utilities
             var startDate = date.Date;
             // As in GetTurnover, the shop's offset is subtracted, so the window is the shop's day
             // (local -> UTC); the offset at each end counts a daylight-saving change.
-            var timeZoneOffset = gmtTimeZone.GetUtcOffset(startDate);
+            var timeZoneOffset = shopTimeZone.GetUtcOffset(startDate);
             var startTime = (startDate.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - timeZoneOffset).TotalSeconds.ToString("0");
             var endDate = date.Date.AddDays(1);
             // The end is one tick before the next midnight, which formats to 86400 seconds after
             // the start, e.g. 1704150000 to 1704236400 at +01:00.
-            var endTime = (endDate.AddTicks(-1).Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - gmtTimeZone.GetUtcOffset(endDate)).TotalSeconds.ToString("0");
+            var endTime = (endDate.AddTicks(-1).Subtract(new DateTime(1970, 1, 1, 0, 0, 0)) - shopTimeZone.GetUtcOffset(endDate)).TotalSeconds.ToString("0");
             if (forShop == mAllStoresString)
             {
                 // An interval grouping of 3600 seconds asks for hourly buckets.
