@@ -75,8 +75,8 @@ namespace Utilities
         {
             amount = float.Parse(turnover.turnover) / 100.0f;                      //turnover is in cents
             numberOfTransactions = int.Parse(turnover.order_count);                 //amount of transactions
-            int noOfDaysSinceStart = int.Parse(turnover.intervals_since_start);     //number of hours since start.
-            date = startDate.AddHours(noOfDaysSinceStart);                           //find the date based on start
+            int noOfHoursSinceStart = int.Parse(turnover.intervals_since_start);    //number of hours since start.
+            date = startDate.AddHours(noOfHoursSinceStart);                          //find the date based on start
 
             if (numberOfTransactions > 0)
             {
