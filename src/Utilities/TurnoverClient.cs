@@ -111,9 +111,9 @@ namespace Utilities
 
                 // A comma decimal becomes a dot, e.g. "1234,50" parses as 1234.5. A value already
                 // holding both separators would not parse as meant.
-                String a = turnover.Salg.Replace(",", ".");
+                String salesText = turnover.Salg.Replace(",", ".");
 
-                amount = float.Parse(a, System.Globalization.NumberStyles.Any, culture);
+                amount = float.Parse(salesText, System.Globalization.NumberStyles.Any, culture);
                 if (numberOfTransactions > 0)
                 {
                     mean = amount / numberOfTransactions;
@@ -152,9 +152,9 @@ namespace Utilities
                 culture.NumberFormat.CurrencyDecimalSeparator = ".";
                 culture.NumberFormat.PercentDecimalSeparator = ".";
 
-                String a = turnover.Salg.Replace(",", ".");
+                String salesText = turnover.Salg.Replace(",", ".");
 
-                amount = float.Parse(a, System.Globalization.NumberStyles.Any, culture);
+                amount = float.Parse(salesText, System.Globalization.NumberStyles.Any, culture);
                 if (numberOfTransactions > 0)
                 {
                     mean = amount / numberOfTransactions;
