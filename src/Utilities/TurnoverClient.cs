@@ -141,9 +141,7 @@ namespace Utilities
             {
                 numberOfTransactions = int.Parse(turnover.Kunder);
                 int hoursSinceMidnight = int.Parse(turnover.Time);
-                DateTime justTheDate = baseDate.Date;
-                DateTime dateTime = justTheDate.AddHours(hoursSinceMidnight);
-                date = dateTime;
+                date = baseDate.Date.AddHours(hoursSinceMidnight);
 
 
                 System.Globalization.CultureInfo culture;
