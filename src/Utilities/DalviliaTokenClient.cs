@@ -145,7 +145,7 @@ namespace Utilities
                         // second; e.g. 3600 s adds 36,000,000,000 ticks. The stored limit uses
                         // local DateTime.Now ticks, so getToken must compare against DateTime.Now
                         // as well.
-                        long access_time_limit_ticks = DateTime.Now.Ticks + (long)tokenExpiration * 10000000;
+                        long access_time_limit_ticks = DateTime.Now.Ticks + tokenExpiration * TimeSpan.TicksPerSecond;
                         mSettings.saveSetting("AccessTokenExpirationTime", access_time_limit_ticks.ToString());
                         // Refresh tokens are set to expire after 1 year. Should be renewed regularly
                         long refresh_time_limit_ticks = DateTime.Now.AddYears(1).Ticks;
@@ -259,7 +259,7 @@ namespace Utilities
                             int tokenExpiration = 3600;
                             Int32.TryParse(oAuthResponse.expires_in, out tokenExpiration);
 
-                            long access_time_limit_ticks = DateTime.Now.Ticks + (long)tokenExpiration * 10000000;
+                            long access_time_limit_ticks = DateTime.Now.Ticks + tokenExpiration * TimeSpan.TicksPerSecond;
                             mSettings.saveSetting("AccessTokenExpirationTime", access_time_limit_ticks.ToString());
                             // Refresh tokens are set to expire after 1 year. Should be renewed regularly
                             long refresh_time_limit_ticks = DateTime.Now.AddYears(1).Ticks;
