@@ -29,12 +29,12 @@ namespace Utilities
                 var responseBody = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var c = JsonConvert.DeserializeObject<List<Masteruser>>(responseBody);
-                    if (c == null || c.Count == 0)
+                    var masterUsers = JsonConvert.DeserializeObject<List<Masteruser>>(responseBody);
+                    if (masterUsers == null || masterUsers.Count == 0)
                     {
                         return null;
                     }
-                    return c[0];
+                    return masterUsers[0];
                 }
                 return null;
             }
