@@ -138,13 +138,13 @@ namespace BrimeRia
                 mCompany = mSettings.getSetting("ItemCompany", "");
                 mRouterUser = mSettings.getSetting("UserNameForRouter", "");
                 mRouterPassword = mSettings.getSetting("PasswordForRouter", "");
-                bool mLocal = false;
+                bool locallyInstalled = false;
                 if (mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
                 {
-                    mLocal = true;
+                    locallyInstalled = true;
                 }
 
-                turnoverClient = new SmartStoreTurnoverClient(mServerIP, mUserName, mPassword, mCompany, mStoreID, mRouterUser, mRouterPassword, mLocal);
+                turnoverClient = new SmartStoreTurnoverClient(mServerIP, mUserName, mPassword, mCompany, mStoreID, mRouterUser, mRouterPassword, locallyInstalled);
 
             }
             else if(mItemSourceType == "Dalvilia")
@@ -156,22 +156,22 @@ namespace BrimeRia
 
         private string setPriceText(string itemPrice)
         {
-            string mCurrency = mSettings.getSetting("Currency", "");
+            string currency = mSettings.getSetting("Currency", "");
             // Drops a trailing ".00" so whole amounts show without decimals, e.g. "1250.00"
             // becomes "1250" while "1250.50" stays.
             string price = itemPrice.Replace(".00", "");
 
-            if (mCurrency == "EUR")
+            if (currency == "EUR")
                 price = "€" + price;
-            else if (mCurrency == "GBP")
+            else if (currency == "GBP")
                 price = "£" + price;
-            else if (mCurrency == "USD")
+            else if (currency == "USD")
                 price = "$" + price;
             else
             {
                 // Currencies without a known symbol get their code appended, e.g. "1250 DKK"; an
                 // empty setting leaves just a trailing space.
-                price = price + " " + mCurrency;
+                price = price + " " + currency;
             }
             return price;
         }
@@ -193,8 +193,7 @@ namespace BrimeRia
                 // Falls back to the device zone when no shop zone is set; an unknown id throws and
                 // is ignored, leaving tz as TimeZoneInfo.Local.
                 string shopTimeZone = mSettings.getSetting("ShopTimeZone", TimeZoneInfo.Local.StandardName);
-                var shopTZ = TimeZoneInfo.FindSystemTimeZoneById(shopTimeZone);
-                tz = shopTZ;
+                tz = TimeZoneInfo.FindSystemTimeZoneById(shopTimeZone);
             }
             catch (Exception)
             {
@@ -227,8 +226,7 @@ namespace BrimeRia
                         // Shifts each returned date by the shop time zone's UTC offset before it
                         // is formatted, so the listed day is the shop's local day. The offset is
                         // read at that date, so daylight saving is applied per day.
-                        var _offset = tz.GetUtcOffset(turnover.date);
-                        turnover.date += _offset;
+                        turnover.date += tz.GetUtcOffset(turnover.date);
                         newTurnover.Date = turnover.date.ToString("dd.MM.yyyy");
                         turnovers.Add(newTurnover);
                     }

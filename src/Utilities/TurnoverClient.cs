@@ -75,8 +75,8 @@ namespace Utilities
         {
             amount = float.Parse(turnover.turnover) / 100.0f;                      //turnover is in cents
             numberOfTransactions = int.Parse(turnover.order_count);                 //amount of transactions
-            int noOfDaysSinceStart = int.Parse(turnover.intervals_since_start);     //number of hours since start.
-            date = startDate.AddHours(noOfDaysSinceStart);                           //find the date based on start
+            int noOfHoursSinceStart = int.Parse(turnover.intervals_since_start);    //number of hours since start.
+            date = startDate.AddHours(noOfHoursSinceStart);                          //find the date based on start
 
             if (numberOfTransactions > 0)
             {
@@ -111,9 +111,9 @@ namespace Utilities
 
                 // A comma decimal becomes a dot, e.g. "1234,50" parses as 1234.5. A value already
                 // holding both separators would not parse as meant.
-                String a = turnover.Salg.Replace(",", ".");
+                String salesText = turnover.Salg.Replace(",", ".");
 
-                amount = float.Parse(a, System.Globalization.NumberStyles.Any, culture);
+                amount = float.Parse(salesText, System.Globalization.NumberStyles.Any, culture);
                 if (numberOfTransactions > 0)
                 {
                     mean = amount / numberOfTransactions;
@@ -141,9 +141,7 @@ namespace Utilities
             {
                 numberOfTransactions = int.Parse(turnover.Kunder);
                 int hoursSinceMidnight = int.Parse(turnover.Time);
-                DateTime justTheDate = baseDate.Date;
-                DateTime dateTime = justTheDate.AddHours(hoursSinceMidnight);
-                date = dateTime;
+                date = baseDate.Date.AddHours(hoursSinceMidnight);
 
 
                 System.Globalization.CultureInfo culture;
@@ -152,9 +150,9 @@ namespace Utilities
                 culture.NumberFormat.CurrencyDecimalSeparator = ".";
                 culture.NumberFormat.PercentDecimalSeparator = ".";
 
-                String a = turnover.Salg.Replace(",", ".");
+                String salesText = turnover.Salg.Replace(",", ".");
 
-                amount = float.Parse(a, System.Globalization.NumberStyles.Any, culture);
+                amount = float.Parse(salesText, System.Globalization.NumberStyles.Any, culture);
                 if (numberOfTransactions > 0)
                 {
                     mean = amount / numberOfTransactions;
