@@ -84,9 +84,9 @@ public partial class AddItemMainPage : ContentPage
         {
             WeakReferenceMessenger.Default.Send(new EnableZebraMessage("Zebra enabled"));
 
-           // Registration is repeated on every appearance and undone in OnDisappearing, so only
-           // one handler is active while the page is visible.
-           WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
+            // Registration is repeated on every appearance and undone in OnDisappearing, so only
+            // one handler is active while the page is visible.
+            WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
             {
                 handleScan(m.Value);
 
@@ -143,14 +143,14 @@ public partial class AddItemMainPage : ContentPage
         {
             if (mBarcode.StartsWith("0"))
             {
-                   // Drops the leading zero so a 13-digit code becomes its 12-digit form; this
-                   // runs after the 20–25 rule, which has already shortened those codes to 8
-                   // characters.
-                   mBarcode = mBarcode.Substring(1,12);
+                // Drops the leading zero so a 13-digit code becomes its 12-digit form; this
+                // runs after the 20–25 rule, which has already shortened those codes to 8
+                // characters.
+                mBarcode = mBarcode.Substring(1,12);
             }
         }
 
-             response = await mMasterClient.AddItem(mBarcode);
+        response = await mMasterClient.AddItem(mBarcode);
         // A non-null error means the lookup failed; the detail page opens only when there is no
         // error.
         if(response.error != null)

@@ -50,7 +50,7 @@ namespace BrimeRia
 		public AddItemPage (AddItemMainPage parent)
 		{
 			InitializeComponent ();
-				this.mParent = parent;
+			this.mParent = parent;
 			this.Title = AppResources.AddItemTitle;
 			mLicenseSettings = new LicenseSettings (null);
 
@@ -108,7 +108,7 @@ namespace BrimeRia
 		/// </summary>
 		async void UpdatePriceButton_Clicked(System.Object sender, System.EventArgs e)
 		{
-				String result =  await DisplayPromptAsync (AppResources.UpdatePriceTitle,AppResources.UpdatePriceMessage + mItem.item.ArticleName,AppResources.OK,AppResources.Cancel,mItem.item.Price?.Replace(".", ","),-1,Keyboard.Numeric,null);
+			String result =  await DisplayPromptAsync (AppResources.UpdatePriceTitle,AppResources.UpdatePriceMessage + mItem.item.ArticleName,AppResources.OK,AppResources.Cancel,mItem.item.Price?.Replace(".", ","),-1,Keyboard.Numeric,null);
 			// Only used when the prompt returns text; a cancelled or empty prompt sends nothing.
 			String newPrice = "0,00";
             if (result != null && result != "")
@@ -371,100 +371,100 @@ namespace BrimeRia
 			DiscountPrice.Text = "";
 			CheckPoint.CheckPointJsonItem item = mItem.item;
 			
-				if (item.ImageURL != null && item.ImageURL != "" && mShowImages) {
-					ProductImage.Source = item.ImageURL;
-				}
+			if (item.ImageURL != null && item.ImageURL != "" && mShowImages) {
+				ProductImage.Source = item.ImageURL;
+			}
 				
-				//Grundinfo för artikeln
-				ArticleName.Text = item.ArticleName;
+			//Grundinfo för artikeln
+			ArticleName.Text = item.ArticleName;
 				
 			
 			
-				if (item.Price != null) {
-					// Converts the decimal point to a comma before setPriceText, then appends the
-					// selected unit type.
-					Price.Text = setPriceText((item.Price).Replace(".",",").Replace(",00","")) + "/" + item.selectedunittype;
+			if (item.Price != null) {
+				// Converts the decimal point to a comma before setPriceText, then appends the
+				// selected unit type.
+				Price.Text = setPriceText((item.Price).Replace(".",",").Replace(",00","")) + "/" + item.selectedunittype;
+			} else {
+				Price.Text = "0,00/" + item.selectedunittype;
+			}
+				
+			if (mSettings.getSetting ("ShowCostPrice", "false") == "true") {
+				if (item.CostPrice != null) {
+					CostPrice.Text = setPriceText((item.CostPrice).Replace(".",",").Replace(",00",""));
 				} else {
-					Price.Text = "0,00/" + item.selectedunittype;
+					CostPrice.Text = "0,00";
 				}
+			} else {
+				// Cost price is masked unless the ShowCostPrice setting is exactly "true".
+				CostPrice.Text = "***";
+			}
 				
-				if (mSettings.getSetting ("ShowCostPrice", "false") == "true") {
-					if (item.CostPrice != null) {
-						CostPrice.Text = setPriceText((item.CostPrice).Replace(".",",").Replace(",00",""));
-					} else {
-						CostPrice.Text = "0,00";
-					}
-				} else {
-					// Cost price is masked unless the ShowCostPrice setting is exactly "true".
-					CostPrice.Text = "***";
-				}
+			if (item.ArticleName2 != null && item.ArticleName2 != "") {
+				Text2.Text = item.ArticleName2;
+			} else if (item.ItemNumber != null && item.ItemNumber.Length < 13) {
+				Text2.Text = item.ItemNumber;
+			} else {
+				Text2.Text = item.Barcode;
+			}
 				
-				if (item.ArticleName2 != null && item.ArticleName2 != "") {
-					Text2.Text = item.ArticleName2;
-				} else if (item.ItemNumber != null && item.ItemNumber.Length < 13) {
-					Text2.Text = item.ItemNumber;
-				} else {
-					Text2.Text = item.Barcode;
-				}
+			//Rea eller extrapris
+			if (item.DineoutPrice != null && item.DineoutPrice != "") {
+				DiscountPrice.Text = setPriceText((item.DineoutPrice).Replace(".",",").Replace(",00",""));
+			} else if (item.OriginalPrice != null && item.OriginalPrice != "") {
+				DiscountPrice.Text = setPriceText((item.OriginalPrice).Replace(".",",").Replace(",00",""));
+			}
 				
-				//Rea eller extrapris
-				if (item.DineoutPrice != null && item.DineoutPrice != "") {
-					DiscountPrice.Text = setPriceText((item.DineoutPrice).Replace(".",",").Replace(",00",""));
-				} else if (item.OriginalPrice != null && item.OriginalPrice != "") {
-					DiscountPrice.Text = setPriceText((item.OriginalPrice).Replace(".",",").Replace(",00",""));
-				}
-				
-				//Extra fälten
+			//Extra fälten
 
-				if (item.ArticleHierarchyId != null && item.ArticleHierarchyId != "") {
-					Category.Text = item.ArticleHierarchyId + ": " + item.ArticleHierarchyName;
-				} else {
-					Category.Text = item.ArticleHierarchyName;
-				}
+			if (item.ArticleHierarchyId != null && item.ArticleHierarchyId != "") {
+				Category.Text = item.ArticleHierarchyId + ": " + item.ArticleHierarchyName;
+			} else {
+				Category.Text = item.ArticleHierarchyName;
+			}
 				
-				if (item.BrandName != "") {
-					Brand.Text = item.BrandName;
-				} else {
-					Brand.Text = "--";
-				}
+			if (item.BrandName != "") {
+				Brand.Text = item.BrandName;
+			} else {
+				Brand.Text = "--";
+			}
 				
-				// Only status "0" is shown as orderable; any other value, including null, is shown
-				// as expired in red.
-				if (item.orderingstatus == "0") {
-					OrderingStatus.Text = "OK";
-					OrderingStatus.TextColor = Colors.Black;
-				} else {
-					OrderingStatus.Text = AppResources.Expired;
-					OrderingStatus.TextColor = Colors.Red;
-				}
-				
-				
-				StockQuantity.Text = item.AvailableStock;
+			// Only status "0" is shown as orderable; any other value, including null, is shown
+			// as expired in red.
+			if (item.orderingstatus == "0") {
+				OrderingStatus.Text = "OK";
+				OrderingStatus.TextColor = Colors.Black;
+			} else {
+				OrderingStatus.Text = AppResources.Expired;
+				OrderingStatus.TextColor = Colors.Red;
+			}
 				
 				
-				if (item.StockLocation != null && item.StockLocation != "")
-				{
-					StockQuantity.Text = StockQuantity.Text + " (" + item.StockLocation + ")";
-				}
-				
-				if (item.SupplierName != null && item.SupplierName != "") {
-					Supplier.Text = item.SupplierName;
-					SupplierRef.Text = item.OrderingNumber;
-				} else {
-					Supplier.Text = "--";
-					SupplierRef.Text = item.OrderingNumber;
-				}
+			StockQuantity.Text = item.AvailableStock;
 				
 				
-				UnitType.Text = item.unittype;
+			if (item.StockLocation != null && item.StockLocation != "")
+			{
+				StockQuantity.Text = StockQuantity.Text + " (" + item.StockLocation + ")";
+			}
 				
-				// Both limits are shown as "min/max" only when both are non-empty; otherwise only
-				// the minimum is shown.
-				if (item.minStock != "" && item.maxStock != "") {
-					MinMaxStock.Text = item.minStock + "/" + item.maxStock;
-				} else {
-					MinMaxStock.Text = item.minStock;
-				}
+			if (item.SupplierName != null && item.SupplierName != "") {
+				Supplier.Text = item.SupplierName;
+				SupplierRef.Text = item.OrderingNumber;
+			} else {
+				Supplier.Text = "--";
+				SupplierRef.Text = item.OrderingNumber;
+			}
+				
+				
+			UnitType.Text = item.unittype;
+				
+			// Both limits are shown as "min/max" only when both are non-empty; otherwise only
+			// the minimum is shown.
+			if (item.minStock != "" && item.maxStock != "") {
+				MinMaxStock.Text = item.minStock + "/" + item.maxStock;
+			} else {
+				MinMaxStock.Text = item.minStock;
+			}
 	
 		}
 		

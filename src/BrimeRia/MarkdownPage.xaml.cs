@@ -469,7 +469,7 @@ public partial class MarkdownPage : ContentPage
         // reads this field back out of the QR.
         if (mItemSourceType == "SmartStore")
         {
-                label.qrcode = "969." + mItem.item.responsId + "." + typeString + "." + discount;
+            label.qrcode = "969." + mItem.item.responsId + "." + typeString + "." + discount;
         }
         else
         {
@@ -553,38 +553,38 @@ public partial class MarkdownPage : ContentPage
         MainThread.BeginInvokeOnMainThread(async () =>
         {
             mBarcode = barcode;
-                if (mBarcode.StartsWith("969."))
-                {
-                    // A backslash-escaped dot inside a markdown QR field is swapped for a
-                    // placeholder so the split on '.' keeps it in one field; the placeholder is
-                    // turned back into a dot afterwards. The QR layout is
-                    // "969.<id>.<type>.<discount>", so index 1 is the item id or barcode written
-                    // by PrintButton_Pressed.
-                    mBarcode = mBarcode.Replace("\\.", "ESCAPED");
-                    string[] QR = mBarcode.Split('.');
-                    mBarcode = QR[1];
-                    mBarcode = mBarcode.Replace("ESCAPED", ".");
-                }
-                // 13-character barcodes starting 20 to 25 are kept whole as the price code, and the
-                // lookup barcode becomes "20" plus characters 2 to 7. Any other code clears an
-                // earlier price code.
-                mPriceCode = "";
-                if (mBarcode.Length == 13 && (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25")))
-                {
+            if (mBarcode.StartsWith("969."))
+            {
+                // A backslash-escaped dot inside a markdown QR field is swapped for a
+                // placeholder so the split on '.' keeps it in one field; the placeholder is
+                // turned back into a dot afterwards. The QR layout is
+                // "969.<id>.<type>.<discount>", so index 1 is the item id or barcode written
+                // by PrintButton_Pressed.
+                mBarcode = mBarcode.Replace("\\.", "ESCAPED");
+                string[] QR = mBarcode.Split('.');
+                mBarcode = QR[1];
+                mBarcode = mBarcode.Replace("ESCAPED", ".");
+            }
+            // 13-character barcodes starting 20 to 25 are kept whole as the price code, and the
+            // lookup barcode becomes "20" plus characters 2 to 7. Any other code clears an
+            // earlier price code.
+            mPriceCode = "";
+            if (mBarcode.Length == 13 && (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25")))
+            {
                 mPriceCode = mBarcode;
-                    mBarcode = "20" + mBarcode.Substring(2, 6);
-                }
-                // A 13-digit code with a leading zero is shortened to its last 12 digits before
-                // the search.
-                if (mBarcode.Length == 13 && mBarcode.StartsWith("0"))
-                {
-                    mBarcode = mBarcode.Substring(1, 12);
-                }
-                CheckPointSearchResults results = await mItemClient.SearchForScannedItem(mBarcode);
-                // A null item list means the search failed; the page shows the error and pops back
-                // to the previous page.
-                if (results.items != null)
-                {
+                mBarcode = "20" + mBarcode.Substring(2, 6);
+            }
+            // A 13-digit code with a leading zero is shortened to its last 12 digits before
+            // the search.
+            if (mBarcode.Length == 13 && mBarcode.StartsWith("0"))
+            {
+                mBarcode = mBarcode.Substring(1, 12);
+            }
+            CheckPointSearchResults results = await mItemClient.SearchForScannedItem(mBarcode);
+            // A null item list means the search failed; the page shows the error and pops back
+            // to the previous page.
+            if (results.items != null)
+            {
                 // A search with no hits clears mScannedItem, so the unknown-barcode alert below is
                 // shown.
                 if (results.items.Count == 0)
@@ -645,23 +645,23 @@ public partial class MarkdownPage : ContentPage
                         mScannedItem = items[productResult];
                     }
                 }
-                }
-                else
-                {
+            }
+            else
+            {
                 await DisplayAlert(AppResources.AnErrorOccured, results.errorMessage.ERROR + ": " + barcode, AppResources.ScanAgain);
-                    // Error occured - go back
-                    await Navigation.PopAsync();
-                }
-                if (mScannedItem != null && mScannedItem.errorMessage == null)
-                {
-                    setItem(mScannedItem);
-                }
-                else if (!mScanAlertIsShowing)
-                {
+                // Error occured - go back
+                await Navigation.PopAsync();
+            }
+            if (mScannedItem != null && mScannedItem.errorMessage == null)
+            {
+                setItem(mScannedItem);
+            }
+            else if (!mScanAlertIsShowing)
+            {
                 mScanAlertIsShowing = true;
                 await DisplayAlert(AppResources.UnknownBarcode, AppResources.BarcodeNotFound + ": " + barcode, AppResources.ScanAgain);
                 mScanAlertIsShowing = false;
-                }
+            }
         });
     }
 }
