@@ -35,14 +35,14 @@ public partial class AddItemMainPage : ContentPage
 		mSubUserName = mSettings.getSetting("SubUserName", "");
 		mPassword = mSettings.getSetting("ItemPassword", "");
 		mCompany = mSettings.getSetting("ItemCompany", "");
-		string mRouterUserName = mSettings.getSetting("UserNameForRouter", "");
-		string mRouterPassword = mSettings.getSetting("PasswordForRouter", "");
-		bool mIsLocalServerInstalled = false;
+		string routerUserName = mSettings.getSetting("UserNameForRouter", "");
+		string routerPassword = mSettings.getSetting("PasswordForRouter", "");
+		bool isLocallyInstalled = false;
 		if(mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
 		{
-			mIsLocalServerInstalled = true;
+			isLocallyInstalled = true;
 		}
-		mMasterClient = new Utilities.CSAddItemFromMasterClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, mRouterUserName, mRouterPassword, mIsLocalServerInstalled);
+		mMasterClient = new Utilities.CSAddItemFromMasterClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, routerUserName, routerPassword, isLocallyInstalled);
 
         InstructionsLabel.Text = AppResources.AddItems_Instructions;
         Title = AppResources.AddItemsTitle;
@@ -162,9 +162,9 @@ public partial class AddItemMainPage : ContentPage
             LookupLabel.Text = response.message;
             try
             {
-                AddItemPage AddItemPage = new AddItemPage(this);
-                AddItemPage.Barcode = mBarcode;
-                await Navigation.PushAsync(AddItemPage);
+                AddItemPage page = new AddItemPage(this);
+                page.Barcode = mBarcode;
+                await Navigation.PushAsync(page);
             }
             catch (Exception ex)
             {

@@ -68,16 +68,16 @@ namespace BrimeRia
 			
 			mCompany = mSettings.getSetting ("ItemCompany","");
 			
-			String mUserNameForRouter = mSettings.getSetting ("UserNameForRouter","");
-			String mPasswordForRouter = mSettings.getSetting ("PasswordForRouter","");
+			String routerUserName = mSettings.getSetting ("UserNameForRouter","");
+			String routerPassword = mSettings.getSetting ("PasswordForRouter","");
 			
-			bool mUseLocalIp = false;
+			bool isLocallyInstalled = false;
 			if (mSettings.getSetting ("SmartStoreIsLocallyInstalled", "0") == "1") {
-				mUseLocalIp = true;
+				isLocallyInstalled = true;
 			}
 			
-			mItemClient = new CSRestClient (mServerIP, mUserName, mPassword, mStoreID, mCompany, mUserNameForRouter, mPasswordForRouter, mUseLocalIp);
-			mMasterClient = new CSAddItemFromMasterClient (mServerIP, mUserName, mPassword, mStoreID, mCompany, mUserNameForRouter, mPasswordForRouter, mUseLocalIp);
+			mItemClient = new CSRestClient (mServerIP, mUserName, mPassword, mStoreID, mCompany, routerUserName, routerPassword, isLocallyInstalled);
+			mMasterClient = new CSAddItemFromMasterClient (mServerIP, mUserName, mPassword, mStoreID, mCompany, routerUserName, routerPassword, isLocallyInstalled);
 
 		}
 		
@@ -214,21 +214,21 @@ namespace BrimeRia
 
 			EnableZebraScanner();
 
-			CheckPointSearchResults mSearchResult = await mItemClient.SearchForScannedItem(this.Barcode);
+			CheckPointSearchResults searchResult = await mItemClient.SearchForScannedItem(this.Barcode);
 			
-			if (mSearchResult.items != null) {
-				if (mSearchResult.items.Count == 0) { 
+			if (searchResult.items != null) {
+				if (searchResult.items.Count == 0) { 
 					// A null item falls through to the unknown-barcode alert below.
 					mItem = null;
-				} else if (mSearchResult.items.Count == 1) {
-					mItem = mSearchResult.items [0];
+				} else if (searchResult.items.Count == 1) {
+					mItem = searchResult.items [0];
 				} else {
 					
 					//Produktsökningen gav fler än ett svar.
-					String[] items = new String[mSearchResult.items.Count];
+					String[] items = new String[searchResult.items.Count];
 					Dictionary<String, CheckPointItem> data = new Dictionary<String,CheckPointItem>();
 					int i = 0;
-					foreach (CheckPointItem item in mSearchResult.items)
+					foreach (CheckPointItem item in searchResult.items)
 					{
 						// Item numbers longer than eight characters are left out of the choice
 						// text; shorter ones are shown in parentheses before the name.
@@ -273,7 +273,7 @@ namespace BrimeRia
 			} else {
 				// A null item list is treated as a failed search and reported with the server's
 				// error text.
-				await DisplayAlert (AppResources.AnErrorOccured, mSearchResult.errorMessage.ERROR, AppResources.ScanAgain);
+				await DisplayAlert (AppResources.AnErrorOccured, searchResult.errorMessage.ERROR, AppResources.ScanAgain);
 				await Navigation.PopAsync();
 				return;
 			}
