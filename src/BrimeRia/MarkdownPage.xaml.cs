@@ -107,7 +107,7 @@ public partial class MarkdownPage : ContentPage
                 WeakReferenceMessenger.Default.Send(new EnableZebraMessage("Zebra enabled"));
                 WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
                 {
-                    handleScan((string)m.Value);
+                    handleScan(m.Value);
                 });
             }
             catch(Exception)
@@ -221,36 +221,35 @@ public partial class MarkdownPage : ContentPage
         // or 2 decimals, so a value of 01250 under 21 gives 125.00. Types 25, 24 and 23 scale the
         // item price instead. Any other prefix yields 0.00.
         string priceCode = mPriceCode.Substring(0, 2);
-        float.TryParse(mPriceCode.Substring(8, 5), out float temp);
+        float.TryParse(mPriceCode.Substring(8, 5), out float codeValue);
         // A comma in the item price is turned into a dot and read with the invariant culture, so
         // the device culture does not change it. A failed parse leaves the price at 0.
         float.TryParse(mItem.item.Price?.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float itemPrice);
         if (priceCode == "22")
         {
-            newPrice = temp;
+            newPrice = codeValue;
         }
         else if (priceCode == "21")
         {
-            newPrice = temp * 0.1f;
+            newPrice = codeValue * 0.1f;
         }
         else if (priceCode == "20")
         {
-            newPrice = temp * 0.01f;
+            newPrice = codeValue * 0.01f;
         }
         else if (priceCode == "25")
         {
-            newPrice = temp * itemPrice * 0.1f;
+            newPrice = codeValue * itemPrice * 0.1f;
         }
         else if (priceCode == "24")
         {
-            newPrice = temp * itemPrice * 0.01f;
+            newPrice = codeValue * itemPrice * 0.01f;
         }
         else if (priceCode == "23")
         {
-            newPrice = temp * itemPrice * 0.001f;
+            newPrice = codeValue * itemPrice * 0.001f;
         }
-        string returnString = newPrice.ToString("0.00");
-        return returnString;
+        return newPrice.ToString("0.00");
     }
     /// <summary>
     /// Gets the current currency from settings and formats the selected item's price
@@ -481,24 +480,24 @@ public partial class MarkdownPage : ContentPage
         // The label count is passed as text and is not checked again here.
         label.quantity = LabelCount.Text;
         string priceString = "";
-        string typeString2 = "%";
+        string unitText = "%";
         switch (TypePicker.SelectedIndex)
         {
             case 0:
                 priceString = "- " + DiscountValue.Text;
-                typeString2 = "%";
+                unitText = "%";
                 break;
             case 1:
                 priceString = "- " + DiscountValue.Text;
-                typeString2 = ",-";
+                unitText = ",-";
                 break;
             case 2:
                 priceString = "";
-                typeString2 = "";
+                unitText = "";
                 break;
 
         }
-        label.promotiontext = priceString + typeString2;
+        label.promotiontext = priceString + unitText;
 
         labels.Add(label);
 
