@@ -2,24 +2,12 @@ using CheckPoint;
 using BrimeRia.Resources.Strings;
 namespace BrimeRia;
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics.CodeAnalysis;
-using System.Runtime.CompilerServices;
 using Utilities;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Graphics;
-using System.Net.Http;
-using Newtonsoft.Json;
-using System.Security.Cryptography;
-using System.Xml.Serialization;
-using System.Web;
-using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
-using CommunityToolkit.Maui.Converters;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class StockLevelsPage : ContentPage
 {
