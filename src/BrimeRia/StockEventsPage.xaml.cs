@@ -159,12 +159,10 @@ public partial class StockEventPage : ContentPage
                                     }
                                 }
 
-                                var delta = sLine.delta_quantity;
-                                // Trims the ".000" so that 5.000 shows as 5 and -2.000 shows as
-                                // -2. Other fractions, such as 1.500, are left as they are.
+                                // The quantities are whole numbers already: toStockEvent cut
+                                // "5.000" to 5 and "1.500" to 1.
                                 evt.AdjustedQuantity = "" + sLine.delta_quantity.ToString().Replace(".000", "");
 
-                                var stock = sLine.current_quantity;
                                 evt.CurrentQuantity = "" + sLine.current_quantity.ToString().Replace(".000", "");
 
                                 // For adds the row shows "+delta" only, so the delta moves into
