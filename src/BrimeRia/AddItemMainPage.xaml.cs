@@ -117,7 +117,7 @@ public partial class AddItemMainPage : ContentPage
     {
 		LookupLabel.Text = "";
         
-        // Kept public so the item page opened below can read the last code sent to the server.
+        // mBarcode is public so the item page opened below can hand back a code scanned there.
         mBarcode = barcode;
         if (mBarcode.Length == 13)
         {

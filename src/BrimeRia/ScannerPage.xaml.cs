@@ -83,7 +83,7 @@ public partial class ScannerPage : ContentPage
 
         if (barcode != null)
         {
-            // Rejects codes of three characters or fewer, and codes whose non-zero characters
+            // Rejects codes of two characters or fewer, and codes whose non-zero characters
             // number two or fewer, e.g. "000012" leaves "12" and is rejected.
             if (barcode.Length > 2 &&
                 barcode.Replace("0", "").Length > 2)
