@@ -171,7 +171,7 @@ public partial class ItemViewPage : ContentPage
 				{
 					// Each match gets a label for the action sheet. The label doubles as the
 					// dictionary key that maps the choice back to its item.
-					string[] selectedItems = new string[result.items.Count];
+					string[] choices = new string[result.items.Count];
 					Dictionary<string, CheckPointItem> items = new Dictionary<string, CheckPointItem>();
 					int productCount = 0;
 					foreach (var item in result.items)
@@ -182,11 +182,11 @@ public partial class ItemViewPage : ContentPage
 						{
 							if (item.item.ArticleName2 != null && item.item.ArticleName2 != "")
 							{
-								selectedItems[productCount] = item.item.ArticleName + " - " + item.item.ArticleName2;
+								choices[productCount] = item.item.ArticleName + " - " + item.item.ArticleName2;
 							}
 							else
 							{
-								selectedItems[productCount] = item.item.ArticleName;
+								choices[productCount] = item.item.ArticleName;
 							}
 						}
 						else
@@ -198,19 +198,19 @@ public partial class ItemViewPage : ContentPage
 							}
 							if (item.item.ArticleName2 != null && item.item.ArticleName2 != "")
 							{
-								selectedItems[productCount] = "(" + itemNo + ") " + item.item.ArticleName + " - " + item.item.ArticleName2;
+								choices[productCount] = "(" + itemNo + ") " + item.item.ArticleName + " - " + item.item.ArticleName2;
 							}
 							else
 							{
-								selectedItems[productCount] = "(" + itemNo + ") " + item.item.ArticleName;
+								choices[productCount] = "(" + itemNo + ") " + item.item.ArticleName;
 							}
 						}
 						// Matches with identical labels share one key, so the later item replaces
 						// the earlier one. The sheet still lists both.
-						items[selectedItems[productCount]] = item;
+						items[choices[productCount]] = item;
 						productCount++;
 					}
-					string selectedValue = await DisplayActionSheet(AppResources.MoreThanOneProductWasFound, AppResources.Cancel, null, selectedItems);
+					string selectedValue = await DisplayActionSheet(AppResources.MoreThanOneProductWasFound, AppResources.Cancel, null, choices);
 					// A null result or Cancel leaves mItem as it was. The page then falls through
 					// to the not-found or error alert.
 					if (selectedValue != null && selectedValue != AppResources.Cancel)
