@@ -351,7 +351,7 @@ namespace BrimeRia
 				}
 				// The message resource holds XX, FF and PP placeholders for count, format and
 				// printer.
-				var msg = AppResources.SendLabelJobMessage.Replace("XX", numberOfLabels.ToString()).Replace("FF", formatDescription).Replace("PP", printer);
+				var msg = AppResources.SendLabelJobMessage.Replace("XX", numberOfLabels).Replace("FF", formatDescription).Replace("PP", printer);
 				bool answer = await DisplayAlert (AppResources.SendLabelJobTitle,msg, AppResources.Yes,AppResources.No);
 				if (answer) 
 				{
