@@ -68,28 +68,28 @@ namespace Utilities
             mRouterUser = routerUser;
             mRouterPassword = routerPassword;
             isLocallyInstalled = local;
-            String signalbase = mServer;
-            if (!signalbase.Contains("://"))
+            String serverBase = mServer;
+            if (!serverBase.Contains("://"))
             {
                 if (isLocallyInstalled)
-                    signalbase = "http://" + signalbase;
+                    serverBase = "http://" + serverBase;
                 else
-                    signalbase = "https://" + signalbase;
+                    serverBase = "https://" + serverBase;
             }
             if (isLocallyInstalled)
             {
-                mItemURL = signalbase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ITEM-HK&para1=";
-                mLabelURL = signalbase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPRETT-ETIKETT&para1=1&para2=";
-                mFormatsURL = signalbase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ETIKETT-FORMAT";
-                mPriceURL = signalbase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPDATER-UTPRIS&para1=";
+                mItemURL = serverBase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ITEM-HK&para1=";
+                mLabelURL = serverBase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPRETT-ETIKETT&para1=1&para2=";
+                mFormatsURL = serverBase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ETIKETT-FORMAT";
+                mPriceURL = serverBase + "/Run/RESTAPI?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPDATER-UTPRIS&para1=";
 
             }
             else
             {
-                mItemURL = signalbase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ITEM-HK&para1=";
-                mLabelURL = signalbase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPRETT-ETIKETT&para1=1&para2=";
-                mFormatsURL = signalbase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ETIKETT-FORMAT";
-                mPriceURL = signalbase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPDATER-UTPRIS&para1=" + System.Guid.NewGuid().ToString()+ "&para2=" ;
+                mItemURL = serverBase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ITEM-HK&para1=";
+                mLabelURL = serverBase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPRETT-ETIKETT&para1=1&para2=";
+                mFormatsURL = serverBase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=ETIKETT-FORMAT";
+                mPriceURL = serverBase + "/restapi/serviceapi.php?uid=" + mUserName + "&pwd=" + mPassword + "&company=" + mCompany + "&store=" + mStore + "&prog=OPPDATER-UTPRIS&para1=" + System.Guid.NewGuid().ToString()+ "&para2=" ;
 
             }
             mItemURL = mItemURL.Replace(" ", "");

@@ -44,21 +44,21 @@ namespace Utilities
             mRouterPassword = routerPassword;
             isLocallyInstalled = local;
 
-            String signalbase = mServer;
-            if (!signalbase.Contains("://"))
+            String serverBase = mServer;
+            if (!serverBase.Contains("://"))
             {
                 if (isLocallyInstalled)
-                    signalbase = "http://" + signalbase;
+                    serverBase = "http://" + serverBase;
                 else
-                    signalbase = "https://" + signalbase;
+                    serverBase = "https://" + serverBase;
             }
             if (isLocallyInstalled)
             {
-                mLookupCampaignURL = signalbase + "/Run/RESTAPI?company=" + mCompany + "&store=" + mStore + "&prog=KAMP-IMP-INIT&para1=";
+                mLookupCampaignURL = serverBase + "/Run/RESTAPI?company=" + mCompany + "&store=" + mStore + "&prog=KAMP-IMP-INIT&para1=";
             }
             else
             {
-                mLookupCampaignURL = signalbase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KAMP-IMP-INIT&para1="  ;
+                mLookupCampaignURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KAMP-IMP-INIT&para1="  ;
 
             }
 
