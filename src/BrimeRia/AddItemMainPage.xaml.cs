@@ -35,14 +35,14 @@ public partial class AddItemMainPage : ContentPage
 		mSubUserName = mSettings.getSetting("SubUserName", "");
 		mPassword = mSettings.getSetting("ItemPassword", "");
 		mCompany = mSettings.getSetting("ItemCompany", "");
-		string mRouterUserName = mSettings.getSetting("UserNameForRouter", "");
-		string mRouterPassword = mSettings.getSetting("PasswordForRouter", "");
-		bool mIsLocalServerInstalled = false;
+		string routerUserName = mSettings.getSetting("UserNameForRouter", "");
+		string routerPassword = mSettings.getSetting("PasswordForRouter", "");
+		bool isLocallyInstalled = false;
 		if(mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
 		{
-			mIsLocalServerInstalled = true;
+			isLocallyInstalled = true;
 		}
-		mMasterClient = new Utilities.CSAddItemFromMasterClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, mRouterUserName, mRouterPassword, mIsLocalServerInstalled);
+		mMasterClient = new Utilities.CSAddItemFromMasterClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, routerUserName, routerPassword, isLocallyInstalled);
 
         InstructionsLabel.Text = AppResources.AddItems_Instructions;
         Title = AppResources.AddItemsTitle;
@@ -84,9 +84,9 @@ public partial class AddItemMainPage : ContentPage
         {
             WeakReferenceMessenger.Default.Send(new EnableZebraMessage("Zebra enabled"));
 
-           // Registration is repeated on every appearance and undone in OnDisappearing, so only
-           // one handler is active while the page is visible.
-           WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
+            // Registration is repeated on every appearance and undone in OnDisappearing, so only
+            // one handler is active while the page is visible.
+            WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
             {
                 handleScan(m.Value);
 
@@ -117,7 +117,7 @@ public partial class AddItemMainPage : ContentPage
     {
 		LookupLabel.Text = "";
         
-        // Kept public so the item page opened below can read the last code sent to the server.
+        // mBarcode is public so the item page opened below can hand back a code scanned there.
         mBarcode = barcode;
         if (mBarcode.Length == 13)
         {
@@ -143,14 +143,14 @@ public partial class AddItemMainPage : ContentPage
         {
             if (mBarcode.StartsWith("0"))
             {
-                   // Drops the leading zero so a 13-digit code becomes its 12-digit form; this
-                   // runs after the 20–25 rule, which has already shortened those codes to 8
-                   // characters.
-                   mBarcode = mBarcode.Substring(1,12);
+                // Drops the leading zero so a 13-digit code becomes its 12-digit form; this
+                // runs after the 20–25 rule, which has already shortened those codes to 8
+                // characters.
+                mBarcode = mBarcode.Substring(1,12);
             }
         }
 
-             response = await mMasterClient.AddItem(mBarcode);
+        response = await mMasterClient.AddItem(mBarcode);
         // A non-null error means the lookup failed; the detail page opens only when there is no
         // error.
         if(response.error != null)
@@ -162,9 +162,9 @@ public partial class AddItemMainPage : ContentPage
             LookupLabel.Text = response.message;
             try
             {
-                AddItemPage AddItemPage = new AddItemPage(this);
-                AddItemPage.Barcode = mBarcode;
-                await Navigation.PushAsync(AddItemPage);
+                AddItemPage page = new AddItemPage(this);
+                page.Barcode = mBarcode;
+                await Navigation.PushAsync(page);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,3 @@
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.ApplicationModel;
 using CheckPoint;
@@ -107,7 +105,7 @@ public partial class MarkdownPage : ContentPage
                 WeakReferenceMessenger.Default.Send(new EnableZebraMessage("Zebra enabled"));
                 WeakReferenceMessenger.Default.Register<BarcodeScannedMessage>(this, (r, m) =>
                 {
-                    handleScan((string)m.Value);
+                    handleScan(m.Value);
                 });
             }
             catch(Exception)
@@ -221,36 +219,35 @@ public partial class MarkdownPage : ContentPage
         // or 2 decimals, so a value of 01250 under 21 gives 125.00. Types 25, 24 and 23 scale the
         // item price instead. Any other prefix yields 0.00.
         string priceCode = mPriceCode.Substring(0, 2);
-        float.TryParse(mPriceCode.Substring(8, 5), out float temp);
+        float.TryParse(mPriceCode.Substring(8, 5), out float codeValue);
         // A comma in the item price is turned into a dot and read with the invariant culture, so
         // the device culture does not change it. A failed parse leaves the price at 0.
         float.TryParse(mItem.item.Price?.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float itemPrice);
         if (priceCode == "22")
         {
-            newPrice = temp;
+            newPrice = codeValue;
         }
         else if (priceCode == "21")
         {
-            newPrice = temp * 0.1f;
+            newPrice = codeValue * 0.1f;
         }
         else if (priceCode == "20")
         {
-            newPrice = temp * 0.01f;
+            newPrice = codeValue * 0.01f;
         }
         else if (priceCode == "25")
         {
-            newPrice = temp * itemPrice * 0.1f;
+            newPrice = codeValue * itemPrice * 0.1f;
         }
         else if (priceCode == "24")
         {
-            newPrice = temp * itemPrice * 0.01f;
+            newPrice = codeValue * itemPrice * 0.01f;
         }
         else if (priceCode == "23")
         {
-            newPrice = temp * itemPrice * 0.001f;
+            newPrice = codeValue * itemPrice * 0.001f;
         }
-        string returnString = newPrice.ToString("0.00");
-        return returnString;
+        return newPrice.ToString("0.00");
     }
     /// <summary>
     /// Gets the current currency from settings and formats the selected item's price
@@ -469,7 +466,7 @@ public partial class MarkdownPage : ContentPage
         // reads this field back out of the QR.
         if (mItemSourceType == "SmartStore")
         {
-                label.qrcode = "969." + mItem.item.responsId + "." + typeString + "." + discount;
+            label.qrcode = "969." + mItem.item.responsId + "." + typeString + "." + discount;
         }
         else
         {
@@ -481,24 +478,24 @@ public partial class MarkdownPage : ContentPage
         // The label count is passed as text and is not checked again here.
         label.quantity = LabelCount.Text;
         string priceString = "";
-        string typeString2 = "%";
+        string unitText = "%";
         switch (TypePicker.SelectedIndex)
         {
             case 0:
                 priceString = "- " + DiscountValue.Text;
-                typeString2 = "%";
+                unitText = "%";
                 break;
             case 1:
                 priceString = "- " + DiscountValue.Text;
-                typeString2 = ",-";
+                unitText = ",-";
                 break;
             case 2:
                 priceString = "";
-                typeString2 = "";
+                unitText = "";
                 break;
 
         }
-        label.promotiontext = priceString + typeString2;
+        label.promotiontext = priceString + unitText;
 
         labels.Add(label);
 
@@ -553,38 +550,38 @@ public partial class MarkdownPage : ContentPage
         MainThread.BeginInvokeOnMainThread(async () =>
         {
             mBarcode = barcode;
-                if (mBarcode.StartsWith("969."))
-                {
-                    // A backslash-escaped dot inside a markdown QR field is swapped for a
-                    // placeholder so the split on '.' keeps it in one field; the placeholder is
-                    // turned back into a dot afterwards. The QR layout is
-                    // "969.<id>.<type>.<discount>", so index 1 is the item id or barcode written
-                    // by PrintButton_Pressed.
-                    mBarcode = mBarcode.Replace("\\.", "ESCAPED");
-                    string[] QR = mBarcode.Split('.');
-                    mBarcode = QR[1];
-                    mBarcode = mBarcode.Replace("ESCAPED", ".");
-                }
-                // 13-character barcodes starting 20 to 25 are kept whole as the price code, and the
-                // lookup barcode becomes "20" plus characters 2 to 7. Any other code clears an
-                // earlier price code.
-                mPriceCode = "";
-                if (mBarcode.Length == 13 && (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25")))
-                {
+            if (mBarcode.StartsWith("969."))
+            {
+                // A backslash-escaped dot inside a markdown QR field is swapped for a
+                // placeholder so the split on '.' keeps it in one field; the placeholder is
+                // turned back into a dot afterwards. The QR layout is
+                // "969.<id>.<type>.<discount>", so index 1 is the item id or barcode written
+                // by PrintButton_Pressed.
+                mBarcode = mBarcode.Replace("\\.", "ESCAPED");
+                string[] QR = mBarcode.Split('.');
+                mBarcode = QR[1];
+                mBarcode = mBarcode.Replace("ESCAPED", ".");
+            }
+            // 13-character barcodes starting 20 to 25 are kept whole as the price code, and the
+            // lookup barcode becomes "20" plus characters 2 to 7. Any other code clears an
+            // earlier price code.
+            mPriceCode = "";
+            if (mBarcode.Length == 13 && (mBarcode.StartsWith("20") || mBarcode.StartsWith("21") || mBarcode.StartsWith("22") || mBarcode.StartsWith("23") || mBarcode.StartsWith("24") || mBarcode.StartsWith("25")))
+            {
                 mPriceCode = mBarcode;
-                    mBarcode = "20" + mBarcode.Substring(2, 6);
-                }
-                // A 13-digit code with a leading zero is shortened to its last 12 digits before
-                // the search.
-                if (mBarcode.Length == 13 && mBarcode.StartsWith("0"))
-                {
-                    mBarcode = mBarcode.Substring(1, 12);
-                }
-                CheckPointSearchResults results = await mItemClient.SearchForScannedItem(mBarcode);
-                // A null item list means the search failed; the page shows the error and pops back
-                // to the previous page.
-                if (results.items != null)
-                {
+                mBarcode = "20" + mBarcode.Substring(2, 6);
+            }
+            // A 13-digit code with a leading zero is shortened to its last 12 digits before
+            // the search.
+            if (mBarcode.Length == 13 && mBarcode.StartsWith("0"))
+            {
+                mBarcode = mBarcode.Substring(1, 12);
+            }
+            CheckPointSearchResults results = await mItemClient.SearchForScannedItem(mBarcode);
+            // A null item list means the search failed; the page shows the error and pops back
+            // to the previous page.
+            if (results.items != null)
+            {
                 // A search with no hits clears mScannedItem, so the unknown-barcode alert below is
                 // shown.
                 if (results.items.Count == 0)
@@ -645,23 +642,23 @@ public partial class MarkdownPage : ContentPage
                         mScannedItem = items[productResult];
                     }
                 }
-                }
-                else
-                {
+            }
+            else
+            {
                 await DisplayAlert(AppResources.AnErrorOccured, results.errorMessage.ERROR + ": " + barcode, AppResources.ScanAgain);
-                    // Error occured - go back
-                    await Navigation.PopAsync();
-                }
-                if (mScannedItem != null && mScannedItem.errorMessage == null)
-                {
-                    setItem(mScannedItem);
-                }
-                else if (!mScanAlertIsShowing)
-                {
+                // Error occured - go back
+                await Navigation.PopAsync();
+            }
+            if (mScannedItem != null && mScannedItem.errorMessage == null)
+            {
+                setItem(mScannedItem);
+            }
+            else if (!mScanAlertIsShowing)
+            {
                 mScanAlertIsShowing = true;
                 await DisplayAlert(AppResources.UnknownBarcode, AppResources.BarcodeNotFound + ": " + barcode, AppResources.ScanAgain);
                 mScanAlertIsShowing = false;
-                }
+            }
         });
     }
 }
