@@ -88,9 +88,9 @@ namespace BrimeRia
                 // Opening a row on a new request (status 1) counts as starting to pick, so it is
                 // moved to picking (2) without asking. If the service rejects the change, the
                 // local status goes back to 1 and nothing else is saved.
-                if (mCount.transferRequestStatus == 1)
+                if (mCount.transferRequestStatus == (int)TransferRequestStatus.Sent)
                 {
-                    mCount.transferRequestStatus = 2;
+                    mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                     // The status is changed locally before the call because the call sends
                     // mCount.transferRequestStatus; each failure branch restores the previous
                     // value.
@@ -103,7 +103,7 @@ namespace BrimeRia
                     }
                     else
                     {
-                        mCount.transferRequestStatus = 1;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Sent;
                     }
                 }
             }
@@ -119,19 +119,19 @@ namespace BrimeRia
             // value shows as a new request.
             switch (mCount.transferRequestStatus)
             {
-                case 1:
+                case (int)TransferRequestStatus.Sent:
                     Status.Text = AppResources.TransferStatusNewRequest;
                     StatusLight.BackgroundColor = Colors.Yellow;
                     break;
-                case 2:
+                case (int)TransferRequestStatus.Picking:
                     Status.Text = AppResources.TransferStatusPicking;
                     StatusLight.BackgroundColor = Colors.Orange;
                     break;
-                case 3:
+                case (int)TransferRequestStatus.ReadyForPickup:
                     Status.Text = AppResources.TransferStatusReadyForPickup;
                     StatusLight.BackgroundColor = Colors.Green;
                     break;
-                case 4:
+                case (int)TransferRequestStatus.Closed:
                     Status.Text = AppResources.TransferStatusClosed;
                     StatusLight.BackgroundColor = Colors.Red;
                     break;
@@ -152,16 +152,16 @@ namespace BrimeRia
 
             switch (mCount.transferRequestStatus)
             {
-                case 1:
+                case (int)TransferRequestStatus.Sent:
                     Message += AppResources.TransferStatusPicking + "?";
                     bool answer = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer)
                     {
-                        mCount.transferRequestStatus = 2;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 1;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.Sent;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusPicking;
@@ -169,16 +169,16 @@ namespace BrimeRia
                         mCountStore.updateCount(mCount, true);
                     }
                     break;
-                case 2:
+                case (int)TransferRequestStatus.Picking:
                     Message += AppResources.TransferStatusReadyForPickup + "?";
                     bool answer2 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer2)
                     {
-                        mCount.transferRequestStatus = 3;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.ReadyForPickup;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 2;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusReadyForPickup;
@@ -186,16 +186,16 @@ namespace BrimeRia
                         mCountStore.updateCount(mCount, true);
                     }
                     break;
-                case 3:
+                case (int)TransferRequestStatus.ReadyForPickup:
                     Message = AppResources.AcceptTransferCloseMessage;
                     bool answer3 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer3)
                     {
-                        mCount.transferRequestStatus = 4;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Closed;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 3;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.ReadyForPickup;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusClosed;
@@ -210,7 +210,7 @@ namespace BrimeRia
                     bool answer5 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer5)
                     {
-                        mCount.transferRequestStatus = 2;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                         Status.Text = AppResources.TransferStatusPicking;
                         StatusLight.BackgroundColor = Colors.Orange;
                         mCountStore.updateCount(mCount, true);
@@ -232,15 +232,15 @@ namespace BrimeRia
 
             switch (mCount.transferRequestStatus)
             {
-                case 1:
+                case (int)TransferRequestStatus.Sent:
                     Status.Text = AppResources.TransferStatusNewRequest;
                     StatusLight.BackgroundColor = Colors.Yellow;
                     break;
-                case 2:
+                case (int)TransferRequestStatus.Picking:
                     Status.Text = AppResources.TransferStatusPicking;
                     StatusLight.BackgroundColor = Colors.Orange;
                     break;
-                case 3:
+                case (int)TransferRequestStatus.ReadyForPickup:
                     Status.Text = AppResources.TransferStatusReadyForPickup;
                     StatusLight.BackgroundColor = Colors.Green;
                     break;
@@ -391,16 +391,16 @@ namespace BrimeRia
             string Message = AppResources.AcceptTransferChangeStatusMessage;
             switch (mCount.transferRequestStatus)
             {
-                case 1:
+                case (int)TransferRequestStatus.Sent:
                     Message += AppResources.TransferStatusPicking + "?";
                     bool answer = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer)
                     {
-                        mCount.transferRequestStatus = 2;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 1;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.Sent;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusPicking;
@@ -408,16 +408,16 @@ namespace BrimeRia
                         mCountStore.updateCount(mCount, true);
                     }
                     break;
-                case 2:
+                case (int)TransferRequestStatus.Picking:
                     Message += AppResources.TransferStatusReadyForPickup + "?";
                     bool answer2 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer2)
                     {
-                        mCount.transferRequestStatus = 3;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.ReadyForPickup;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 2;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusReadyForPickup;
@@ -425,16 +425,16 @@ namespace BrimeRia
                         mCountStore.updateCount(mCount, true);
                     }
                     break;
-                case 3:
+                case (int)TransferRequestStatus.ReadyForPickup:
                     Message = AppResources.AcceptTransferCloseMessage;
                     bool answer3 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer3)
                     {
-                        mCount.transferRequestStatus = 4;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Closed;
                         var result = await mTransfersClient.updateTransferRequest(mCount.guid, mCount.transferRequestStatus);
                         if (!result.result)
                         {
-                            mCount.transferRequestStatus = 3;
+                            mCount.transferRequestStatus = (int)TransferRequestStatus.ReadyForPickup;
                             return;
                         }
                         Status.Text = AppResources.TransferStatusClosed;
@@ -454,7 +454,7 @@ namespace BrimeRia
                     bool answer5 = await DisplayAlert(AppResources.AcceptTransferChangeStatusTitle, Message, AppResources.Yes, AppResources.No);
                     if (answer5)
                     {
-                        mCount.transferRequestStatus = 2;
+                        mCount.transferRequestStatus = (int)TransferRequestStatus.Picking;
                         Status.Text = AppResources.TransferStatusPicking;
                         StatusLight.BackgroundColor = Colors.Orange;
                         mCountStore.updateCount(mCount, true);

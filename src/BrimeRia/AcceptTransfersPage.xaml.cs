@@ -256,8 +256,8 @@ public partial class AcceptTransfersPage : ContentPage
 					// 1 marks the transfer as accepted. It is set before sending so that both the
 					// back-office send and the status update below carry it. A stored count that has
 					// it already was sent by an earlier accept whose status update failed.
-					bool sent = tempC.transferStatus == 1;
-					c.transferStatus = tempC.transferStatus = 1;
+					bool sent = tempC.transferStatus == (int)TransferStatus.Accepted;
+					c.transferStatus = tempC.transferStatus = (int)TransferStatus.Accepted;
 					if (!sent)
 						r = await mItemClient.sendCount(mCountMode, tempC);
 					
@@ -286,7 +286,7 @@ public partial class AcceptTransfersPage : ContentPage
 					}
 					else
 					{
-						c.transferStatus = 0;
+						c.transferStatus = (int)TransferStatus.New;
 						await DisplayAlert(	AppResources.SendingFailedTitle, 
 											AppResources.SendingFailedMessage + ": " + r.message, 
 											AppResources.OK);

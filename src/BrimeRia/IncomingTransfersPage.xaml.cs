@@ -173,11 +173,11 @@ public partial class IncomingTransfersPage : ContentPage
                     SetInputEnabled(false);
 
                     // Update transfer status for accepted store transfer
-                    c.transferStatus = 1;
+                    c.transferStatus = (int)TransferStatus.Accepted;
 
                     // Post accepted count to off-site backend, unless the stored copy is already
                     // accepted: then an earlier accept posted the stock and only its status update failed
-                    if (mCountStore.getCount(c.guid)?.transferStatus != 1)
+                    if (mCountStore.getCount(c.guid)?.transferStatus != (int)TransferStatus.Accepted)
                         result = await mItemClient.sendCount(mCountMode, c);
 
                     SetInputEnabled(true);
@@ -204,7 +204,7 @@ public partial class IncomingTransfersPage : ContentPage
                     }
                     else
                     {
-                        c.transferStatus = 0;
+                        c.transferStatus = (int)TransferStatus.New;
                         await DisplayAlert(AppResources.SendingFailedTitle, AppResources.SendingFailedMessage + ": " + result.message, AppResources.OK);
                     }
                 }

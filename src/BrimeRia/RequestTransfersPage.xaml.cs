@@ -109,7 +109,7 @@ namespace BrimeRia
                 // Only requests whose status is nonzero are checked against the server list. A
                 // request still at status 0 is kept even though the server does not return it, so
                 // a new unsent request survives a sync.
-                if (count.transferRequestStatus > 0) {
+                if (count.transferRequestStatus > (int)TransferRequestStatus.New) {
                     bool found = false;
                     foreach (var serverCount in tCounts)
                     {

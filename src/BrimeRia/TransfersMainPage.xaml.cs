@@ -162,7 +162,7 @@ public partial class TransfersMainPage : ContentPage
                 {
                     // Only entries with status 3 are counted; for example, five entries of which
                     // two have status 3 give a badge of "2".
-                    if (itemCount.transferRequestStatus == 3)
+                    if (itemCount.transferRequestStatus == (int)TransferRequestStatus.ReadyForPickup)
                         totalReadyRequests++;
                 }
                 if(totalReadyRequests > 0)
