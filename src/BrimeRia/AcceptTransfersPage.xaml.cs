@@ -90,10 +90,10 @@ public partial class AcceptTransfersPage : ContentPage
 			// Asks the transfers service for requests waiting at this store's stock location. Only
 			// requests whose guid the local store does not already hold are added below, so local
 			// edits to a known transfer are kept and never overwritten by the server copy.
-			List<ItemCount> l = await mTransfersClient.getTransferRequests(userName, mStockLocation);
-			System.Console.WriteLine("Accept: Got " + l.Count + " waiting requests");
+			List<ItemCount> requests = await mTransfersClient.getTransferRequests(userName, mStockLocation);
+			System.Console.WriteLine("Accept: Got " + requests.Count + " waiting requests");
 			
-			foreach (ItemCount item in l)
+			foreach (ItemCount item in requests)
 			{
 				// Look up count in store by id
 				if (mCountStore.getCount(item.guid) == null)

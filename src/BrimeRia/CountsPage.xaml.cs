@@ -66,11 +66,11 @@ namespace BrimeRia
 			}
 			else if (mItemSourceType == "Dalvilia")
 			{
-                string mStockLocation = mSettings.getSetting("ItemStockLocation", "");
+                string stockLocation = mSettings.getSetting("ItemStockLocation", "");
                 string usernametype = mSettings.getSetting("DalviliaLoginType", "Masteruser");
                 string subname = mSettings.getSetting("SubUserName", "");
 
-                mItemClient = new CheckPoint.DalviliaRestClient(usernametype, mUserName, subname, mPassword, mStockLocation, mStoreID, BrimeRia.Resources.Strings.AppResources.DalviliaAllShops);
+                mItemClient = new CheckPoint.DalviliaRestClient(usernametype, mUserName, subname, mPassword, stockLocation, mStoreID, BrimeRia.Resources.Strings.AppResources.DalviliaAllShops);
             }
 		}
 		
@@ -174,10 +174,10 @@ namespace BrimeRia
                         SendMessageText = BrimeRia.Resources.Strings.AppResources.FullCountSendMessage;
                         referencePrefix = BrimeRia.Resources.Strings.AppResources.InventoryCountReference;
                         Title = BrimeRia.Resources.Strings.AppResources.ModuleName_FullCount;
-						string mStockLocation = mSettings.getSetting("ItemStockLocation", "");
+						string stockLocation = mSettings.getSetting("ItemStockLocation", "");
 						// This call is not awaited, so the list is rebuilt once more when the
 						// server answers. That can happen after OnAppearing has finished.
-						LookupOpenCounts(mStockLocation);
+						LookupOpenCounts(stockLocation);
 						break;
 					case Utilities.CountMode.GoodsReceived:
                         ToolbarItems.Remove(LookupTransfersButton);
@@ -403,16 +403,16 @@ namespace BrimeRia
 			// code. The first such row stops the scan.
 			if (mCountMode == Utilities.CountMode.Return || mCountMode == Utilities.CountMode.StockAdjustments)
 			{
-				bool isMissingReasonCode = true;
+				bool allReasonCodesSet = true;
 				foreach (Utilities.ItemCountRow itm in toSend.items)
 				{
 					if (itm.reasoncode == null || itm.reasoncode == "")
 					{
-						isMissingReasonCode = false;
+						allReasonCodesSet = false;
 						break;
 					}
 				}
-				if (isMissingReasonCode == false)
+				if (allReasonCodesSet == false)
 				{
 					await DisplayAlert(BrimeRia.Resources.Strings.AppResources.ReasoncodesNotSetTitle, BrimeRia.Resources.Strings.AppResources.ReasoncodesNotSetMessage, BrimeRia.Resources.Strings.AppResources.OK);
 					return;

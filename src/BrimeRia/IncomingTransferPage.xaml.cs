@@ -162,11 +162,11 @@ public partial class IncomingTransferPage : ContentPage
         // Looks the row up by tap position, which relies on Items being built in the same order as
         // mCount.items.
         ItemCountRow selected = mCount.items[e.ItemIndex];
-        var PriceChangePage = new CountRowPage();
-        PriceChangePage.mItem = selected;
-        PriceChangePage.mCountMode = mCountMode;
-        PriceChangePage.mCountBlind = mCount.countBlind;
-        await Navigation.PushAsync(PriceChangePage);
+        var rowPage = new CountRowPage();
+        rowPage.mItem = selected;
+        rowPage.mCountMode = mCountMode;
+        rowPage.mCountBlind = mCount.countBlind;
+        await Navigation.PushAsync(rowPage);
         // Set only after the pushed page has been shown, whereas OnShow sets it before pushing;
         // both lead to a save on the next OnAppearing.
         mCountWasShown = true;
@@ -205,14 +205,14 @@ public partial class IncomingTransferPage : ContentPage
     public async void OnShow(object sender, EventArgs e)
     {
         var mi = ((MenuItem)sender);
-        ListItemCountRow obj = (ListItemCountRow)mi.CommandParameter;
-        ItemCountRow obj2 = getCountRowFromList(obj);
-        var PriceChangePage = new CountRowPage();
-        PriceChangePage.mItem = obj2;
-        PriceChangePage.mCountMode = mCountMode;
-        PriceChangePage.mCountBlind = mCount.countBlind;
+        ListItemCountRow listRow = (ListItemCountRow)mi.CommandParameter;
+        ItemCountRow countRow = getCountRowFromList(listRow);
+        var rowPage = new CountRowPage();
+        rowPage.mItem = countRow;
+        rowPage.mCountMode = mCountMode;
+        rowPage.mCountBlind = mCount.countBlind;
         mCountWasShown = true;
-        await Navigation.PushAsync(PriceChangePage);
+        await Navigation.PushAsync(rowPage);
     }
 
     public async void OnDelete(object sender, EventArgs e)
@@ -220,8 +220,8 @@ public partial class IncomingTransferPage : ContentPage
         var mi = ((MenuItem)sender);
         if (await this.DisplayAlert(BrimeRia.Resources.Strings.AppResources.DeleteProductTitle, BrimeRia.Resources.Strings.AppResources.DeleteProductMessage, BrimeRia.Resources.Strings.AppResources.Yes, BrimeRia.Resources.Strings.AppResources.No))
         {
-            ListItemCountRow obj = (ListItemCountRow)mi.CommandParameter;
-            removeCountRow(obj);
+            ListItemCountRow listRow = (ListItemCountRow)mi.CommandParameter;
+            removeCountRow(listRow);
             // The list is refreshed before saving so the totals match the count that is written.
             updateCountList();
             mCountStore.updateCount(mCount, true);

@@ -315,11 +315,11 @@ public partial class PurchaseOrdersPage : ContentPage
     /// </summary>
     PurchaseOrderWithProducts getOrder(string id)     
     {
-        foreach (var aCount in mOrders)
+        foreach (var order in mOrders)
         {
-            if (aCount.id == id)
+            if (order.id == id)
             {
-                return aCount;
+                return order;
             }
         }
         return null;

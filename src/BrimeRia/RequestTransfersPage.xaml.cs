@@ -75,25 +75,25 @@ namespace BrimeRia
             var stockLocation = mSettings.getSetting("ItemStockLocation", "");
 
             // Get outgoing transfers from server
-            List<ItemCount> tCounts = await mTransfersClient.getOutgoingTransferRequests(userName, stockLocation);
+            List<ItemCount> serverCounts = await mTransfersClient.getOutgoingTransferRequests(userName, stockLocation);
 
             // Add new requests
-            foreach (ItemCount count in tCounts)
+            foreach (ItemCount count in serverCounts)
             {
-                ItemCount sC = mCountStore.getCount(count.guid);
-                if (sC != null)
+                ItemCount storedCount = mCountStore.getCount(count.guid);
+                if (storedCount != null)
                 {
                     // Server entries below Closed are still open, so their status is copied onto
                     // the local copy and saved. Closed or higher means finished, so the local copy
                     // is dropped.
                     if (count.transferRequestStatus < (int)TransferRequestStatus.Closed)
                     {
-                        sC.transferRequestStatus = count.transferRequestStatus;
-                        mCountStore.updateCount(sC, true);
+                        storedCount.transferRequestStatus = count.transferRequestStatus;
+                        mCountStore.updateCount(storedCount, true);
                     }
                     else
                     {
-                        mCountStore.removeCount(sC.guid);
+                        mCountStore.removeCount(storedCount.guid);
                     }
                 }
                 else if (count.transferRequestStatus < (int)TransferRequestStatus.Closed)
@@ -111,7 +111,7 @@ namespace BrimeRia
                 // a new unsent request survives a sync.
                 if (count.transferRequestStatus > (int)TransferRequestStatus.New) {
                     bool found = false;
-                    foreach (var serverCount in tCounts)
+                    foreach (var serverCount in serverCounts)
                     {
                         if (serverCount.guid == count.guid)
                         {

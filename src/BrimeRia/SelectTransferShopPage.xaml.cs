@@ -17,7 +17,7 @@ public partial class SelectTransferShopPage : ContentPage
 {
 	public ItemCount mCount;
 
-	private ObservableCollection<CheckPoint.ListStore> filteredShops = new ObservableCollection<ListStore>();
+	private ObservableCollection<CheckPoint.ListStore> allShops = new ObservableCollection<ListStore>();
 	private ObservableCollection<CheckPoint.ListStore> shops = new ObservableCollection<ListStore>();
     private SettingService mSettings = new SettingService();
 	private CSTransferClient mClient;
@@ -85,15 +85,15 @@ public partial class SelectTransferShopPage : ContentPage
         if (mItemSourceType == "SmartStore")
 		{
             mCompany = mSettings.getSetting("ItemCompany", "");
-            string ItemUserName = mSettings.getSetting("UserNameForRouter", "");
-            string ItemPassword = mSettings.getSetting("PasswordForRouter", "");
+            string routerUserName = mSettings.getSetting("UserNameForRouter", "");
+            string routerPassword = mSettings.getSetting("PasswordForRouter", "");
             bool IsSmartStoreLocallyInstalled = false;
             // The local-install flag is on only when the stored value is exactly "1".
             if (mSettings.getSetting("SmartStoreIsLocallyInstalled", "0") == "1")
             {
                 IsSmartStoreLocallyInstalled = true;
             }
-            mClient = new CSTransferClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, ItemUserName, ItemPassword, IsSmartStoreLocallyInstalled);
+            mClient = new CSTransferClient(mServerIP, mUserName, mPassword, mStoreID, mCompany, routerUserName, routerPassword, IsSmartStoreLocallyInstalled);
         }
         else if (mItemSourceType == "Dalvilia")
         {
@@ -171,19 +171,19 @@ public partial class SelectTransferShopPage : ContentPage
         if (filter.Length == 0)
         {
             //no filter.. reset the list
-            shops = filteredShops;
+            shops = allShops;
             ShopsList.ItemsSource = Shops.OrderBy(x => x.name);
             ShopFilter.Unfocus();
             return;
         }
 
         //save a copy of the list if the user has not applied any filter yet
-        filteredShops = shops;
+        allShops = shops;
 
         //filter based on user's filter
-        var filterShops = new ObservableCollection<ListStore>(from x in shops where x.name.ToLower().Contains(filter.ToLower()) select x);
+        var matchingShops = new ObservableCollection<ListStore>(from x in shops where x.name.ToLower().Contains(filter.ToLower()) select x);
 
-        ShopsList.ItemsSource = filterShops.OrderBy(x => x.name);
+        ShopsList.ItemsSource = matchingShops.OrderBy(x => x.name);
     }
 
     private bool isWareHouse(string location)

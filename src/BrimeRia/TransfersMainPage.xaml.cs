@@ -98,12 +98,12 @@ public partial class TransfersMainPage : ContentPage
                 transferRequests.Add(acceptTransfersModule);
             }
 
-            List<GroupedModuleList> foo = new List<GroupedModuleList> { transfers, transferRequests };
+            List<GroupedModuleList> groups = new List<GroupedModuleList> { transfers, transferRequests };
 
             // The bound collection is replaced rather than refilled, so ItemsSource is reassigned
             // on the next line; without it the list would keep showing the collection cleared
             // above.
-            this.modules = new ObservableCollection<GroupedModuleList>(foo);
+            this.modules = new ObservableCollection<GroupedModuleList>(groups);
             MenuList.ItemsSource = Modules;
         }
 
