@@ -116,7 +116,7 @@ public partial class OutgoingTransfersPage : ContentPage
 		}
 	}
 
-  	public async void OnDelete(object sender, EventArgs e)
+	public async void OnDelete(object sender, EventArgs e)
 	{
 		var mi = ((MenuItem)sender);
 		bool delete = await DisplayAlert(DeleteMessageTitle, DeleteMessageText, AppResources.Yes, AppResources.No);

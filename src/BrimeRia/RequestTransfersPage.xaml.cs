@@ -218,8 +218,8 @@ namespace BrimeRia
 
             NoCountsLabel.Text = BrimeRia.Resources.Strings.AppResources.LookingForOutgoingTransfers;
 
-	        DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.TransferDeleteTitle;
-	        DeleteMessageText = BrimeRia.Resources.Strings.AppResources.TransferDeleteMessage;
+            DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.TransferDeleteTitle;
+            DeleteMessageText = BrimeRia.Resources.Strings.AppResources.TransferDeleteMessage;
             SendMessageTitle = BrimeRia.Resources.Strings.AppResources.SendTransferRequestTitle;
             SendMessageText = BrimeRia.Resources.Strings.AppResources.SendTransferRequestMessage;
 
@@ -242,8 +242,8 @@ namespace BrimeRia
             // The suffix is the current millisecond, 0 to 999, not a full timestamp.
             nCount.reference = referencePrefix + DateTime.Now.Millisecond.ToString();
             nCount.timeCreated = DateTime.Now.ToString("HH:mm:ss dd.MM");
-	        nCount.targetStoreId = mStockLocation;
-	        nCount.targetStore = mSettings.getSetting("StoreName", "");
+            nCount.targetStoreId = mStockLocation;
+            nCount.targetStore = mSettings.getSetting("StoreName", "");
             // A null default means no supplying shop has been chosen. The sending store is then
             // left unset, and OnSend refuses to send until one is set.
             String sendingShopID = mSettings.getSetting("TransferRequestsShopId", null);
@@ -338,8 +338,8 @@ namespace BrimeRia
                         updateCountList();
                     }
                     else {
-						toSend.transferRequestStatus = (int)TransferRequestStatus.New;
-						mCountStore.updateCount(toSend, true);
+                        toSend.transferRequestStatus = (int)TransferRequestStatus.New;
+                        mCountStore.updateCount(toSend, true);
 
                         await DisplayAlert(BrimeRia.Resources.Strings.AppResources.SendingFailedTitle, BrimeRia.Resources.Strings.AppResources.SendingFailedMessage + ": " + sendResult.message, BrimeRia.Resources.Strings.AppResources.OK);
                     }

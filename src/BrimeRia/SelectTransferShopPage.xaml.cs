@@ -275,7 +275,7 @@ public partial class SelectTransferShopPage : ContentPage
 		}
 		if (Shops.Count > 0)
 		{
-			  NoShopsAvailable.IsVisible = false;
+            NoShopsAvailable.IsVisible = false;
             // A main-store switch already on keeps the list and its header hidden.
             ShopsList.IsVisible = !TransferFromMasterStore.IsToggled;
             SelectShopsLabel.IsVisible = !TransferFromMasterStore.IsToggled;

@@ -8,7 +8,7 @@ namespace Utilities
         private bool isSelected;
         public bool IsSelected
         {
-           get { return isSelected; }
+            get { return isSelected; }
             set
             {
                 if (isSelected != value)
