@@ -181,7 +181,7 @@ public partial class AcceptTransfersPage : ContentPage
 				// A new collection is assigned and bound again, so the Clear above only empties
 				// the old one until this point.
 				DisplayCounts = new System.Collections.ObjectModel.ObservableCollection<ListItemCount>(lCounts);
-				CountList.ItemsSource = (System.Collections.IEnumerable)DisplayCounts;
+				CountList.ItemsSource = DisplayCounts;
 			}
 			else
 			{

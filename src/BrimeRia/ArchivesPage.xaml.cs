@@ -403,8 +403,7 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
         var result = await DisplayAlert(DeleteMessageTitle, DeleteMessageText, BrimeRia.Resources.Strings.AppResources.Yes, BrimeRia.Resources.Strings.AppResources.No);
         if (result)
         {
-            Utilities.ListItemCount item2 = (Utilities.ListItemCount)mi.CommandParameter;
-            mStore.removeCount(item2.GUID);
+            mStore.removeCount(item.GUID);
             updateCountList();
         }
     }

@@ -137,7 +137,6 @@ public partial class SearchToTransferPage : ContentPage
 
 	private async void ItemList_ItemTapped(System.Object sender, Microsoft.Maui.Controls.ItemTappedEventArgs e)
 	{
-		var productInfo = items[e.ItemIndex];
 		// searchResults and items are filled in the same order from one result set, so the tapped
 		// row index selects the matching product in both lists.
 		var product = searchResults[e.ItemIndex];

@@ -22,9 +22,8 @@ namespace Utilities
                     Method = System.Net.Http.HttpMethod.Get,
                 };
                 request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await getToken());
-                System.Net.Http.HttpResponseMessage response = await mClient.SendAsync(request); ;
+                System.Net.Http.HttpResponseMessage response = await mClient.SendAsync(request);
                 string responseText = await response.Content.ReadAsStringAsync();
-                ;
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     System.Collections.Generic.List<Utilities.StockLocation> locations = JsonConvert.DeserializeObject<System.Collections.Generic.List<Utilities.StockLocation>>(responseText);

@@ -77,7 +77,6 @@ namespace Utilities
             else
             {
                 mLookupCustomersURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KUNDE-ORDRE-KUN&para1=";
-                mLookupCustomersURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KUNDE-ORDRE-KUN&para1=";
                 mCustomerSearchURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KUNDE-ORDRE-KUN-LISTE&para1=";
                 mLookupSellersURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KUNDE-ORDRE-SEL-LISTE";
                 mLookupProjectsURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=KUNDE-ORDRE-PRJ-LISTE&para1=";
