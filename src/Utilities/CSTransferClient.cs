@@ -57,23 +57,23 @@ namespace Utilities
             mRouterPassword = routerPassword;
             isLocallyInstalled = local;
 
-            String signalbase = mServer;
-            if (!signalbase.Contains("://"))
+            String serverBase = mServer;
+            if (!serverBase.Contains("://"))
             {
                 if (isLocallyInstalled)
-                    signalbase = "http://" + signalbase;
+                    serverBase = "http://" + serverBase;
                 else
-                    signalbase = "https://" + signalbase;
+                    serverBase = "https://" + serverBase;
             }
             if (isLocallyInstalled)
             {
-                mMainStoreURL = signalbase + "/Run/RESTAPI?company=" + mCompany + "&store=" + mStore + "&prog=INT-OVF-INIT&para1=" + mDeviceID;
-                mLookupStoresURL = signalbase + "/Run/RESTAPI?company=" + mCompany + "&prog=INT-OVF-FILIAL";
+                mMainStoreURL = serverBase + "/Run/RESTAPI?company=" + mCompany + "&store=" + mStore + "&prog=INT-OVF-INIT&para1=" + mDeviceID;
+                mLookupStoresURL = serverBase + "/Run/RESTAPI?company=" + mCompany + "&prog=INT-OVF-FILIAL";
             }
             else
             {
-                mMainStoreURL = signalbase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=INT-OVF-INIT&para1=" + mDeviceID;
-                mLookupStoresURL = signalbase + "/restapi/serviceapi.php?company=" + mCompany + "&prog=INT-OVF-FILIAL";
+                mMainStoreURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&store=" + mStore + "&prog=INT-OVF-INIT&para1=" + mDeviceID;
+                mLookupStoresURL = serverBase + "/restapi/serviceapi.php?company=" + mCompany + "&prog=INT-OVF-FILIAL";
 
             }
             mClient = new System.Net.Http.HttpClient(); 
