@@ -83,7 +83,7 @@ public partial class AcceptTransfersPage : ContentPage
 			// Create temporary collection of formated information to show in list
 			List<ListItemCount> lCounts = new List<ListItemCount>();
 
-			// From Dalvilia (only executes if there is a network connection and it has succeeded)
+			// From the transfers service (only executes if there is a network connection and it has succeeded)
 			string userName = mSettings.getSetting("ItemUserName", "");
 			
 			System.Console.WriteLine("Accept: Looking up transfer requests to stock location " + mStockLocation);
@@ -98,7 +98,7 @@ public partial class AcceptTransfersPage : ContentPage
 				// Look up count in store by id
 				if (mCountStore.getCount(item.guid) == null)
 				{
-					// Dalvilia item not in store, save transfer request as item count
+					// Transfer request not in store, save it as item count
 					System.Console.WriteLine("Accept: Saving count with id " + item.guid);
 					mCountStore.addCount(item);
 				}
@@ -220,7 +220,7 @@ public partial class AcceptTransfersPage : ContentPage
 		// error from the load is shown by updateCountList's own catch.
 		updateCountList();
 		
-		// send reason codes to dalvilia for store transfer
+		// get reason codes from dalvilia for store transfer
 		await mItemClient.GetReasonCodes();
 	} // OnAppearing
 

@@ -38,8 +38,9 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
     {
         InitializeComponent();
         mStore = new Utilities.ArchiveStore();
-        // Sorted oldest first here, but updateCountList reloads without sorting, so after
-        // OnAppearing the order is whatever getCounts returns.
+        // Sorted by the timestamp text ("HH:mm dd.MM.yy", so by time of day) here, but
+        // updateCountList reloads without sorting, so after OnAppearing the order is whatever
+        // getCounts returns.
         mCounts = mStore.getCounts().OrderBy(x => x.timestamp).ToList();
         mItemSourceType = mSettings.getSetting("ItemSourceType", "SmartStore");
         mServerIP = mSettings.getSetting("ItemServerAddress", "");
