@@ -38,8 +38,9 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
     {
         InitializeComponent();
         mStore = new Utilities.ArchiveStore();
-        // Sorted oldest first here, but updateCountList reloads without sorting, so after
-        // OnAppearing the order is whatever getCounts returns.
+        // Sorted by the timestamp text ("HH:mm dd.MM.yy", so by time of day) here, but
+        // updateCountList reloads without sorting, so after OnAppearing the order is whatever
+        // getCounts returns.
         mCounts = mStore.getCounts().OrderBy(x => x.timestamp).ToList();
         mItemSourceType = mSettings.getSetting("ItemSourceType", "SmartStore");
         mServerIP = mSettings.getSetting("ItemServerAddress", "");
@@ -403,8 +404,7 @@ public partial class ArchivesPage : global::Microsoft.Maui.Controls.ContentPage
         var result = await DisplayAlert(DeleteMessageTitle, DeleteMessageText, BrimeRia.Resources.Strings.AppResources.Yes, BrimeRia.Resources.Strings.AppResources.No);
         if (result)
         {
-            Utilities.ListItemCount item2 = (Utilities.ListItemCount)mi.CommandParameter;
-            mStore.removeCount(item2.GUID);
+            mStore.removeCount(item.GUID);
             updateCountList();
         }
     }

@@ -75,25 +75,25 @@ namespace BrimeRia
             var stockLocation = mSettings.getSetting("ItemStockLocation", "");
 
             // Get outgoing transfers from server
-            List<ItemCount> tCounts = await mTransfersClient.getOutgoingTransferRequests(userName, stockLocation);
+            List<ItemCount> serverCounts = await mTransfersClient.getOutgoingTransferRequests(userName, stockLocation);
 
             // Add new requests
-            foreach (ItemCount count in tCounts)
+            foreach (ItemCount count in serverCounts)
             {
-                ItemCount sC = mCountStore.getCount(count.guid);
-                if (sC != null)
+                ItemCount storedCount = mCountStore.getCount(count.guid);
+                if (storedCount != null)
                 {
                     // Server entries below Closed are still open, so their status is copied onto
                     // the local copy and saved. Closed or higher means finished, so the local copy
                     // is dropped.
                     if (count.transferRequestStatus < (int)TransferRequestStatus.Closed)
                     {
-                        sC.transferRequestStatus = count.transferRequestStatus;
-                        mCountStore.updateCount(sC, true);
+                        storedCount.transferRequestStatus = count.transferRequestStatus;
+                        mCountStore.updateCount(storedCount, true);
                     }
                     else
                     {
-                        mCountStore.removeCount(sC.guid);
+                        mCountStore.removeCount(storedCount.guid);
                     }
                 }
                 else if (count.transferRequestStatus < (int)TransferRequestStatus.Closed)
@@ -109,9 +109,9 @@ namespace BrimeRia
                 // Only requests whose status is nonzero are checked against the server list. A
                 // request still at status 0 is kept even though the server does not return it, so
                 // a new unsent request survives a sync.
-                if (count.transferRequestStatus > 0) {
+                if (count.transferRequestStatus > (int)TransferRequestStatus.New) {
                     bool found = false;
-                    foreach (var serverCount in tCounts)
+                    foreach (var serverCount in serverCounts)
                     {
                         if (serverCount.guid == count.guid)
                         {
@@ -218,8 +218,8 @@ namespace BrimeRia
 
             NoCountsLabel.Text = BrimeRia.Resources.Strings.AppResources.LookingForOutgoingTransfers;
 
-	        DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.TransferDeleteTitle;
-	        DeleteMessageText = BrimeRia.Resources.Strings.AppResources.TransferDeleteMessage;
+            DeleteMessageTitle = BrimeRia.Resources.Strings.AppResources.TransferDeleteTitle;
+            DeleteMessageText = BrimeRia.Resources.Strings.AppResources.TransferDeleteMessage;
             SendMessageTitle = BrimeRia.Resources.Strings.AppResources.SendTransferRequestTitle;
             SendMessageText = BrimeRia.Resources.Strings.AppResources.SendTransferRequestMessage;
 
@@ -242,8 +242,8 @@ namespace BrimeRia
             // The suffix is the current millisecond, 0 to 999, not a full timestamp.
             nCount.reference = referencePrefix + DateTime.Now.Millisecond.ToString();
             nCount.timeCreated = DateTime.Now.ToString("HH:mm:ss dd.MM");
-	        nCount.targetStoreId = mStockLocation;
-	        nCount.targetStore = mSettings.getSetting("StoreName", "");
+            nCount.targetStoreId = mStockLocation;
+            nCount.targetStore = mSettings.getSetting("StoreName", "");
             // A null default means no supplying shop has been chosen. The sending store is then
             // left unset, and OnSend refuses to send until one is set.
             String sendingShopID = mSettings.getSetting("TransferRequestsShopId", null);
@@ -338,8 +338,8 @@ namespace BrimeRia
                         updateCountList();
                     }
                     else {
-						toSend.transferRequestStatus = (int)TransferRequestStatus.New;
-						mCountStore.updateCount(toSend, true);
+                        toSend.transferRequestStatus = (int)TransferRequestStatus.New;
+                        mCountStore.updateCount(toSend, true);
 
                         await DisplayAlert(BrimeRia.Resources.Strings.AppResources.SendingFailedTitle, BrimeRia.Resources.Strings.AppResources.SendingFailedMessage + ": " + sendResult.message, BrimeRia.Resources.Strings.AppResources.OK);
                     }

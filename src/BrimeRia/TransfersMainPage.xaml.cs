@@ -98,12 +98,12 @@ public partial class TransfersMainPage : ContentPage
                 transferRequests.Add(acceptTransfersModule);
             }
 
-            List<GroupedModuleList> foo = new List<GroupedModuleList> { transfers, transferRequests };
+            List<GroupedModuleList> groups = new List<GroupedModuleList> { transfers, transferRequests };
 
             // The bound collection is replaced rather than refilled, so ItemsSource is reassigned
             // on the next line; without it the list would keep showing the collection cleared
             // above.
-            this.modules = new ObservableCollection<GroupedModuleList>(foo);
+            this.modules = new ObservableCollection<GroupedModuleList>(groups);
             MenuList.ItemsSource = Modules;
         }
 
@@ -162,7 +162,7 @@ public partial class TransfersMainPage : ContentPage
                 {
                     // Only entries with status 3 are counted; for example, five entries of which
                     // two have status 3 give a badge of "2".
-                    if (itemCount.transferRequestStatus == 3)
+                    if (itemCount.transferRequestStatus == (int)TransferRequestStatus.ReadyForPickup)
                         totalReadyRequests++;
                 }
                 if(totalReadyRequests > 0)

@@ -83,22 +83,22 @@ public partial class AcceptTransfersPage : ContentPage
 			// Create temporary collection of formated information to show in list
 			List<ListItemCount> lCounts = new List<ListItemCount>();
 
-			// From Dalvilia (only executes if there is a network connection and it has succeeded)
+			// From the transfers service (only executes if there is a network connection and it has succeeded)
 			string userName = mSettings.getSetting("ItemUserName", "");
 			
 			System.Console.WriteLine("Accept: Looking up transfer requests to stock location " + mStockLocation);
 			// Asks the transfers service for requests waiting at this store's stock location. Only
 			// requests whose guid the local store does not already hold are added below, so local
 			// edits to a known transfer are kept and never overwritten by the server copy.
-			List<ItemCount> l = await mTransfersClient.getTransferRequests(userName, mStockLocation);
-			System.Console.WriteLine("Accept: Got " + l.Count + " waiting requests");
+			List<ItemCount> requests = await mTransfersClient.getTransferRequests(userName, mStockLocation);
+			System.Console.WriteLine("Accept: Got " + requests.Count + " waiting requests");
 			
-			foreach (ItemCount item in l)
+			foreach (ItemCount item in requests)
 			{
 				// Look up count in store by id
 				if (mCountStore.getCount(item.guid) == null)
 				{
-					// Dalvilia item not in store, save transfer request as item count
+					// Transfer request not in store, save it as item count
 					System.Console.WriteLine("Accept: Saving count with id " + item.guid);
 					mCountStore.addCount(item);
 				}
@@ -181,7 +181,7 @@ public partial class AcceptTransfersPage : ContentPage
 				// A new collection is assigned and bound again, so the Clear above only empties
 				// the old one until this point.
 				DisplayCounts = new System.Collections.ObjectModel.ObservableCollection<ListItemCount>(lCounts);
-				CountList.ItemsSource = (System.Collections.IEnumerable)DisplayCounts;
+				CountList.ItemsSource = DisplayCounts;
 			}
 			else
 			{
@@ -220,7 +220,7 @@ public partial class AcceptTransfersPage : ContentPage
 		// error from the load is shown by updateCountList's own catch.
 		updateCountList();
 		
-		// send reason codes to dalvilia for store transfer
+		// get reason codes from dalvilia for store transfer
 		await mItemClient.GetReasonCodes();
 	} // OnAppearing
 
@@ -256,8 +256,8 @@ public partial class AcceptTransfersPage : ContentPage
 					// 1 marks the transfer as accepted. It is set before sending so that both the
 					// back-office send and the status update below carry it. A stored count that has
 					// it already was sent by an earlier accept whose status update failed.
-					bool sent = tempC.transferStatus == 1;
-					c.transferStatus = tempC.transferStatus = 1;
+					bool sent = tempC.transferStatus == (int)TransferStatus.Accepted;
+					c.transferStatus = tempC.transferStatus = (int)TransferStatus.Accepted;
 					if (!sent)
 						r = await mItemClient.sendCount(mCountMode, tempC);
 					
@@ -286,7 +286,7 @@ public partial class AcceptTransfersPage : ContentPage
 					}
 					else
 					{
-						c.transferStatus = 0;
+						c.transferStatus = (int)TransferStatus.New;
 						await DisplayAlert(	AppResources.SendingFailedTitle, 
 											AppResources.SendingFailedMessage + ": " + r.message, 
 											AppResources.OK);
