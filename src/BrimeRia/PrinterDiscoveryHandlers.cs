@@ -56,58 +56,58 @@ namespace BrimeRia;
             MainThread.BeginInvokeOnMainThread(() =>
             {
 
-            ListPrinter newPrinter = new ListPrinter();
-            newPrinter.address = printer.Address;
+                ListPrinter newPrinter = new ListPrinter();
+                newPrinter.address = printer.Address;
 
-            // Discovery data without a port leaves the port unset.
-            if (printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") != null)
-            {
-                newPrinter.port = printer.DiscoveryDataMap["PORT_NUMBER"];
-            }
+                // Discovery data without a port leaves the port unset.
+                if (printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") != null)
+                {
+                    newPrinter.port = printer.DiscoveryDataMap["PORT_NUMBER"];
+                }
 
 
-            //Check if printer is selected
-            newPrinter.IsSelected = false;
+                //Check if printer is selected
+                newPrinter.IsSelected = false;
 
-            if (printerPage.mSelectedPrinter != null && printerPage.mSelectedPrinter.address == printer.Address)
-                        {
-                            newPrinter.IsSelected = true;
-                        } 
-                        
-                        newPrinter.type = PrinterType.Network.ToString();
+                if (printerPage.mSelectedPrinter != null && printerPage.mSelectedPrinter.address == printer.Address)
+                {
+                    newPrinter.IsSelected = true;
+                } 
 
-                        try 
-                        {
+                newPrinter.type = PrinterType.Network.ToString();
 
-                            newPrinter.name = printer.DiscoveryDataMap["SYSTEM_NAME"];
+                try 
+                {
 
-                            // When no port is in the discovery data the lookup uses 6101.
-                            newPrinter.friendlyName =printerPage.mPrintController.getFriendlyName(PrinterType.Network, printer.Address, printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") ?? "6101");
+                    newPrinter.name = printer.DiscoveryDataMap["SYSTEM_NAME"];
 
-                            // The product name is the fallback when no friendly name is known; the
-                            // address is the fallback for an empty system name.
-                            if (newPrinter.friendlyName == null)
-                            {
-                                newPrinter.friendlyName = printer.DiscoveryDataMap["PRODUCT_NAME"];
-                            }
-                            if (newPrinter.name == null || newPrinter.name == "")
-                            {
-                                newPrinter.name = printer.Address;
-                            }
+                    // When no port is in the discovery data the lookup uses 6101.
+                    newPrinter.friendlyName =printerPage.mPrintController.getFriendlyName(PrinterType.Network, printer.Address, printer.DiscoveryDataMap.GetValueOrDefault("PORT_NUMBER") ?? "6101");
 
-                            newPrinter.settings = printer.DiscoveryDataMap;
+                    // The product name is the fallback when no friendly name is known; the
+                    // address is the fallback for an empty system name.
+                    if (newPrinter.friendlyName == null)
+                    {
+                        newPrinter.friendlyName = printer.DiscoveryDataMap["PRODUCT_NAME"];
+                    }
+                    if (newPrinter.name == null || newPrinter.name == "")
+                    {
+                        newPrinter.name = printer.Address;
+                    }
 
-                            // Each callback adds a new entry, so a printer reported twice appears
-                            // twice.
-                            printerPage.Printers.Add(newPrinter);
-                            printerPage.refreshPrinters();
+                    newPrinter.settings = printer.DiscoveryDataMap;
 
-                        }
-                        catch (Exception e)
-                        {
-                            printerPage.DisplayAlert("Discovery Error", e.Message, "OK");
-                        }                
-            
+                    // Each callback adds a new entry, so a printer reported twice appears
+                    // twice.
+                    printerPage.Printers.Add(newPrinter);
+                    printerPage.refreshPrinters();
+
+                }
+                catch (Exception e)
+                {
+                    printerPage.DisplayAlert("Discovery Error", e.Message, "OK");
+                }                
+
             });
 
         }
@@ -149,50 +149,50 @@ namespace BrimeRia;
             MainThread.BeginInvokeOnMainThread(() => 
             {
 
-            ListPrinter newPrinter = new ListPrinter();
-            newPrinter.address = printer.Address;
-            
-            try
-            {
-                // Name and friendly name start equal; a missing key leaves both null and lands in
-                // the KeyNotFoundException branch.
-                newPrinter.friendlyName = newPrinter.name = printer.DiscoveryDataMap["FRIENDLY_NAME"];
+                ListPrinter newPrinter = new ListPrinter();
+                newPrinter.address = printer.Address;
 
-                if (newPrinter.friendlyName == null)
+                try
                 {
-                    newPrinter.friendlyName = printer.DiscoveryDataMap["PRODUCT_NAME"];
+                    // Name and friendly name start equal; a missing key leaves both null and lands in
+                    // the KeyNotFoundException branch.
+                    newPrinter.friendlyName = newPrinter.name = printer.DiscoveryDataMap["FRIENDLY_NAME"];
+
+                    if (newPrinter.friendlyName == null)
+                    {
+                        newPrinter.friendlyName = printer.DiscoveryDataMap["PRODUCT_NAME"];
+                    }
                 }
-            }
-            catch (System.Collections.Generic.KeyNotFoundException) 
-            {
-                // Only here does the address become the name; a present but null friendly name
-                // keeps a null name.
-                if (newPrinter.name == null || newPrinter.name == "")
+                catch (System.Collections.Generic.KeyNotFoundException) 
                 {
-                    newPrinter.name = printer.Address;
+                    // Only here does the address become the name; a present but null friendly name
+                    // keeps a null name.
+                    if (newPrinter.name == null || newPrinter.name == "")
+                    {
+                        newPrinter.name = printer.Address;
+                    }
                 }
-            }
-            catch (Exception e) 
-            {
-                printerPage.DisplayAlert("Discovery Error", e.Message, "OK");
-            }
+                catch (Exception e) 
+                {
+                    printerPage.DisplayAlert("Discovery Error", e.Message, "OK");
+                }
 
-            //Check if printer is selected
-            newPrinter.IsSelected = false;
+                //Check if printer is selected
+                newPrinter.IsSelected = false;
 
-            // Selection is matched by address alone, so a rediscovered printer keeps its
-            // selection.
-            if (printerPage.mSelectedPrinter != null && printerPage.mSelectedPrinter.address == printer.Address)
-            {
-                            newPrinter.IsSelected = true;
-            }
+                // Selection is matched by address alone, so a rediscovered printer keeps its
+                // selection.
+                if (printerPage.mSelectedPrinter != null && printerPage.mSelectedPrinter.address == printer.Address)
+                {
+                    newPrinter.IsSelected = true;
+                }
 
-            newPrinter.type = PrinterType.BT.ToString();
-            newPrinter.settings = printer.DiscoveryDataMap;
+                newPrinter.type = PrinterType.BT.ToString();
+                newPrinter.settings = printer.DiscoveryDataMap;
 
-            printerPage.Printers.Add(newPrinter);
+                printerPage.Printers.Add(newPrinter);
 
-            printerPage.refreshPrinters();            
+                printerPage.refreshPrinters();            
             });
 
         }
