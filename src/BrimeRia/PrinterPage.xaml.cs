@@ -172,7 +172,7 @@ public partial class PrinterPage : ContentPage
     }
 
     public void refreshPrinters() 
-        {
+    {
         // PrinterList can be null if this is called before InitializeComponent has run; then only
         // the empty-list label is shown.
         if (PrinterList != null)

@@ -180,7 +180,7 @@ public partial class TicketTypeSelectionPage : ContentPage
         MainThread.BeginInvokeOnMainThread(() =>
         {
             TypeList.IsEnabled = enabled;
-         });
+        });
     }
 
     private void SelectTypes_Toggled(object sender, ToggledEventArgs e)
@@ -209,7 +209,7 @@ public partial class TicketTypeSelectionPage : ContentPage
         // The list shows a name-sorted copy, so the tapped row's position is not its index;
         // looking the item up in Types gives the index shared with mTypes.
         int index = e.Item is ListTicketEvent item ? Types.IndexOf(item) : e.ItemIndex;
-	    TicketType type = mTypes[index];
+        TicketType type = mTypes[index];
         Types[index].IsSelected = !(Types[index].IsSelected);
         if (Types[index].IsSelected)
         {
