@@ -440,9 +440,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        price = unicodeSign + price;
+                        price = dollarSign + price;
                     }
                     else
                     {
@@ -531,9 +531,9 @@ namespace BrimeRia.Zebra
                     }
                     else if (currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         cicommand = "";
-                        price = unicodeSign + price;
+                        price = dollarSign + price;
                     }
                     else
                     {
@@ -847,9 +847,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     priceCICommand = "";
-                    price = unicodeSign + price;
+                    price = dollarSign + price;
                 }
                 else
                 {
@@ -928,9 +928,9 @@ namespace BrimeRia.Zebra
                         }
                         else if(currency == "USD")
                         {
-                            String unicodeSign = "\u0024";
+                            String dollarSign = "\u0024";
                             priceCICommand = "";
-                            beforePrice = unicodeSign + beforePrice;
+                            beforePrice = dollarSign + beforePrice;
                         }
                         else
                         {
@@ -1015,10 +1015,10 @@ namespace BrimeRia.Zebra
                         }
                         else if(currency == "USD")
                         {
-                            String unicodeSign = "\u0024";
+                            String dollarSign = "\u0024";
             
                             priceCICommand = "";
-                            beforePrice = unicodeSign + beforePrice;
+                            beforePrice = dollarSign + beforePrice;
                         }
                         else
                         {
@@ -1094,9 +1094,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     cicommand = "";
-                    tekst1 = unicodeSign + tekst1;
+                    tekst1 = dollarSign + tekst1;
                 }
                 else
                 {
@@ -1559,9 +1559,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     priceCICommand = "";
-                    price = unicodeSign + price;
+                    price = dollarSign + price;
                 }
                 else
                 {
@@ -1741,9 +1741,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        dtextOld = unicodeSign + dtextOld;
+                        dtextOld = dollarSign + dtextOld;
                     }
                     else
                     {
@@ -1770,9 +1770,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        text = unicodeSign + text;
+                        text = dollarSign + text;
                     }
                     else
                     {
@@ -2077,9 +2077,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        dtextOld = unicodeSign + dtextOld;
+                        dtextOld = dollarSign + dtextOld;
                     }
                     else
                     {
@@ -2107,9 +2107,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        text = unicodeSign + text;
+                        text = dollarSign + text;
                     }
                     else
                     {
