@@ -1202,12 +1202,12 @@ namespace BrimeRia.Zebra
 
 
             //Start Cordinates for the positions
-            string leftPosBarcode = "^FO10,40";
-            string leftPosBarcodeDesc = "^FO200,100";
-            string leftPosItem = "^FO10,100";
-            string leftPosPrice = "^FO10,270";
-            string leftPosPriceTitle = "^FO10,200";
-            string leftPosText = "^FO200,140";
+            string leftPosName = "^FO10,40";
+            string leftPosPrice = "^FO200,100";
+            string leftPosVariant = "^FO10,100";
+            string leftPosBarcode = "^FO10,270";
+            string leftPosArticleNumber = "^FO10,200";
+            string leftPosReferencePrice = "^FO200,140";
             int priceFontHeight = 40;
             int priceFontWidth = 40;
             int titleFontHeight = 32;
@@ -1222,12 +1222,12 @@ namespace BrimeRia.Zebra
 
             if (type == LabelType.ZD_1By2)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO205,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,170";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO205,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO205,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,170";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO205,150";
 
                 priceBodyFontHeight = 20;
                 priceBodyFontWidth = 20;
@@ -1243,12 +1243,12 @@ namespace BrimeRia.Zebra
             }
             else if( type == LabelType.QLN_1By2)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO205,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO205,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO205,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO205,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1264,12 +1264,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By55mm)
             {
-                leftPosBarcode = "^FO20,0";
-                leftPosBarcodeDesc = "^FO205,80";
-                leftPosItem = "^FO20,50";
-                leftPosPrice = "^FO20,100";
-                leftPosPriceTitle = "^FO20,95";
-                leftPosText = "^FO205,110";
+                leftPosName = "^FO20,0";
+                leftPosPrice = "^FO205,80";
+                leftPosVariant = "^FO20,50";
+                leftPosBarcode = "^FO20,100";
+                leftPosArticleNumber = "^FO20,95";
+                leftPosReferencePrice = "^FO205,110";
 
                 priceBodyFontHeight = 24;
                 priceBodyFontWidth = 24;
@@ -1285,12 +1285,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_1By1andquarter)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO130,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO130,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO130,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO130,150";
 
                 priceBodyFontHeight = 20;
                 priceBodyFontWidth = 20;
@@ -1307,12 +1307,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_22By31mm)
             {
-                leftPosBarcode = "^FO10,10";
-                leftPosBarcodeDesc = "^FO125,110";
-                leftPosItem = "^FO10,80";
-                leftPosPrice = "^FO10,140";
-                leftPosPriceTitle = "^FO10,110";
-                leftPosText = "^FO125,140";
+                leftPosName = "^FO10,10";
+                leftPosPrice = "^FO125,110";
+                leftPosVariant = "^FO10,80";
+                leftPosBarcode = "^FO10,140";
+                leftPosArticleNumber = "^FO10,110";
+                leftPosReferencePrice = "^FO125,140";
 
                 priceBodyFontHeight = 18;
                 priceBodyFontWidth = 18;
@@ -1329,12 +1329,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By40mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO160,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO160,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO160,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO160,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1350,12 +1350,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By47mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO190,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO190,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO190,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO190,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1371,12 +1371,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_27By40mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO160,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO160,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO160,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO160,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1393,12 +1393,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_31By57mm)
             {
-                leftPosBarcode = "^FO10,30";
-                leftPosBarcodeDesc = "^FO230,110";
-                leftPosItem = "^FO10,100";
-                leftPosPrice = "^FO10,160";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO230,150";
+                leftPosName = "^FO10,30";
+                leftPosPrice = "^FO230,110";
+                leftPosVariant = "^FO10,100";
+                leftPosBarcode = "^FO10,160";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO230,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1414,12 +1414,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_35By88mm)
             {
-                leftPosBarcode = "^FO10,30";
-                leftPosBarcodeDesc = "^FO230,110";
-                leftPosItem = "^FO10,100";
-                leftPosPrice = "^FO10,160";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO230,150";
+                leftPosName = "^FO10,30";
+                leftPosPrice = "^FO230,110";
+                leftPosVariant = "^FO10,100";
+                leftPosBarcode = "^FO10,160";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO230,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1436,13 +1436,13 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_50By40mm)
             {
-                leftPosBarcode = "^FO240,20";
-                leftPosBarcodeDesc = "^FO90,205";
-                leftPosText = "^FO70,205";
+                leftPosName = "^FO240,20";
+                leftPosPrice = "^FO90,205";
+                leftPosReferencePrice = "^FO70,205";
 
-                leftPosItem = "^FO150,20";
-                leftPosPrice = "^FO10,20";
-                leftPosPriceTitle = "^FO100,20";
+                leftPosVariant = "^FO150,20";
+                leftPosBarcode = "^FO10,20";
+                leftPosArticleNumber = "^FO100,20";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1492,29 +1492,25 @@ namespace BrimeRia.Zebra
                 // The price and article-number blocks take half the width minus 10. For example,
                 // 406 gives 193, and 376 gives 178.
                 int printWidth = (windowWidth / 2) - 10;
-                int barcodeWidth = windowWidth - 10;
-                int titleWidth = windowWidth - 10;
-                // Used as the character limit for the item name, not as a font height. The limit
-                // is 50, or 40 on 25×55 mm.
-                int titleFontHeightInt = 50; //default
+                int nameWidth = windowWidth - 10;
+                int variantWidth = windowWidth - 10;
+                // The item name is cut to 50 characters, or 40 on 25×55 mm.
+                int nameMaxLength = 50; //default
                 if (type == LabelType.ZD_25By55mm)
                 {
                     // On 25×55 mm the name block is 70 dots narrower: 376 − 70 = 306.
-                    barcodeWidth = windowWidth - 70;
-                    titleFontHeightInt = 40;
+                    nameWidth = windowWidth - 70;
+                    nameMaxLength = 40;
                 }
 
                 string title1 = aItem.itemName;
-                if (title1.Length > titleFontHeightInt)
+                if (title1.Length > nameMaxLength)
                 {
-                    title1 = title1.Substring(0, titleFontHeightInt);
+                    title1 = title1.Substring(0, nameMaxLength);
                 }
 
-                // The name goes at the position named leftPosBarcode, and the barcode goes at
-                // leftPosPrice further down. The position names do not describe what is printed
-                // there.
-                zebracommand += leftPosBarcode;
-                zebracommand += title + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
+                zebracommand += leftPosName;
+                zebracommand += title + "^FB" + nameWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
 
 
                 // varen har variant
@@ -1526,20 +1522,20 @@ namespace BrimeRia.Zebra
                         title1 = title1.Substring(0, 50);
                     }
                    
-                    zebracommand += leftPosItem;
-                    zebracommand += defaultLabelBodyFont + "^FB" + titleWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
+                    zebracommand += leftPosVariant;
+                    zebracommand += defaultLabelBodyFont + "^FB" + variantWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
                 }
 
                 //articleNumber
                 if (aItem.articleNumber != null && aItem.articleNumber.Length < 10)
                 {
-                    zebracommand += leftPosPriceTitle;
+                    zebracommand += leftPosArticleNumber;
                     string articleNumberPrefix = AppResources.PrinterArticleNumberPrefix;
                     zebracommand += defaultLabelPriceFont + "^FB" + printWidth.ToString() + ",1,0,L,0" + "^FD" + articleNumberPrefix + aItem.articleNumber + "^FS";
                 }
 
                 //Print barcode
-                zebracommand += leftPosPrice;
+                zebracommand += leftPosBarcode;
                 zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
 
                 // Print price
@@ -1570,13 +1566,13 @@ namespace BrimeRia.Zebra
 
                 // Forces a square price font, in the same way as in formatLabel.
                 priceFontHeight = priceFontWidth;
-                zebracommand += leftPosBarcodeDesc;
+                zebracommand += leftPosPrice;
                 string priceFont = defaultLabelFont + "," + priceFontWidth.ToString() + "," + priceFontHeight.ToString();
                 string priceCommand = priceFont + "^FB" + printWidth.ToString() + ",1,0,R,0" + priceCICommand + "^FD" + price + "^FS";
                 zebracommand += priceCommand;
                 if (aItem.referencePrice != null && aItem.referencePrice != "")
                 {
-                    zebracommand += leftPosText;
+                    zebracommand += leftPosReferencePrice;
                     zebracommand += defaultLabelPriceFont + "^FB" + printWidth.ToString() + ",1,0,R,0" + "^FD" + aItem.referencePrice + "^FS";
                 }
 
