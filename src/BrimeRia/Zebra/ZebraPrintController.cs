@@ -1654,10 +1654,8 @@ namespace BrimeRia.Zebra
 
                 string leftPos1 = "^FO0";
                 string leftPos2 = "^FO180";
-                // leftPosTop and leftPosTopSpacing are the y positions of the old-price and
-                // new-price lines. The names do not say this.
-                string leftPosTop = "180";
-                string leftPosTopSpacing = "220";
+                string oldPriceTop = "180";
+                string newPriceTop = "220";
                 int promotionTop = 130;
                 int headerTop = 20;
                 int defaultLabelFontHeight = 32;
@@ -1668,8 +1666,8 @@ namespace BrimeRia.Zebra
 
                 string defaultLabelFont1 = "^A0N";//normal = portratt
                 string barCodeSize = "^BQN,2,5";
-                string leftmarg = "^FO20";
-                int leftMargin = 130;
+                string leftPosQrCode = "^FO20";
+                int qrCodeTop = 130;
 
                 if (labeltype == LabelType.ZD_50By40mm)
                 {
@@ -1789,7 +1787,7 @@ namespace BrimeRia.Zebra
                 {
                     if (labeltype == LabelType.ZD_1By2)
                     {
-                        leftPosTop = "105";
+                        oldPriceTop = "105";
                         headerTop = 15;
                         headerFontHeight = 40;
                         headerFont = 40;
@@ -1798,18 +1796,18 @@ namespace BrimeRia.Zebra
                         windowWidth = 406;
                         defaultLabelFont1 = "^A0N";//normal = portratt
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 60;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 60;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "140";
+                        newPriceTop = "140";
                         // For example, 60 + 10 places the promotion text at y = 70.
-                        promotionTop = leftMargin + 10;
+                        promotionTop = qrCodeTop + 10;
 
                     }
                     else if (labeltype == LabelType.QLN_1By2)
                     {
-                        leftPosTop = "105";
+                        oldPriceTop = "105";
                         headerTop = 15;
                         headerFontHeight = 40;
                         headerFont = 40;
@@ -1818,17 +1816,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 406;
                         defaultLabelFont1 = "^A0N";//normal = portratt
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 60;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 60;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "140";
-                        promotionTop = leftMargin + 10;
+                        newPriceTop = "140";
+                        promotionTop = qrCodeTop + 10;
 
                     }
                     else if (labeltype == LabelType.ZD_1By1andquarter)
                     {
-                        leftPosTop = "125";
+                        oldPriceTop = "125";
                         headerTop = 30;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1837,17 +1835,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 254;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,3";
-                        leftmarg = "^FO10";
-                        leftMargin = 100;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 100;
 
                         leftPos2 = "^FO90";
-                        leftPosTopSpacing = "150";
+                        newPriceTop = "150";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_22By31mm)
                     {
-                        leftPosTop = "125";
+                        oldPriceTop = "125";
                         headerTop = 20;
                         headerFontHeight = 28;
                         headerFont = 28;
@@ -1856,17 +1854,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 248;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,3";
-                        leftmarg = "^FO10";
-                        leftMargin = 100;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 100;
 
                         leftPos2 = "^FO90";
-                        leftPosTopSpacing = "150";
+                        newPriceTop = "150";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_25By40mm)
                     {
-                        leftPosTop = "130";
+                        oldPriceTop = "130";
                         headerTop = 20;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1875,13 +1873,13 @@ namespace BrimeRia.Zebra
                         windowWidth = 320;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO10";
-                        leftMargin = 80;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 80;
 
                         leftPos2 = "^FO130";
-                        leftPosTopSpacing = "160";
+                        newPriceTop = "160";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_25By55mm)
                     {
@@ -1889,7 +1887,7 @@ namespace BrimeRia.Zebra
                         // code, which sits at the left margin of 10.
                         leftPos1 = "^FO160";
 
-                        leftPosTop = "85";
+                        oldPriceTop = "85";
                         headerTop = 10;
                         headerFontHeight = 32;
                         headerFont = 32;
@@ -1898,17 +1896,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 440;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,5";
-                        leftmarg = "^FO10";
-                        leftMargin = 10;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 10;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "110";
+                        newPriceTop = "110";
 
                         promotionTop = 60;
                     }
                     else if (labeltype == LabelType.ZD_27By40mm)
                     {
-                        leftPosTop = "140";
+                        oldPriceTop = "140";
                         headerTop = 20;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1917,17 +1915,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 320;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO10";
-                        leftMargin = 110;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 110;
 
                         leftPos2 = "^FO130";
-                        leftPosTopSpacing = "170";
+                        newPriceTop = "170";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_31By57mm)
                     {
-                        leftPosTop = "150";
+                        oldPriceTop = "150";
                         headerTop = 25;
                         headerFontHeight = 48;
                         headerFont = 48;
@@ -1936,17 +1934,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 456;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 120;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 120;
 
                         leftPos2 = "^FO180";
-                        leftPosTopSpacing = "190";
+                        newPriceTop = "190";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_35By88mm)
                     {
-                        leftPosTop = "150";
+                        oldPriceTop = "150";
                         headerTop = 25;
                         headerFontHeight = 48;
                         headerFont = 48;
@@ -1955,13 +1953,13 @@ namespace BrimeRia.Zebra
                         windowWidth = 703;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO120";
-                        leftMargin = 120;
+                        leftPosQrCode = "^FO120";
+                        qrCodeTop = 120;
 
                         leftPos2 = "^FO480";
-                        leftPosTopSpacing = "190";
+                        newPriceTop = "190";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
 
                     zebracommand = "^XA^CI28^POI^BY0,0,0"; // ^CI28 = UTF8
@@ -2053,7 +2051,7 @@ namespace BrimeRia.Zebra
                         }
                     }
                     //strekode
-                    zebracommand += leftmarg + "," + leftMargin;
+                    zebracommand += leftPosQrCode + "," + qrCodeTop;
                     zebracommand += barCodeSize + "^FDMM,A" + aItem.qrcode + "^FS";
 
                     //Gjeldende pris
@@ -2084,7 +2082,7 @@ namespace BrimeRia.Zebra
                     string delprisbetekst = AppResources.ResourceManager.GetString("Markdown.LabelBeforePrice");
                     // Both price lines share the leftPos2 column. They are separated only by the
                     // two y values set for each size.
-                    zebracommand += leftPos2 + "," + leftPosTop;
+                    zebracommand += leftPos2 + "," + oldPriceTop;
                     zebracommand += defaultLabelFontType + priceCICommand + "^FD" + delprisbetekst + dtextOld + "^FS";
 
                     //Ny pris
@@ -2112,7 +2110,7 @@ namespace BrimeRia.Zebra
                         text = text + " " + currency;
                     }
                     string nyprisbetekst = AppResources.ResourceManager.GetString("Markdown.LabelNewPrice");
-                    zebracommand += leftPos2 + "," + leftPosTopSpacing;
+                    zebracommand += leftPos2 + "," + newPriceTop;
                     zebracommand += defaultLabelFontType + priceCICommand + "^FD" + nyprisbetekst + text + "^FS";
 
                     //print quantity
