@@ -645,17 +645,17 @@ namespace BrimeRia.Zebra
             // gbHeight is used both as the ^FB width of the before-price text and as the length of
             // the rule drawn next to it.
             int gbHeight = 150;
-            // labelStackHeight sets the width of the text blocks below. It is the same as
+            // textColumnWidth sets the width of the text blocks below. It is the same as
             // windowWidth except on 35×88 mm, where it is 480 against 703, which keeps the text to
             // the left of the price column at x = 500.
-            int labelStackHeight = 406;
+            int textColumnWidth = 406;
             
             if (labeltype == LabelType.ZD_1By2)
             {
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
 
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,3.0,40^BCN,40,Y,N,N,A";//barcode width, height
@@ -673,7 +673,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "26";
                 titleFontwidth = "26";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
                 defaultLabelFont = "^A0R";
                 barCodeSettings = "^BY2,2.0,90^BCR,90,Y,N,N,A";//barcode width, height
 
@@ -690,7 +690,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,3.0,40^BCN,40,Y,N,N,A";//barcode width, height
 
@@ -707,7 +707,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "320";
-                labelStackHeight = 320;
+                textColumnWidth = 320;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -724,7 +724,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "376";
-                labelStackHeight = 376;
+                textColumnWidth = 376;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -741,7 +741,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "19";
                 titleFontwidth = "19";
                 windowWidth = "254";
-                labelStackHeight = 254;
+                textColumnWidth = 254;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY1,2.0,60^BCN,60,Y,N,N";//barcode width, height
 
@@ -758,7 +758,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "16";
                 titleFontwidth = "16";
                 windowWidth = "248";
-                labelStackHeight = 248;
+                textColumnWidth = 248;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY1,2.0,40^BCN,40,Y,N,N";//barcode width, height
 
@@ -775,7 +775,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "320";
-                labelStackHeight = 320;
+                textColumnWidth = 320;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -792,7 +792,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "456";
-                labelStackHeight = 456;
+                textColumnWidth = 456;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY2,3.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -809,7 +809,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "703";
-                labelStackHeight = 480;
+                textColumnWidth = 480;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY1,2.0,90^BCN,90,Y,N,N,A";//barcode width, height
 
@@ -868,7 +868,7 @@ namespace BrimeRia.Zebra
 
                     zebracommand += "^PW" + windowWidth;
                     //Print barcode at top
-                    int barcodeWidth = widthInt - 20;
+                    int textWidth = widthInt - 20;
                     zebracommand += leftPosTop;
                     zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
 
@@ -880,7 +880,7 @@ namespace BrimeRia.Zebra
                         itemName = itemName.Substring(0, 50);
                     }
 
-                    zebracommand += header + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
+                    zebracommand += header + "^FB" + textWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
 
                     if (aItem.variantName != null && aItem.variantName != "")
                     {
@@ -891,20 +891,20 @@ namespace BrimeRia.Zebra
                         {
                             variant = variant.Substring(0, 25);
                         }
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,C,0" + "^FD" + variant + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,C,0" + "^FD" + variant + "^FS";
 
                         zebracommand += leftPosAdditional;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
                     }
                     else
                     {
                         zebracommand += leftPosVariant;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
 
                         if (aItem.referencePrice != null && aItem.referencePrice != "")
                         {
                             zebracommand += leftPosAdditional;
-                            zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
+                            zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
                         }
                     }
 
@@ -958,7 +958,7 @@ namespace BrimeRia.Zebra
 
                     zebracommand += "^PW" + windowWidth;
                     // For example, 35×88 mm: 480 − 20 gives text blocks 460 dots wide.
-                    int barcodeWidth = labelStackHeight - 20;
+                    int textWidth = textColumnWidth - 20;
                     //Print barcode at top
                     zebracommand += leftPosTop;
                     zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
@@ -970,7 +970,7 @@ namespace BrimeRia.Zebra
                     {
                         itemName = itemName.Substring(0, 50);
                     }
-                    zebracommand += header + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
+                    zebracommand += header + "^FB" + textWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
 
                     if (aItem.variantName != null && aItem.variantName != "")
                     {
@@ -980,20 +980,20 @@ namespace BrimeRia.Zebra
                         {
                             variant = variant.Substring(0, 25);
                         }
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + variant + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + variant + "^FS";
 
                         zebracommand += leftPosAdditional;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
                     }
                     else
                     {
                         zebracommand += leftPosVariant;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
 
                         if (aItem.referencePrice != null && aItem.referencePrice != "")
                         {
                             zebracommand += leftPosAdditional;
-                            zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
+                            zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
                         }
                     }
 
