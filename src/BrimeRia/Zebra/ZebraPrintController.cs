@@ -1076,7 +1076,7 @@ namespace BrimeRia.Zebra
                 string zebracommand = "";
                 // These are the strings that draw the label and print a label
                 string header = defaultLabelFont + "," + titleFontwidth + "," + titleFontHeight;
-                string price = defaultLabelFont + "," + priceWidth + "," + priceHeight;
+                string priceFont = defaultLabelFont + "," + priceWidth + "," + priceHeight;
 
                 string tekst1 = aItem.price.Replace(".", ",");
                 string cicommand = "";
@@ -1118,7 +1118,7 @@ namespace BrimeRia.Zebra
 
                 //Print Pris nederst
                 zebracommand += leftPosBottom3;
-                // The price uses a fixed 18-dot font. The price/priceWidth font built above is
+                // The price uses a fixed 18-dot font. The priceFont built above is
                 // used for the variant line instead. ^CI28 after it gives the name and variant
                 // UTF-8 again after the euro's ^CI0.
                 zebracommand += defaultLabelFont18 + cicommand + "^FD" + tekst1 + "^FS^CI28";
@@ -1138,7 +1138,7 @@ namespace BrimeRia.Zebra
                         tekst = tekst.Substring(0, 25);
                     }
                     zebracommand += leftPosBottom2;
-                    zebracommand += price + "^FB" + labelBodyWidthInt.ToString() + ",1,0,L,0" + "^FD" + tekst + "^FS";
+                    zebracommand += priceFont + "^FB" + labelBodyWidthInt.ToString() + ",1,0,L,0" + "^FD" + tekst + "^FS";
                 }
 
                 //print quantity
