@@ -110,8 +110,8 @@ public partial class PrinterPage : ContentPage
         LP.IsSelected = true;
 
         mSelectedPrinter = LP;
-        string ss = JsonConvert.SerializeObject(LP);
-        mSettings.saveSetting("SelectedPrinter", ss);
+        string selectedPrinterJson = JsonConvert.SerializeObject(LP);
+        mSettings.saveSetting("SelectedPrinter", selectedPrinterJson);
         mSettings.saveSetting("SelectedPrinterType", LP.type);
         // The controller gets address and port directly; calibrate and align rely on these being
         // set by a tap in this page's lifetime, not only by the restored setting.
