@@ -377,9 +377,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<Ticket>(jsonResponse);
-                    if (list is not null)
-                        return list;
+                    var ticket = JsonConvert.DeserializeObject<Ticket>(jsonResponse);
+                    if (ticket is not null)
+                        return ticket;
                 }
             }
             catch (Exception e)
@@ -486,9 +486,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -521,9 +521,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -556,9 +556,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -591,9 +591,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
