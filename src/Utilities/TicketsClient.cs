@@ -272,8 +272,6 @@ namespace Utilities
         /// </summary>
         public async Task<List<TicketEvent>> GetTicketEvents()
         {
-            // Read but not used in building the request.
-            string loggedInAs = mSettings.getSetting("DalviliaLoginType", "Masteruser");
             List<TicketEvent> ticketevents = new List<TicketEvent>();
 
             // Use Unix timestamp
