@@ -468,7 +468,7 @@ namespace Utilities
         /// </summary>
         public async Task<string> GetTicketsSold(string sessionid)
         {
-             string url = mServerHostname + "/count/tickets?filter-ticket_event_session_id=" + sessionid;
+            string url = mServerHostname + "/count/tickets?filter-ticket_event_session_id=" + sessionid;
             try
             {
                 var request = new HttpRequestMessage()
