@@ -1714,8 +1714,8 @@ namespace BrimeRia.Zebra
                     zebracommand += barCodeSize + "^FDMM,A" + aItem.qrcode + "^FS";
 
                     zebracommand += "^FO160,190";
-                    string text5 = aItem.promotiontext;
-                    zebracommand += defaultLabelFontType + "^FD" + text5 + "^FS";
+                    string promotionText = aItem.promotiontext;
+                    zebracommand += defaultLabelFontType + "^FD" + promotionText + "^FS";
 
                     // The old price drops a ",00" fraction after the point is turned into a comma,
                     // so "49.00" prints as "49".
@@ -1986,8 +1986,8 @@ namespace BrimeRia.Zebra
 
                     string defaultLabelFontType = defaultLabelFont1 + "," + defaultLabelFont.ToString() + "," + defaultLabelFontHeight.ToString();
                     zebracommand += leftPos2 + "," + promotionTop.ToString();
-                    string text5 = aItem.promotiontext;
-                    zebracommand += defaultLabelFontType + "^FD" + text5 + "^FS";
+                    string promotionText = aItem.promotiontext;
+                    zebracommand += defaultLabelFontType + "^FD" + promotionText + "^FS";
                     // Only 1×2, 27×40 mm and 31×57 mm print the item name and variant. The other
                     // non-rotated sizes show only the title, the promotion text, the QR code and
                     // the prices.
