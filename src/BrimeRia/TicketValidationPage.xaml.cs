@@ -688,10 +688,10 @@ public partial class TicketValidationPage : ContentPage
             }
 			else if (barcode.Contains("master_user_id"))
 			{
-				EmailTicket evt = JsonConvert.DeserializeObject<EmailTicket>(barcode);
-				if (evt != null)
+				EmailTicket emailTicket = JsonConvert.DeserializeObject<EmailTicket>(barcode);
+				if (emailTicket != null)
 				{
-					ticketId = evt.id;
+					ticketId = emailTicket.id;
 				}
 			}
             // Any other format leaves ticketId empty, which validateTicketCode refuses with the
