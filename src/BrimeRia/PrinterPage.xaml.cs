@@ -110,8 +110,8 @@ public partial class PrinterPage : ContentPage
         LP.IsSelected = true;
 
         mSelectedPrinter = LP;
-        string ss = JsonConvert.SerializeObject(LP);
-        mSettings.saveSetting("SelectedPrinter", ss);
+        string selectedPrinterJson = JsonConvert.SerializeObject(LP);
+        mSettings.saveSetting("SelectedPrinter", selectedPrinterJson);
         mSettings.saveSetting("SelectedPrinterType", LP.type);
         // The controller gets address and port directly; calibrate and align rely on these being
         // set by a tap in this page's lifetime, not only by the restored setting.
@@ -172,7 +172,7 @@ public partial class PrinterPage : ContentPage
     }
 
     public void refreshPrinters() 
-        {
+    {
         // PrinterList can be null if this is called before InitializeComponent has run; then only
         // the empty-list label is shown.
         if (PrinterList != null)

@@ -272,8 +272,6 @@ namespace Utilities
         /// </summary>
         public async Task<List<TicketEvent>> GetTicketEvents()
         {
-            // Read but not used in building the request.
-            string loggedInAs = mSettings.getSetting("DalviliaLoginType", "Masteruser");
             List<TicketEvent> ticketevents = new List<TicketEvent>();
 
             // Use Unix timestamp
@@ -377,9 +375,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<Ticket>(jsonResponse);
-                    if (list is not null)
-                        return list;
+                    var ticket = JsonConvert.DeserializeObject<Ticket>(jsonResponse);
+                    if (ticket is not null)
+                        return ticket;
                 }
             }
             catch (Exception e)
@@ -470,7 +468,7 @@ namespace Utilities
         /// </summary>
         public async Task<string> GetTicketsSold(string sessionid)
         {
-             string url = mServerHostname + "/count/tickets?filter-ticket_event_session_id=" + sessionid;
+            string url = mServerHostname + "/count/tickets?filter-ticket_event_session_id=" + sessionid;
             try
             {
                 var request = new HttpRequestMessage()
@@ -486,9 +484,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -521,9 +519,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -556,9 +554,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)
@@ -591,9 +589,9 @@ namespace Utilities
                 var jsonResponse = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var list = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
-                    if (list is not null)
-                        return list.count;
+                    var ticketCount = JsonConvert.DeserializeObject<TicketCount>(jsonResponse);
+                    if (ticketCount is not null)
+                        return ticketCount.count;
                 }
             }
             catch (Exception e)

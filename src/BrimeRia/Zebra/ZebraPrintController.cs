@@ -440,9 +440,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        price = unicodeSign + price;
+                        price = dollarSign + price;
                     }
                     else
                     {
@@ -531,9 +531,9 @@ namespace BrimeRia.Zebra
                     }
                     else if (currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         cicommand = "";
-                        price = unicodeSign + price;
+                        price = dollarSign + price;
                     }
                     else
                     {
@@ -645,17 +645,17 @@ namespace BrimeRia.Zebra
             // gbHeight is used both as the ^FB width of the before-price text and as the length of
             // the rule drawn next to it.
             int gbHeight = 150;
-            // labelStackHeight sets the width of the text blocks below. It is the same as
+            // textColumnWidth sets the width of the text blocks below. It is the same as
             // windowWidth except on 35×88 mm, where it is 480 against 703, which keeps the text to
             // the left of the price column at x = 500.
-            int labelStackHeight = 406;
+            int textColumnWidth = 406;
             
             if (labeltype == LabelType.ZD_1By2)
             {
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
 
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,3.0,40^BCN,40,Y,N,N,A";//barcode width, height
@@ -673,7 +673,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "26";
                 titleFontwidth = "26";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
                 defaultLabelFont = "^A0R";
                 barCodeSettings = "^BY2,2.0,90^BCR,90,Y,N,N,A";//barcode width, height
 
@@ -690,7 +690,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "406";
-                labelStackHeight = 406;
+                textColumnWidth = 406;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,3.0,40^BCN,40,Y,N,N,A";//barcode width, height
 
@@ -707,7 +707,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "320";
-                labelStackHeight = 320;
+                textColumnWidth = 320;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -724,7 +724,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "376";
-                labelStackHeight = 376;
+                textColumnWidth = 376;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -741,7 +741,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "19";
                 titleFontwidth = "19";
                 windowWidth = "254";
-                labelStackHeight = 254;
+                textColumnWidth = 254;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY1,2.0,60^BCN,60,Y,N,N";//barcode width, height
 
@@ -758,7 +758,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "16";
                 titleFontwidth = "16";
                 windowWidth = "248";
-                labelStackHeight = 248;
+                textColumnWidth = 248;
                 defaultLabelFont = "^A0N";
                 barCodeSettings = "^BY1,2.0,40^BCN,40,Y,N,N";//barcode width, height
 
@@ -775,7 +775,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "320";
-                labelStackHeight = 320;
+                textColumnWidth = 320;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY2,2.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -792,7 +792,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "456";
-                labelStackHeight = 456;
+                textColumnWidth = 456;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY2,3.0,60^BCN,60,Y,N,N,A";//barcode width, height
 
@@ -809,7 +809,7 @@ namespace BrimeRia.Zebra
                 titleFontHeight = "22";
                 titleFontwidth = "22";
                 windowWidth = "703";
-                labelStackHeight = 480;
+                textColumnWidth = 480;
                 defaultLabelFont = "^A0";
                 barCodeSettings = "^BY1,2.0,90^BCN,90,Y,N,N,A";//barcode width, height
 
@@ -847,9 +847,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     priceCICommand = "";
-                    price = unicodeSign + price;
+                    price = dollarSign + price;
                 }
                 else
                 {
@@ -868,7 +868,7 @@ namespace BrimeRia.Zebra
 
                     zebracommand += "^PW" + windowWidth;
                     //Print barcode at top
-                    int barcodeWidth = widthInt - 20;
+                    int textWidth = widthInt - 20;
                     zebracommand += leftPosTop;
                     zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
 
@@ -880,7 +880,7 @@ namespace BrimeRia.Zebra
                         itemName = itemName.Substring(0, 50);
                     }
 
-                    zebracommand += header + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
+                    zebracommand += header + "^FB" + textWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
 
                     if (aItem.variantName != null && aItem.variantName != "")
                     {
@@ -891,20 +891,20 @@ namespace BrimeRia.Zebra
                         {
                             variant = variant.Substring(0, 25);
                         }
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,C,0" + "^FD" + variant + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,C,0" + "^FD" + variant + "^FS";
 
                         zebracommand += leftPosAdditional;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
                     }
                     else
                     {
                         zebracommand += leftPosVariant;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
 
                         if (aItem.referencePrice != null && aItem.referencePrice != "")
                         {
                             zebracommand += leftPosAdditional;
-                            zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
+                            zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
                         }
                     }
 
@@ -928,9 +928,9 @@ namespace BrimeRia.Zebra
                         }
                         else if(currency == "USD")
                         {
-                            String unicodeSign = "\u0024";
+                            String dollarSign = "\u0024";
                             priceCICommand = "";
-                            beforePrice = unicodeSign + beforePrice;
+                            beforePrice = dollarSign + beforePrice;
                         }
                         else
                         {
@@ -958,7 +958,7 @@ namespace BrimeRia.Zebra
 
                     zebracommand += "^PW" + windowWidth;
                     // For example, 35×88 mm: 480 − 20 gives text blocks 460 dots wide.
-                    int barcodeWidth = labelStackHeight - 20;
+                    int textWidth = textColumnWidth - 20;
                     //Print barcode at top
                     zebracommand += leftPosTop;
                     zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
@@ -970,7 +970,7 @@ namespace BrimeRia.Zebra
                     {
                         itemName = itemName.Substring(0, 50);
                     }
-                    zebracommand += header + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
+                    zebracommand += header + "^FB" + textWidth.ToString() + ",2,0,L,0" + "^FD" + itemName + "^FS";
 
                     if (aItem.variantName != null && aItem.variantName != "")
                     {
@@ -980,20 +980,20 @@ namespace BrimeRia.Zebra
                         {
                             variant = variant.Substring(0, 25);
                         }
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + variant + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + variant + "^FS";
 
                         zebracommand += leftPosAdditional;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
                     }
                     else
                     {
                         zebracommand += leftPosVariant;
-                        zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
+                        zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + priceCICommand + "^FD" + price + "^FS";
 
                         if (aItem.referencePrice != null && aItem.referencePrice != "")
                         {
                             zebracommand += leftPosAdditional;
-                            zebracommand += header + "^FB" + barcodeWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
+                            zebracommand += header + "^FB" + textWidth.ToString() + ",1,0,L,0" + "^FD" + aItem.referencePrice + "^FS";
                         }
                     }
 
@@ -1015,10 +1015,10 @@ namespace BrimeRia.Zebra
                         }
                         else if(currency == "USD")
                         {
-                            String unicodeSign = "\u0024";
+                            String dollarSign = "\u0024";
             
                             priceCICommand = "";
-                            beforePrice = unicodeSign + beforePrice;
+                            beforePrice = dollarSign + beforePrice;
                         }
                         else
                         {
@@ -1076,7 +1076,7 @@ namespace BrimeRia.Zebra
                 string zebracommand = "";
                 // These are the strings that draw the label and print a label
                 string header = defaultLabelFont + "," + titleFontwidth + "," + titleFontHeight;
-                string price = defaultLabelFont + "," + priceWidth + "," + priceHeight;
+                string priceFont = defaultLabelFont + "," + priceWidth + "," + priceHeight;
 
                 string tekst1 = aItem.price.Replace(".", ",");
                 string cicommand = "";
@@ -1094,9 +1094,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     cicommand = "";
-                    tekst1 = unicodeSign + tekst1;
+                    tekst1 = dollarSign + tekst1;
                 }
                 else
                 {
@@ -1118,7 +1118,7 @@ namespace BrimeRia.Zebra
 
                 //Print Pris nederst
                 zebracommand += leftPosBottom3;
-                // The price uses a fixed 18-dot font. The price/priceWidth font built above is
+                // The price uses a fixed 18-dot font. The priceFont built above is
                 // used for the variant line instead. ^CI28 after it gives the name and variant
                 // UTF-8 again after the euro's ^CI0.
                 zebracommand += defaultLabelFont18 + cicommand + "^FD" + tekst1 + "^FS^CI28";
@@ -1138,7 +1138,7 @@ namespace BrimeRia.Zebra
                         tekst = tekst.Substring(0, 25);
                     }
                     zebracommand += leftPosBottom2;
-                    zebracommand += price + "^FB" + labelBodyWidthInt.ToString() + ",1,0,L,0" + "^FD" + tekst + "^FS";
+                    zebracommand += priceFont + "^FB" + labelBodyWidthInt.ToString() + ",1,0,L,0" + "^FD" + tekst + "^FS";
                 }
 
                 //print quantity
@@ -1202,12 +1202,12 @@ namespace BrimeRia.Zebra
 
 
             //Start Cordinates for the positions
-            string leftPosBarcode = "^FO10,40";
-            string leftPosBarcodeDesc = "^FO200,100";
-            string leftPosItem = "^FO10,100";
-            string leftPosPrice = "^FO10,270";
-            string leftPosPriceTitle = "^FO10,200";
-            string leftPosText = "^FO200,140";
+            string leftPosName = "^FO10,40";
+            string leftPosPrice = "^FO200,100";
+            string leftPosVariant = "^FO10,100";
+            string leftPosBarcode = "^FO10,270";
+            string leftPosArticleNumber = "^FO10,200";
+            string leftPosReferencePrice = "^FO200,140";
             int priceFontHeight = 40;
             int priceFontWidth = 40;
             int titleFontHeight = 32;
@@ -1222,12 +1222,12 @@ namespace BrimeRia.Zebra
 
             if (type == LabelType.ZD_1By2)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO205,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,170";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO205,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO205,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,170";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO205,150";
 
                 priceBodyFontHeight = 20;
                 priceBodyFontWidth = 20;
@@ -1243,12 +1243,12 @@ namespace BrimeRia.Zebra
             }
             else if( type == LabelType.QLN_1By2)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO205,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO205,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO205,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO205,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1264,12 +1264,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By55mm)
             {
-                leftPosBarcode = "^FO20,0";
-                leftPosBarcodeDesc = "^FO205,80";
-                leftPosItem = "^FO20,50";
-                leftPosPrice = "^FO20,100";
-                leftPosPriceTitle = "^FO20,95";
-                leftPosText = "^FO205,110";
+                leftPosName = "^FO20,0";
+                leftPosPrice = "^FO205,80";
+                leftPosVariant = "^FO20,50";
+                leftPosBarcode = "^FO20,100";
+                leftPosArticleNumber = "^FO20,95";
+                leftPosReferencePrice = "^FO205,110";
 
                 priceBodyFontHeight = 24;
                 priceBodyFontWidth = 24;
@@ -1285,12 +1285,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_1By1andquarter)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO130,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO130,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO130,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO130,150";
 
                 priceBodyFontHeight = 20;
                 priceBodyFontWidth = 20;
@@ -1307,12 +1307,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_22By31mm)
             {
-                leftPosBarcode = "^FO10,10";
-                leftPosBarcodeDesc = "^FO125,110";
-                leftPosItem = "^FO10,80";
-                leftPosPrice = "^FO10,140";
-                leftPosPriceTitle = "^FO10,110";
-                leftPosText = "^FO125,140";
+                leftPosName = "^FO10,10";
+                leftPosPrice = "^FO125,110";
+                leftPosVariant = "^FO10,80";
+                leftPosBarcode = "^FO10,140";
+                leftPosArticleNumber = "^FO10,110";
+                leftPosReferencePrice = "^FO125,140";
 
                 priceBodyFontHeight = 18;
                 priceBodyFontWidth = 18;
@@ -1329,12 +1329,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By40mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO160,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO160,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO160,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO160,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1350,12 +1350,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_25By47mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO190,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO190,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO190,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO190,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1371,12 +1371,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_27By40mm)
             {
-                leftPosBarcode = "^FO10,20";
-                leftPosBarcodeDesc = "^FO160,110";
-                leftPosItem = "^FO10,90";
-                leftPosPrice = "^FO10,150";
-                leftPosPriceTitle = "^FO10,120";
-                leftPosText = "^FO160,150";
+                leftPosName = "^FO10,20";
+                leftPosPrice = "^FO160,110";
+                leftPosVariant = "^FO10,90";
+                leftPosBarcode = "^FO10,150";
+                leftPosArticleNumber = "^FO10,120";
+                leftPosReferencePrice = "^FO160,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1393,12 +1393,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_31By57mm)
             {
-                leftPosBarcode = "^FO10,30";
-                leftPosBarcodeDesc = "^FO230,110";
-                leftPosItem = "^FO10,100";
-                leftPosPrice = "^FO10,160";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO230,150";
+                leftPosName = "^FO10,30";
+                leftPosPrice = "^FO230,110";
+                leftPosVariant = "^FO10,100";
+                leftPosBarcode = "^FO10,160";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO230,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1414,12 +1414,12 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_35By88mm)
             {
-                leftPosBarcode = "^FO10,30";
-                leftPosBarcodeDesc = "^FO230,110";
-                leftPosItem = "^FO10,100";
-                leftPosPrice = "^FO10,160";
-                leftPosPriceTitle = "^FO10,130";
-                leftPosText = "^FO230,150";
+                leftPosName = "^FO10,30";
+                leftPosPrice = "^FO230,110";
+                leftPosVariant = "^FO10,100";
+                leftPosBarcode = "^FO10,160";
+                leftPosArticleNumber = "^FO10,130";
+                leftPosReferencePrice = "^FO230,150";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1436,13 +1436,13 @@ namespace BrimeRia.Zebra
             }
             else if (type == LabelType.ZD_50By40mm)
             {
-                leftPosBarcode = "^FO240,20";
-                leftPosBarcodeDesc = "^FO90,205";
-                leftPosText = "^FO70,205";
+                leftPosName = "^FO240,20";
+                leftPosPrice = "^FO90,205";
+                leftPosReferencePrice = "^FO70,205";
 
-                leftPosItem = "^FO150,20";
-                leftPosPrice = "^FO10,20";
-                leftPosPriceTitle = "^FO100,20";
+                leftPosVariant = "^FO150,20";
+                leftPosBarcode = "^FO10,20";
+                leftPosArticleNumber = "^FO100,20";
 
                 priceBodyFontHeight = 22;
                 priceBodyFontWidth = 22;
@@ -1492,29 +1492,25 @@ namespace BrimeRia.Zebra
                 // The price and article-number blocks take half the width minus 10. For example,
                 // 406 gives 193, and 376 gives 178.
                 int printWidth = (windowWidth / 2) - 10;
-                int barcodeWidth = windowWidth - 10;
-                int titleWidth = windowWidth - 10;
-                // Used as the character limit for the item name, not as a font height. The limit
-                // is 50, or 40 on 25×55 mm.
-                int titleFontHeightInt = 50; //default
+                int nameWidth = windowWidth - 10;
+                int variantWidth = windowWidth - 10;
+                // The item name is cut to 50 characters, or 40 on 25×55 mm.
+                int nameMaxLength = 50; //default
                 if (type == LabelType.ZD_25By55mm)
                 {
                     // On 25×55 mm the name block is 70 dots narrower: 376 − 70 = 306.
-                    barcodeWidth = windowWidth - 70;
-                    titleFontHeightInt = 40;
+                    nameWidth = windowWidth - 70;
+                    nameMaxLength = 40;
                 }
 
                 string title1 = aItem.itemName;
-                if (title1.Length > titleFontHeightInt)
+                if (title1.Length > nameMaxLength)
                 {
-                    title1 = title1.Substring(0, titleFontHeightInt);
+                    title1 = title1.Substring(0, nameMaxLength);
                 }
 
-                // The name goes at the position named leftPosBarcode, and the barcode goes at
-                // leftPosPrice further down. The position names do not describe what is printed
-                // there.
-                zebracommand += leftPosBarcode;
-                zebracommand += title + "^FB" + barcodeWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
+                zebracommand += leftPosName;
+                zebracommand += title + "^FB" + nameWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
 
 
                 // varen har variant
@@ -1526,20 +1522,20 @@ namespace BrimeRia.Zebra
                         title1 = title1.Substring(0, 50);
                     }
                    
-                    zebracommand += leftPosItem;
-                    zebracommand += defaultLabelBodyFont + "^FB" + titleWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
+                    zebracommand += leftPosVariant;
+                    zebracommand += defaultLabelBodyFont + "^FB" + variantWidth.ToString() + ",2,0,L,0" + "^FD" + title1 + "^FS";
                 }
 
                 //articleNumber
                 if (aItem.articleNumber != null && aItem.articleNumber.Length < 10)
                 {
-                    zebracommand += leftPosPriceTitle;
+                    zebracommand += leftPosArticleNumber;
                     string articleNumberPrefix = AppResources.PrinterArticleNumberPrefix;
                     zebracommand += defaultLabelPriceFont + "^FB" + printWidth.ToString() + ",1,0,L,0" + "^FD" + articleNumberPrefix + aItem.articleNumber + "^FS";
                 }
 
                 //Print barcode
-                zebracommand += leftPosPrice;
+                zebracommand += leftPosBarcode;
                 zebracommand += barCodeSettings + "^FD" + aItem.barcode + "^FS";
 
                 // Print price
@@ -1559,9 +1555,9 @@ namespace BrimeRia.Zebra
                 }
                 else if(currency == "USD")
                 {
-                    String unicodeSign = "\u0024";
+                    String dollarSign = "\u0024";
                     priceCICommand = "";
-                    price = unicodeSign + price;
+                    price = dollarSign + price;
                 }
                 else
                 {
@@ -1570,13 +1566,13 @@ namespace BrimeRia.Zebra
 
                 // Forces a square price font, in the same way as in formatLabel.
                 priceFontHeight = priceFontWidth;
-                zebracommand += leftPosBarcodeDesc;
+                zebracommand += leftPosPrice;
                 string priceFont = defaultLabelFont + "," + priceFontWidth.ToString() + "," + priceFontHeight.ToString();
                 string priceCommand = priceFont + "^FB" + printWidth.ToString() + ",1,0,R,0" + priceCICommand + "^FD" + price + "^FS";
                 zebracommand += priceCommand;
                 if (aItem.referencePrice != null && aItem.referencePrice != "")
                 {
-                    zebracommand += leftPosText;
+                    zebracommand += leftPosReferencePrice;
                     zebracommand += defaultLabelPriceFont + "^FB" + printWidth.ToString() + ",1,0,R,0" + "^FD" + aItem.referencePrice + "^FS";
                 }
 
@@ -1658,10 +1654,8 @@ namespace BrimeRia.Zebra
 
                 string leftPos1 = "^FO0";
                 string leftPos2 = "^FO180";
-                // leftPosTop and leftPosTopSpacing are the y positions of the old-price and
-                // new-price lines. The names do not say this.
-                string leftPosTop = "180";
-                string leftPosTopSpacing = "220";
+                string oldPriceTop = "180";
+                string newPriceTop = "220";
                 int promotionTop = 130;
                 int headerTop = 20;
                 int defaultLabelFontHeight = 32;
@@ -1672,8 +1666,8 @@ namespace BrimeRia.Zebra
 
                 string defaultLabelFont1 = "^A0N";//normal = portratt
                 string barCodeSize = "^BQN,2,5";
-                string leftmarg = "^FO20";
-                int leftMargin = 130;
+                string leftPosQrCode = "^FO20";
+                int qrCodeTop = 130;
 
                 if (labeltype == LabelType.ZD_50By40mm)
                 {
@@ -1720,8 +1714,8 @@ namespace BrimeRia.Zebra
                     zebracommand += barCodeSize + "^FDMM,A" + aItem.qrcode + "^FS";
 
                     zebracommand += "^FO160,190";
-                    string text5 = aItem.promotiontext;
-                    zebracommand += defaultLabelFontType + "^FD" + text5 + "^FS";
+                    string promotionText = aItem.promotiontext;
+                    zebracommand += defaultLabelFontType + "^FD" + promotionText + "^FS";
 
                     // The old price drops a ",00" fraction after the point is turned into a comma,
                     // so "49.00" prints as "49".
@@ -1741,9 +1735,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        dtextOld = unicodeSign + dtextOld;
+                        dtextOld = dollarSign + dtextOld;
                     }
                     else
                     {
@@ -1770,9 +1764,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        text = unicodeSign + text;
+                        text = dollarSign + text;
                     }
                     else
                     {
@@ -1793,7 +1787,7 @@ namespace BrimeRia.Zebra
                 {
                     if (labeltype == LabelType.ZD_1By2)
                     {
-                        leftPosTop = "105";
+                        oldPriceTop = "105";
                         headerTop = 15;
                         headerFontHeight = 40;
                         headerFont = 40;
@@ -1802,18 +1796,18 @@ namespace BrimeRia.Zebra
                         windowWidth = 406;
                         defaultLabelFont1 = "^A0N";//normal = portratt
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 60;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 60;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "140";
+                        newPriceTop = "140";
                         // For example, 60 + 10 places the promotion text at y = 70.
-                        promotionTop = leftMargin + 10;
+                        promotionTop = qrCodeTop + 10;
 
                     }
                     else if (labeltype == LabelType.QLN_1By2)
                     {
-                        leftPosTop = "105";
+                        oldPriceTop = "105";
                         headerTop = 15;
                         headerFontHeight = 40;
                         headerFont = 40;
@@ -1822,17 +1816,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 406;
                         defaultLabelFont1 = "^A0N";//normal = portratt
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 60;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 60;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "140";
-                        promotionTop = leftMargin + 10;
+                        newPriceTop = "140";
+                        promotionTop = qrCodeTop + 10;
 
                     }
                     else if (labeltype == LabelType.ZD_1By1andquarter)
                     {
-                        leftPosTop = "125";
+                        oldPriceTop = "125";
                         headerTop = 30;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1841,17 +1835,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 254;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,3";
-                        leftmarg = "^FO10";
-                        leftMargin = 100;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 100;
 
                         leftPos2 = "^FO90";
-                        leftPosTopSpacing = "150";
+                        newPriceTop = "150";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_22By31mm)
                     {
-                        leftPosTop = "125";
+                        oldPriceTop = "125";
                         headerTop = 20;
                         headerFontHeight = 28;
                         headerFont = 28;
@@ -1860,17 +1854,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 248;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,3";
-                        leftmarg = "^FO10";
-                        leftMargin = 100;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 100;
 
                         leftPos2 = "^FO90";
-                        leftPosTopSpacing = "150";
+                        newPriceTop = "150";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_25By40mm)
                     {
-                        leftPosTop = "130";
+                        oldPriceTop = "130";
                         headerTop = 20;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1879,13 +1873,13 @@ namespace BrimeRia.Zebra
                         windowWidth = 320;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO10";
-                        leftMargin = 80;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 80;
 
                         leftPos2 = "^FO130";
-                        leftPosTopSpacing = "160";
+                        newPriceTop = "160";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_25By55mm)
                     {
@@ -1893,7 +1887,7 @@ namespace BrimeRia.Zebra
                         // code, which sits at the left margin of 10.
                         leftPos1 = "^FO160";
 
-                        leftPosTop = "85";
+                        oldPriceTop = "85";
                         headerTop = 10;
                         headerFontHeight = 32;
                         headerFont = 32;
@@ -1902,17 +1896,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 440;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,5";
-                        leftmarg = "^FO10";
-                        leftMargin = 10;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 10;
 
                         leftPos2 = "^FO160";
-                        leftPosTopSpacing = "110";
+                        newPriceTop = "110";
 
                         promotionTop = 60;
                     }
                     else if (labeltype == LabelType.ZD_27By40mm)
                     {
-                        leftPosTop = "140";
+                        oldPriceTop = "140";
                         headerTop = 20;
                         headerFontHeight = 36;
                         headerFont = 36;
@@ -1921,17 +1915,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 320;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO10";
-                        leftMargin = 110;
+                        leftPosQrCode = "^FO10";
+                        qrCodeTop = 110;
 
                         leftPos2 = "^FO130";
-                        leftPosTopSpacing = "170";
+                        newPriceTop = "170";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_31By57mm)
                     {
-                        leftPosTop = "150";
+                        oldPriceTop = "150";
                         headerTop = 25;
                         headerFontHeight = 48;
                         headerFont = 48;
@@ -1940,17 +1934,17 @@ namespace BrimeRia.Zebra
                         windowWidth = 456;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO20";
-                        leftMargin = 120;
+                        leftPosQrCode = "^FO20";
+                        qrCodeTop = 120;
 
                         leftPos2 = "^FO180";
-                        leftPosTopSpacing = "190";
+                        newPriceTop = "190";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
                     else if (labeltype == LabelType.ZD_35By88mm)
                     {
-                        leftPosTop = "150";
+                        oldPriceTop = "150";
                         headerTop = 25;
                         headerFontHeight = 48;
                         headerFont = 48;
@@ -1959,13 +1953,13 @@ namespace BrimeRia.Zebra
                         windowWidth = 703;
                         defaultLabelFont1 = "^A0";
                         barCodeSize = "^BQN,2,4";
-                        leftmarg = "^FO120";
-                        leftMargin = 120;
+                        leftPosQrCode = "^FO120";
+                        qrCodeTop = 120;
 
                         leftPos2 = "^FO480";
-                        leftPosTopSpacing = "190";
+                        newPriceTop = "190";
 
-                        promotionTop = leftMargin;
+                        promotionTop = qrCodeTop;
                     }
 
                     zebracommand = "^XA^CI28^POI^BY0,0,0"; // ^CI28 = UTF8
@@ -1992,8 +1986,8 @@ namespace BrimeRia.Zebra
 
                     string defaultLabelFontType = defaultLabelFont1 + "," + defaultLabelFont.ToString() + "," + defaultLabelFontHeight.ToString();
                     zebracommand += leftPos2 + "," + promotionTop.ToString();
-                    string text5 = aItem.promotiontext;
-                    zebracommand += defaultLabelFontType + "^FD" + text5 + "^FS";
+                    string promotionText = aItem.promotiontext;
+                    zebracommand += defaultLabelFontType + "^FD" + promotionText + "^FS";
                     // Only 1×2, 27×40 mm and 31×57 mm print the item name and variant. The other
                     // non-rotated sizes show only the title, the promotion text, the QR code and
                     // the prices.
@@ -2057,7 +2051,7 @@ namespace BrimeRia.Zebra
                         }
                     }
                     //strekode
-                    zebracommand += leftmarg + "," + leftMargin;
+                    zebracommand += leftPosQrCode + "," + qrCodeTop;
                     zebracommand += barCodeSize + "^FDMM,A" + aItem.qrcode + "^FS";
 
                     //Gjeldende pris
@@ -2077,9 +2071,9 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        dtextOld = unicodeSign + dtextOld;
+                        dtextOld = dollarSign + dtextOld;
                     }
                     else
                     {
@@ -2088,7 +2082,7 @@ namespace BrimeRia.Zebra
                     string delprisbetekst = AppResources.ResourceManager.GetString("Markdown.LabelBeforePrice");
                     // Both price lines share the leftPos2 column. They are separated only by the
                     // two y values set for each size.
-                    zebracommand += leftPos2 + "," + leftPosTop;
+                    zebracommand += leftPos2 + "," + oldPriceTop;
                     zebracommand += defaultLabelFontType + priceCICommand + "^FD" + delprisbetekst + dtextOld + "^FS";
 
                     //Ny pris
@@ -2107,16 +2101,16 @@ namespace BrimeRia.Zebra
                     }
                     else if(currency == "USD")
                     {
-                        String unicodeSign = "\u0024";
+                        String dollarSign = "\u0024";
                         priceCICommand = "";
-                        text = unicodeSign + text;
+                        text = dollarSign + text;
                     }
                     else
                     {
                         text = text + " " + currency;
                     }
                     string nyprisbetekst = AppResources.ResourceManager.GetString("Markdown.LabelNewPrice");
-                    zebracommand += leftPos2 + "," + leftPosTopSpacing;
+                    zebracommand += leftPos2 + "," + newPriceTop;
                     zebracommand += defaultLabelFontType + priceCICommand + "^FD" + nyprisbetekst + text + "^FS";
 
                     //print quantity
