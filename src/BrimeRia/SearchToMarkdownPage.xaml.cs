@@ -287,8 +287,8 @@ public partial class SearchToMarkdownPage : ContentPage
         SearchLabel.Text = AppResources.SearchForItems;
 
         //Item search
-        mItemSourceType = mSettings.getSetting("ItemSourceType", "SmartStore"); ;
-        mServerIP = mSettings.getSetting("ItemServerAddress", ""); ;
+        mItemSourceType = mSettings.getSetting("ItemSourceType", "SmartStore");
+        mServerIP = mSettings.getSetting("ItemServerAddress", "");
         mStoreID = mSettings.getSetting("ItemStoreNumber", "");
         mUserName = mSettings.getSetting("ItemUserName", "");
         mPassword = mSettings.getSetting("ItemPassword", "");
